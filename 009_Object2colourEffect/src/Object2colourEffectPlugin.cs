@@ -210,7 +210,7 @@ namespace Object2colourEffect
         protected override void OnCustomizeConfigUIWindowProperties(PropertyCollection props)
         {
             // Add help button to effect UI dialog
-            props[ControlInfoPropertyNames.WindowHelpContentType].Value =
+            props[ControlInfoPropertyNames.WindowHelpContent].Value =
             "Object to colour                           Oct 2012 Example Author";
             base.OnCustomizeConfigUIWindowProperties(props);
         } // end OnCustomizeConfigUIWindowProperties
