@@ -31,7 +31,6 @@ namespace EffectHost
                 PropertyBasedEffect effect = CreateEffect(Assembly.LoadFrom(args[0]));
                 if (args.Length == 1)
                 {
-                    effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.FromBgr(255, 255, 255), new Surface(1, 1));
                     Describe(effect, Console.Out);
                     return 0;
                 }
@@ -118,10 +117,11 @@ namespace EffectHost
         }
 
         /// <summary>
-        /// Prints what the host's menu and dialog show of the effect.
+        /// Prints what the host's menu and dialog show of the effect, opened on a blank image.
         /// </summary>
         public static void Describe(PropertyBasedEffect effect, TextWriter output)
         {
+            effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.FromBgr(255, 255, 255), new Surface(1, 1));
             output.WriteLine("Effect: " + effect.Name + "    (submenu " + effect.SubMenuName + ")");
             PluginSupportInfoAttribute support = (PluginSupportInfoAttribute)Attribute.GetCustomAttribute(effect.GetType(), typeof(PluginSupportInfoAttribute));
             if (support != null)
