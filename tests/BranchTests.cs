@@ -1,7 +1,6 @@
 using System.Linq;
 using PaintDotNet;
 using Xunit;
-using static EffectTests.EffectJobTests;
 using static EffectTests.Images;
 
 namespace EffectTests
@@ -30,7 +29,7 @@ namespace EffectTests
         [Fact]
         public void Recolourchoice_KeepUnalteredDetectedOnlyClearsTheRest()
         {
-            Surface source = Make(200, 150, (x, y) => x < 100 ? ColorBgra.FromBgr(10, 10, 240) : ColorBgra.FromBgr(10, 10, 200));
+            Surface source = Halves(ColorBgra.FromBgr(10, 10, 240), ColorBgra.FromBgr(10, 10, 200));
             Surface result = Render<recolourchoiceEffect.recolourchoiceEffectPlugin>(source, Red, "Amount5=10", "Amount8=0", "Amount6=0000FF", "Amount9=true");
 
             Assert.Equal(source[50, 75], result[50, 75]);
@@ -40,7 +39,7 @@ namespace EffectTests
         [Fact]
         public void FurBlur_FurOnlyClearsTheObjectBeneathTheFur()
         {
-            Surface source = Make(200, 150, (x, y) => y < 75 ? ColorBgra.Transparent : Red);
+            Surface source = RedBottomHalf();
             Surface kept = Render<FurBlurEffect.FurBlurEffectPlugin>(source, ColorBgra.Black);
             Surface furOnly = Render<FurBlurEffect.FurBlurEffectPlugin>(source, ColorBgra.Black, "JustF=true");
 

@@ -66,7 +66,7 @@ namespace EffectTests
         [Fact]
         public void Recolourchoice_ReplacesTheDetectedColourOnly()
         {
-            Surface source = Make(200, 150, (x, y) => x < 100 ? ColorBgra.FromBgr(10, 10, 240) : ColorBgra.FromBgr(10, 10, 200));
+            Surface source = Halves(ColorBgra.FromBgr(10, 10, 240), ColorBgra.FromBgr(10, 10, 200));
             Surface result = Render<recolourchoiceEffect.recolourchoiceEffectPlugin>(source, Red, "Amount5=10", "Amount8=0", "Amount6=0000FF");
 
             Assert.Equal(Blue, result[50, 75]);
@@ -76,7 +76,7 @@ namespace EffectTests
         [Fact]
         public void Contour_FillsTheContourBandWithTheContourColour()
         {
-            Surface source = Make(200, 150, (x, y) => x < 100 ? ColorBgra.FromBgr(150, 150, 150) : ColorBgra.FromBgr(128, 128, 128));
+            Surface source = Halves(ColorBgra.FromBgr(150, 150, 150), ColorBgra.FromBgr(128, 128, 128));
             Surface result = Render<contourJune2011v2Effect.contourJune2011v2EffectPlugin>(source, ColorBgra.Black, "Amount1=0", "Amount9=3", "Amount8=FF0000");
 
             Assert.Equal(Red, result[50, 75]);
@@ -144,7 +144,7 @@ namespace EffectTests
         [Fact]
         public void FurBlur_GrowsFurUpwardsFromTheObject()
         {
-            Surface source = Make(200, 150, (x, y) => y < 75 ? ColorBgra.Transparent : Red);
+            Surface source = RedBottomHalf();
             Surface result = Render<FurBlurEffect.FurBlurEffectPlugin>(source, ColorBgra.Black);
 
             Assert.Contains(Enumerable.Range(0, 200), x => result[x, 70].A > 0 && result[x, 70].R > result[x, 70].G);
@@ -176,16 +176,6 @@ namespace EffectTests
                 Assert.False(lines[2] == "Window title: " + effect.Name && lines[3] == "Help text: ", type.Name + " shows no title or help of its own");
                 Assert.Contains(lines, line => line.StartsWith("  " + effect.CreatePropertyCollection().Last().Name + "  "));
             }
-        }
-
-        internal static int Sum(ColorBgra pixel)
-        {
-            return pixel.B + pixel.G + pixel.R;
-        }
-
-        internal static System.Collections.Generic.IEnumerable<ColorBgra> Pixels(Surface surface)
-        {
-            return from y in Enumerable.Range(0, surface.Height) from x in Enumerable.Range(0, surface.Width) select surface[x, y];
         }
     }
 }

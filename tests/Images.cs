@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using EffectHost;
 using PaintDotNet;
 using PaintDotNet.Effects;
@@ -44,6 +46,32 @@ namespace EffectTests
         public static Surface Grey(byte level)
         {
             return Filled(ColorBgra.FromBgr(level, level, level));
+        }
+
+        /// <summary>
+        /// A 200x150 image whose left half is one colour and its right half another.
+        /// </summary>
+        public static Surface Halves(ColorBgra left, ColorBgra right)
+        {
+            return Make(200, 150, (x, y) => x < 100 ? left : right);
+        }
+
+        /// <summary>
+        /// A 200x150 image, transparent above row 75 and opaque red from it down.
+        /// </summary>
+        public static Surface RedBottomHalf()
+        {
+            return Make(200, 150, (x, y) => y < 75 ? ColorBgra.Transparent : Red);
+        }
+
+        public static int Sum(ColorBgra pixel)
+        {
+            return pixel.B + pixel.G + pixel.R;
+        }
+
+        public static IEnumerable<ColorBgra> Pixels(Surface surface)
+        {
+            return from y in Enumerable.Range(0, surface.Height) from x in Enumerable.Range(0, surface.Width) select surface[x, y];
         }
 
         /// <summary>
