@@ -174,7 +174,8 @@ namespace EffectTests
 
                 Assert.StartsWith("Support info: " + type.Name.Replace("EffectPlugin", string.Empty) + " by ", lines[1]);
                 Assert.False(lines[2] == "Window title: " + effect.Name && lines[3] == "Help text: ", type.Name + " shows no title or help of its own");
-                Assert.Contains(lines, line => line.StartsWith("  " + effect.CreatePropertyCollection().Last().Name + "  "));
+                string lastProperty = "  " + effect.CreatePropertyCollection().Last().Name + "  ";
+                Assert.Contains(lines, line => line.StartsWith(lastProperty));
             }
         }
     }

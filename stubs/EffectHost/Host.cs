@@ -19,6 +19,8 @@ namespace EffectHost
     {
         private const int BandHeight = 32;
 
+        private static readonly ColorBgra White = ColorBgra.FromBgr(255, 255, 255);
+
         public static int Main(string[] args)
         {
             if (args.Length != 1 && args.Length < 3)
@@ -35,7 +37,7 @@ namespace EffectHost
                     return 0;
                 }
                 ColorBgra primary = ColorBgra.Black;
-                ColorBgra secondary = ColorBgra.FromBgr(255, 255, 255);
+                ColorBgra secondary = White;
                 List<string> settings = new List<string>();
                 foreach (string arg in args.Skip(3))
                 {
@@ -121,7 +123,7 @@ namespace EffectHost
         /// </summary>
         public static void Describe(PropertyBasedEffect effect, TextWriter output)
         {
-            effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.FromBgr(255, 255, 255), new Surface(1, 1));
+            effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Black, White, new Surface(1, 1));
             output.WriteLine("Effect: " + effect.Name + "    (submenu " + effect.SubMenuName + ")");
             PluginSupportInfoAttribute support = (PluginSupportInfoAttribute)Attribute.GetCustomAttribute(effect.GetType(), typeof(PluginSupportInfoAttribute));
             if (support != null)
