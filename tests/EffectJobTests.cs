@@ -52,6 +52,18 @@ namespace EffectTests
                 Assert.True(y == 0 || result[0, y].R > result[0, y - 1].R, "row " + y + " is not lighter than the one above");
             }
             Assert.True(result[0, 99].R > 240);
+
+            // Cosine graduation holds colour 1 beyond the circle instead of swinging back.
+            Surface cosine = Render<GradientsgaloreEffect.GradientsgaloreEffectPlugin>(Filled(Red), ColorBgra.Black, "Amount8=1", "Amount9=2");
+
+            Assert.Equal(White, cosine[100, 75]);
+            Assert.Equal(ColorBgra.Black, cosine[0, 0]);
+
+            // An ellipse centred in the corner still grades out from there.
+            Surface corner = Render<GradientsgaloreEffect.GradientsgaloreEffectPlugin>(Filled(Red), ColorBgra.Black, "Amount9=4", "Amount1=-1,-1");
+
+            Assert.True(corner[2, 2].R > 200);
+            Assert.Equal(ColorBgra.Black, corner[199, 149]);
         }
 
         [Fact]
@@ -71,6 +83,20 @@ namespace EffectTests
 
             Assert.Equal(Blue, result[50, 75]);
             Assert.Equal(source[150, 75], result[150, 75]);
+
+            // Hue wraps round: a red at hue 358 matches one at hue 2, in H,S & V and in hue only.
+            Surface reds = Halves(ColorBgra.FromBgr(8, 0, 255), White);
+            foreach (string mode in new[] { "Amount1=0", "Amount1=6" })
+            {
+                Surface recoloured = Render<recolourchoiceEffect.recolourchoiceEffectPlugin>(reds, ColorBgra.FromBgr(0, 8, 255), mode, "Amount5=10", "Amount8=0", "Amount6=0000FF");
+                Assert.Equal(Blue, recoloured[50, 75]);
+            }
+
+            // Euclidean distance: blue lies as far from black as red does, yet is far from red.
+            Surface euclidean = Render<recolourchoiceEffect.recolourchoiceEffectPlugin>(Halves(Red, Blue), Red, "Amount1=2", "Amount5=10", "Amount8=0", "Amount6=00FF00");
+
+            Assert.Equal(ColorBgra.FromBgr(0, 255, 0), euclidean[50, 75]);
+            Assert.Equal(Blue, euclidean[150, 75]);
         }
 
         [Fact]
@@ -81,6 +107,12 @@ namespace EffectTests
 
             Assert.Equal(Red, result[50, 75]);
             Assert.Equal(source[150, 75], result[150, 75]);
+
+            // Inverted blur in the gaps inverts a pixel beyond the light threshold once, with an
+            // odd number of contours too.
+            Surface inverted = Render<contourJune2011v2Effect.contourJune2011v2EffectPlugin>(Filled(White), ColorBgra.Black, "Amount1=0", "Amount2=3", "Amount7=9");
+
+            Assert.Equal(ColorBgra.Black, inverted[50, 75]);
         }
 
         [Fact]
@@ -152,6 +184,13 @@ namespace EffectTests
 
             Surface empty = Render<FurBlurEffect.FurBlurEffectPlugin>(Filled(ColorBgra.Transparent), ColorBgra.Black);
             Assert.All(Pixels(empty), pixel => Assert.Equal(ColorBgra.Transparent, pixel));
+
+            // Rendered again, as after a preview, the same effect grows the same fur; Reseed changes it.
+            PropertyBasedEffect fur = Host.CreateEffect(typeof(FurBlurEffect.FurBlurEffectPlugin).Assembly);
+            Surface first = Host.Apply(fur, source, ColorBgra.Black, White);
+
+            Assert.Equal(Pixels(first), Pixels(Host.Apply(fur, source, ColorBgra.Black, White)));
+            Assert.NotEqual(Pixels(first), Pixels(Host.Apply(fur, source, ColorBgra.Black, White, "ReSeed=1")));
         }
 
         [Fact]

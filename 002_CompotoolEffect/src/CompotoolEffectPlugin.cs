@@ -286,15 +286,15 @@ namespace CompotoolEffect
             double cosa = Math.Cos(-angle);
             double sina = Math.Sin(-angle);
             // W / 2 and H / 2 are integer divisions, so odd sizes round the pivot down. For W =
-            // 1001 the pivot is 500.
-            xs = x - W / 2;
-            ys = y - H / 2;
+            // 1001 the pivot is 500 pixels right of the selection's left edge.
+            xs = x - si - W / 2;
+            ys = y - sj - H / 2;
             u = (si + W / 2 + cosa * xs - sina * ys);
             v = (sj + H / 2 + cosa * ys + sina * xs);
-            // Both the last column and the last row are excluded because the bilinear step reads i
-            // + 1 and j + 1. Points outside this range keep r, g, b and a at zero and come back as
-            // transparent black.
-            if (u >= 0 && u < (W - 1) && v >= 0 && v < (H - 1))
+            // Both the last column and the last row of the selection are excluded because the
+            // bilinear step reads i + 1 and j + 1. Points outside this range keep r, g, b and a at
+            // zero and come back as transparent black.
+            if (u >= si && u < (si + W - 1) && v >= sj && v < (sj + H - 1))
             {
                 int i = (int)(u);
                 int j = (int)(v);
@@ -326,8 +326,9 @@ namespace CompotoolEffect
         }
 
         /// <summary>
-        /// Samples the source so that output pixel (0,0) lands on the top-left corner of the
-        /// rotated frame. The result is the straightened crop, shifted to the top left.
+        /// Samples the source so that output pixel (0,0), counted from the selection's top-left
+        /// corner, lands on the top-left corner of the rotated frame. The result is the
+        /// straightened crop, shifted to the top left of the selection.
         /// </summary>
         private ColorBgra movedpix(Surface src, int x, int y, int W, int H, int nW, int nH, double angle)
         {
@@ -338,6 +339,8 @@ namespace CompotoolEffect
             int a = 0;
 
             double u, v, qs, qt;
+
+            Rectangle rect = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
 
             double cosa = Math.Cos(-angle);
             double sina = Math.Sin(-angle);
@@ -356,9 +359,9 @@ namespace CompotoolEffect
 
             // Subtracting the rotated half-size (nW, nH) takes output (0,0) back from the frame
             // centre to its corner before x and y step along the rotated axes.
-            u = ((W / 2) + rotx - (cosa * nW - sina * nH) + x * cosa - y * sina);
-            v = ((H / 2) + roty - (cosa * nH + sina * nW) + y * cosa + x * sina);
-            if (u >= 0 && u < (W - 1) && v >= 0 && v < (H - 1))
+            u = (rect.Left + (W / 2) + rotx - (cosa * nW - sina * nH) + x * cosa - y * sina);
+            v = (rect.Top + (H / 2) + roty - (cosa * nH + sina * nW) + y * cosa + x * sina);
+            if (u >= rect.Left && u < (rect.Left + W - 1) && v >= rect.Top && v < (rect.Top + H - 1))
             {
                 int i = (int)(u);
                 int j = (int)(v);
@@ -801,18 +804,18 @@ namespace CompotoolEffect
 
                     if (Amount9 == true)
                     {
-                        // Only the top-left customw × customh block gets the straightened crop.
-                        // The test uses <=, so the block is one pixel larger than the frame on
-                        // each axis.
-                        if (i <= customw && j <= customh)
+                        // Only the selection's top-left customw × customh block gets the
+                        // straightened crop. The test uses <=, so the block is one pixel larger
+                        // than the frame on each axis.
+                        if (i - rectx.Left <= customw && j - rectx.Top <= customh)
                         {
-                            CurrentPixel = movedpix(src, i, j, Wi, R, cxhalf, cyhalf, angle);
+                            CurrentPixel = movedpix(src, i - rectx.Left, j - rectx.Top, Wi, R, cxhalf, cyhalf, angle);
                             r = CurrentPixel.B;
                             g = CurrentPixel.G;
                             b = CurrentPixel.R;
                             a = CurrentPixel.A;
                         }
-                        else if (i > customw || j > customh)
+                        else if (i - rectx.Left > customw || j - rectx.Top > customh)
                         {
                             a = 000;
                         }

@@ -398,9 +398,9 @@ namespace GradientsgaloreEffect
             // worstDiag is the length of the selection rotated onto the gradient direction: at
             // angle 0 it is the full height, at 90 degrees the full width.
             double worstDiag = 2 * Math.Sqrt(ROADcos * axisHeight * ROADcos * axisHeight + ROADsin * axisWidth * ROADsin * axisWidth);
-            // For shapes 4 to 8 this starting value is the normaliser; cases 2 and 3 overwrite it
-            // for the rest of the region.
-            double worstcross = Math.Sqrt(ROADsin * axisYoffset * ROADsin * axisYoffset + ROADcos * axisXoffset * ROADcos * axisXoffset);
+            // For shapes 4 to 8 this starting value is the normaliser, from the half sizes of the
+            // selection whatever the centre; cases 2 and 3 overwrite it for the rest of the region.
+            double worstcross = Math.Sqrt(ROADsin * axisHeight * ROADsin * axisHeight + ROADcos * axisWidth * ROADcos * axisWidth);
 
             for (y = rect.Top; y < rect.Bottom; ++y)
             {
@@ -546,7 +546,8 @@ namespace GradientsgaloreEffect
                     }
 
                     //additional graph on/off switches
-                    if (Amount8 == 1) { amount = 0.5 - Math.Cos(amount * PI) / 2; }
+                    // The cosine is periodic, so amount is held to 0..1 before it.
+                    if (Amount8 == 1) { amount = 0.5 - Math.Cos(Math.Min(Math.Max(amount, 0), 1) * PI) / 2; }
 
 
                     if (Amount8 == 2)

@@ -242,8 +242,8 @@ namespace recolourchoiceEffect
                     double amount5tolA = amount5tol * 255;  //255
                     double amount5tolP = amount5tol * 100;  //100
                     double amount5tolH = amount5tol * 360;  //360
-                    // 441.67 is the length of the vector (255, 255, 255), the largest value Sa or
-                    // Sb can take.
+                    // 441.67 is the length of the vector (255, 255, 255), the largest distance
+                    // between two colours.
                     double amount5tolE = amount5tol * 441.67; // distance
                     double amount5tolT = amount5tol * 765;  // B + G + R
 
@@ -278,7 +278,8 @@ namespace recolourchoiceEffect
                     // Alpha difference against the detection transparency, shared by every mode
                     // that checks alpha.
                     int xxxx = Math.Abs(pixelA - amount4B);
-                    double xxxH = Math.Abs(targetH - amount2H);
+                    // Hue wraps round at 360, so the difference is taken the short way round.
+                    double xxxH = Math.Min(Math.Abs(targetH - amount2H), 360 - Math.Abs(targetH - amount2H));
                     double xxxS = Math.Abs(targetS - amount2S);
                     double xxxV = Math.Abs(targetV - amount2V);
                     
@@ -340,12 +341,8 @@ namespace recolourchoiceEffect
 
                         //check Euclidean (like a * a+ b * b  = c * c)
                         case 2:
-                            // Sa and Sb are each colour's length from black, so this mode compares
-                            // only those lengths; two different colours at the same distance from
-                            // black count as a match.
-                            double Sa = Math.Sqrt(pixelB * pixelB + pixelG * pixelG + pixelR * pixelR);
-                            double Sb = Math.Sqrt(amount2B * amount2B + amount2G * amount2G + amount2R * amount2R);
-                            double xSab = Math.Abs(Sa - Sb);
+                            // The straight-line distance between the two colours in B, G, R space.
+                            double xSab = Math.Sqrt((pixelB - amount2B) * (pixelB - amount2B) + (pixelG - amount2G) * (pixelG - amount2G) + (pixelR - amount2R) * (pixelR - amount2R));
 
                             if (xSab < amount5tolE)
                             {
@@ -409,7 +406,7 @@ namespace recolourchoiceEffect
 
                         //check Hue channel (of HSV) only 
                         case 6:
-                            double xxH = Math.Abs(targetH - amount2H);
+                            double xxH = Math.Min(Math.Abs(targetH - amount2H), 360 - Math.Abs(targetH - amount2H));
 
                             if (xxH < amount5tolH)
                             {

@@ -277,6 +277,7 @@ namespace contourJune2011v2Effect
                     int G = dstPixel.G; // G = green value 0 to 255
                     int R = dstPixel.R; // R = red value 0 to 255
                     int A = dstPixel.A; // A = alpha value (usually 255, but  0 for some gap choices)
+                    ColorBgra blurPixel = dstPixel; // kept, since dst and dstPixel are rewritten on every pass below
 
                     // Alpha is summed with the colour channels, so an opaque pixel ranges 255 to
                     // 1020 and a transparent black pixel is 0; the thresholds are measured on this
@@ -467,12 +468,11 @@ namespace contourJune2011v2Effect
 
                                 case 9:
                                 {
-                                // Inverts the values already in B, G and R, which on the first
-                                // pass are the blurred pixel but on later passes may be a previous
-                                // band's result.
-                                B = 255 - B;
-                                G = 255 - G;
-                                R = 255 - R;
+                                // Inverts the blurred pixel itself, so pixels beyond either
+                                // threshold, which come here on every pass, end up inverted once.
+                                B = 255 - blurPixel.B;
+                                G = 255 - blurPixel.G;
+                                R = 255 - blurPixel.R;
                                 break;
                                 }
 

@@ -463,8 +463,9 @@ namespace squirklewarpEffect
             rDif = (sN2 * X * -cosa + sN2 * Y * -cosb) * Atan1;
             mDif = (sN2 * Y * -sinb + sN2 * X * (sina)) * Atan1;
 
-            double tmpx = x + rDif;//push
-            double tmpy = y - mDif;
+            // Measured from the selection's top-left corner, like W and H.
+            double tmpx = x + rDif - selection.Left;//push
+            double tmpy = y - mDif - selection.Top;
             int stmp = 0;
             // Distance from the outer thin edge. rPo1 here is the caller's radius plus 1, so this
             // runs from 0 to 1 over the last pixel and serves as a blend weight.
@@ -598,6 +599,8 @@ namespace squirklewarpEffect
                  * P3--P4*/
 
                 //shares the area of the squirkle pixel and calculates the color and alpha
+                tmpx += selection.Left;//back to image coordinates
+                tmpy += selection.Top;
                 int P1x = (int)(tmpx);
                 int P1y = (int)(tmpy);
                 // Bilinear weights: P1xs1 weighs the left column and P1xs2 the right. For tmpx =
@@ -607,9 +610,7 @@ namespace squirklewarpEffect
                 double P1ys1 = 1 - (tmpy - P1y);
                 double P1ys2 = 1 - P1ys1;
 
-                // These coordinates are relative to the image origin while W and H are the
-                // selection size, so they stay in range only when the selection starts at the
-                // origin.
+                // These image coordinates lie inside the selection, as the test above checks.
                 int SP1x = (int)src[P1x, P1y].B;
                 int SP1y = (int)src[P1x, P1y].G;
                 int SP1xi = (int)src[P1x, P1y].R;

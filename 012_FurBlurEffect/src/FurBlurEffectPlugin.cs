@@ -447,12 +447,9 @@ namespace FurBlurEffect
 
 
             // Random is per thread because of ThreadStatic, since one instance must not be shared
-            // across threads. The seed mixes the instance time, the Reseed count and the rect
-            // origin.
-            if (RandomNumber == null)
-            {
-                RandomNumber = new Random(this.instanceSeed ^ (this.randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
-            }
+            // across threads. It is seeded afresh on every render from the instance time, the
+            // Reseed count and the rect origin, so the same settings give the same fur.
+            RandomNumber = new Random(this.instanceSeed ^ (this.randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
             
 
             
