@@ -326,11 +326,11 @@ namespace CompotoolEffect
         }
 
         /// <summary>
-        /// Samples the source so that output pixel (0,0), counted from the selection's top-left
-        /// corner, lands on the top-left corner of the rotated frame. The result is the
+        /// Samples the source so that output pixel (0,0), counted from the top-left corner of the
+        /// selection rect, lands on the top-left corner of the rotated frame. The result is the
         /// straightened crop, shifted to the top left of the selection.
         /// </summary>
-        private ColorBgra movedpix(Surface src, int x, int y, int W, int H, int nW, int nH, double angle)
+        private ColorBgra movedpix(Surface src, int x, int y, Rectangle rect, int W, int H, int nW, int nH, double angle)
         {
 
             int r = 0;
@@ -339,8 +339,6 @@ namespace CompotoolEffect
             int a = 0;
 
             double u, v, qs, qt;
-
-            Rectangle rect = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
 
             double cosa = Math.Cos(-angle);
             double sina = Math.Sin(-angle);
@@ -809,7 +807,7 @@ namespace CompotoolEffect
                         // than the frame on each axis.
                         if (i - rectx.Left <= customw && j - rectx.Top <= customh)
                         {
-                            CurrentPixel = movedpix(src, i - rectx.Left, j - rectx.Top, Wi, R, cxhalf, cyhalf, angle);
+                            CurrentPixel = movedpix(src, i - rectx.Left, j - rectx.Top, rectx, Wi, R, cxhalf, cyhalf, angle);
                             r = CurrentPixel.B;
                             g = CurrentPixel.G;
                             b = CurrentPixel.R;

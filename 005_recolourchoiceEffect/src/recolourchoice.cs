@@ -406,7 +406,8 @@ namespace recolourchoiceEffect
 
                         //check Hue channel (of HSV) only 
                         case 6:
-                            double xxH = Math.Min(Math.Abs(targetH - amount2H), 360 - Math.Abs(targetH - amount2H));
+                            // The same wrapped difference as xxxH.
+                            double xxH = xxxH;
 
                             if (xxH < amount5tolH)
                             {
