@@ -301,8 +301,8 @@ namespace squirkleEffect
 
             // These are absolute image coordinates of the centre. They are truncated to whole
             // pixels before the per-pixel offsets are taken.
-            int xr_int = (int) ( (double) boundingBox.Left + xr);
-            int ry_int = (int) ( (double) boundingBox.Top  + ry);
+            int xr_int = (int) (boundingBox.Left + xr);
+            int ry_int = (int) (boundingBox.Top  + ry);
 
             // wide and tall run from 0 to 2 and always sum to 2. Moving the slider shrinks one
             // axis's distance while it grows the other.
@@ -314,27 +314,24 @@ namespace squirkleEffect
             // Size is a fraction of the selection's longer side. For example, Amount5 = 2 with a
             // 400 pixel side gives 2 * 400 / 10 = 80 pixels. The slider's 0 to 10 range covers 0
             // to the whole side.
-            int size = (int)((double)Amount5 * available_drawing_space / 10.0);
+            int size = (int)(Amount5 * available_drawing_space / 10.0);
 
             int line_width = Amount8;
             // Capping the line width at size keeps the inner edge (size - line_width) at zero or
             // above, so the band never needs a negative inner radius.
             if(line_width >= size) line_width = size;
 
-            int S, U, V, T;
+            int blue, green, red, alpha;
 
-            // These hold the line colour per channel. Despite their names, green_choice carries
-            // blue, and blue_choice carries green, matching ColorBgra's B and G order. They start
-            // as the primary colour, so an unknown Amount6 index keeps it through the default
-            // branch.
-            int green_choice  = primaryColor.B;
-            int blue_choice   = primaryColor.G;
+            // These hold the line colour per channel. They start as the primary colour, so an
+            // unknown Amount6 index keeps it through the default branch.
+            int blue_choice   = primaryColor.B;
+            int green_choice  = primaryColor.G;
             int red_choice    = primaryColor.R;
             int alpha_choice  = primaryColor.A;
-            // These hold the background colour. The same channel order applies as for the line
-            // colours: the first carries B and the second carries G.
-            int green_choice2 = secondaryColor.B;
-            int blue_choice2  = secondaryColor.G;
+            // These hold the background colour.
+            int blue_choice2  = secondaryColor.B;
+            int green_choice2 = secondaryColor.G;
             int red_choice2   = secondaryColor.R;
             int alpha_choice2 = secondaryColor.A;
 
@@ -343,79 +340,79 @@ namespace squirkleEffect
                 for (int x = rect.Left; x < rect.Right; ++x)
                 {
                     pixel = src[x, yy];       // the original pixel from the image being processed
-                    S = pixel.B;
-                    U = pixel.G;
-                    V = pixel.R;
-                    T = pixel.A;
+                    blue = pixel.B;
+                    green = pixel.G;
+                    red = pixel.R;
+                    alpha = pixel.A;
 
                     // Seting up the line colors
                     switch (Amount6)
                     {
                         case 0: // primary color line
-                            green_choice  = primaryColor.B;
-                            blue_choice   = primaryColor.G;
+                            blue_choice   = primaryColor.B;
+                            green_choice  = primaryColor.G;
                             red_choice    = primaryColor.R;
                             alpha_choice  = primaryColor.A;
                             break;
                         case 1: // secondary color line
-                            green_choice  = secondaryColor.B;
-                            blue_choice   = secondaryColor.G;
+                            blue_choice   = secondaryColor.B;
+                            green_choice  = secondaryColor.G;
                             red_choice    = secondaryColor.R;
                             alpha_choice  = secondaryColor.A;
                             break;
                         case 2: // transparent line
-                            green_choice  = 0;
                             blue_choice   = 0;
+                            green_choice  = 0;
                             red_choice    = 0;
                             alpha_choice  = 0;
                             break;
                         case 3: // source image line
-                            green_choice  = S;
-                            blue_choice   = U;
-                            red_choice    = V;
-                            alpha_choice  = T;
+                            blue_choice   = blue;
+                            green_choice  = green;
+                            red_choice    = red;
+                            alpha_choice  = alpha;
                             break;
                         case 4: // inverted source line
                             // Only the colour channels are inverted. Alpha is forced to opaque, so
                             // a transparent source still gives a visible line.
-                            green_choice  = 255 - S;
-                            blue_choice   = 255 - U;
-                            red_choice    = 255 - V;
+                            blue_choice   = 255 - blue;
+                            green_choice  = 255 - green;
+                            red_choice    = 255 - red;
                             alpha_choice  = 255;
                             break;
                         case 5: // blue line
-                            green_choice  = 255;
-                            blue_choice   = 0;
+                            blue_choice   = 255;
+                            green_choice  = 0;
                             red_choice    = 0;
                             alpha_choice  = 255;
                             break;
                         case 6: // cyan line
-                            green_choice  = 255;
                             blue_choice   = 255;
+                            green_choice  = 255;
                             red_choice    = 0;
                             alpha_choice  = 255;
                             break;
                         case 7: // green line
-                            green_choice  = 0;
-                            blue_choice   = 255;
+                            blue_choice   = 0;
+                            green_choice  = 255;
                             red_choice    = 0;
                             alpha_choice  = 255;
                             break;
                         case 8: // yellow line
-                            green_choice  = 0;
-                            blue_choice   = 255;
+                            blue_choice   = 0;
+                            green_choice  = 255;
                             red_choice    = 255;
                             alpha_choice  = 255;
                             break;
                         case 9: // red line
-                            green_choice  = 0;
                             blue_choice   = 0;
+                            green_choice  = 0;
                             red_choice    = 255;
                             alpha_choice  = 255;
                             break;
                         case 10: // magenta line
-                            green_choice  = 255;
-                            blue_choice   = 0;
+                            blue_choice   = 255;
+                            green_choice  = 0;
                             red_choice    = 255;
                             alpha_choice  = 255;
                             break;
@@ -427,38 +424,38 @@ namespace squirkleEffect
                     switch (Amount7)
                     {
                         case 0: // source background
-                            green_choice2 = S;
-                            blue_choice2  = U;
-                            red_choice2   = V;
-                            alpha_choice2 = T;
+                            blue_choice2  = blue;
+                            green_choice2 = green;
+                            red_choice2   = red;
+                            alpha_choice2 = alpha;
                             break;
                         // The source colour is kept and only its alpha is cleared, so the
                         // smoothing blend fades toward the source hue rather than toward black.
                         case 1: // background color = transarent
-                            green_choice2 = S;
-                            blue_choice2  = U;
-                            red_choice2   = V;
+                            blue_choice2  = blue;
+                            green_choice2 = green;
+                            red_choice2   = red;
                             alpha_choice2 = 0;
                             break;
                         case 2: // secondary color background
-                            green_choice2 = secondaryColor.B;
-                            blue_choice2  = secondaryColor.G;
+                            blue_choice2  = secondaryColor.B;
+                            green_choice2 = secondaryColor.G;
                             red_choice2   = secondaryColor.R;
                             alpha_choice2 = secondaryColor.A;
                             break;
                         case 3: // primary color background
-                            green_choice2 = primaryColor.B;
-                            blue_choice2  = primaryColor.G;
+                            blue_choice2  = primaryColor.B;
+                            green_choice2 = primaryColor.G;
                             red_choice2   = primaryColor.R;
                             alpha_choice2 = primaryColor.A;
                             break;
                     }
 
                     // this is the background color
-                    S = green_choice2;
-                    U = blue_choice2;
-                    V = red_choice2;
-                    T = alpha_choice2;
+                    blue = blue_choice2;
+                    green = green_choice2;
+                    red = red_choice2;
+                    alpha = alpha_choice2;
 
                     // now let's do the math
                     int x3 = x - xr_int;                  // cartetian differences
@@ -467,10 +464,10 @@ namespace squirkleEffect
                     int y3 = -(yy - ry_int);              // cartetian differences
 
                     // Correct the x and the y for rotation of the shape
-                    double x2 = ( (double) ((x3 * cos_a) + (-y3 * cos_b)) * wide); // also account for the short x axis
+                    double x2 = ((x3 * cos_a) + (-y3 * cos_b)) * wide; // also account for the short x axis
                     // At Amount3 = 1, tall is 0, so y2 is always 0 and only the x distance decides
                     // the shape. At Amount3 = -1 the same happens with wide and x2.
-                    double y2 = ( (double) ((x3 * sin_a) + ( y3 * sin_b)) * tall); // also account for the "short" y axis
+                    double y2 = ((x3 * sin_a) + ( y3 * sin_b)) * tall; // also account for the "short" y axis
 
                     // drawing type
                     double dpx = System.Math.Pow(System.Math.Abs(x2), exponent);
@@ -489,20 +486,20 @@ namespace squirkleEffect
 
                     if (false == Amount9 && fsb >= (size2) && fsb <= (size1)) // draw the line of the shape
                     {
-                        S = green_choice;
-                        U = blue_choice;
-                        V = red_choice;
-                        T = alpha_choice;
+                        blue = blue_choice;
+                        green = green_choice;
+                        red = red_choice;
+                        alpha = alpha_choice;
                     }
 
                     // With a solid middle, the whole inside up to the outer edge of the line takes
                     // the line colour, so no inner rim is drawn.
                     if (Amount9 && fsb <= size1)    // draw on the middle side ("solid middle")
                     {
-                        S = green_choice;
-                        U = blue_choice;
-                        V = red_choice;
-                        T = alpha_choice;
+                        blue = blue_choice;
+                        green = green_choice;
+                        red = red_choice;
+                        alpha = alpha_choice;
                     }
 
                     // draw the antialiased edge
@@ -519,27 +516,27 @@ namespace squirkleEffect
                         // as line.
                         if (fsb <= size3 && fsb > size1)
                         {
-                            S = (int) (haa2 * green_choice + haa * green_choice2);
-                            U = (int) (haa2 * blue_choice  + haa * blue_choice2);
-                            V = (int) (haa2 * red_choice   + haa * red_choice2);
-                            T = (int) (haa2 * alpha_choice + haa * alpha_choice2);
+                            blue = (int) (haa2 * blue_choice  + haa * blue_choice2);
+                            green = (int) (haa2 * green_choice + haa * green_choice2);
+                            red = (int) (haa2 * red_choice   + haa * red_choice2);
+                            alpha = (int) (haa2 * alpha_choice + haa * alpha_choice2);
                         }
                         // The inner rim blends the other way round: weight grows toward the line
                         // as fsb approaches size2. It is skipped for a solid middle, because
                         // everything inside size1 is already line colour.
                         if (false == Amount9 && fsb < (size2) && fsb >= (size4))
                         {
-                            S = (int) (haa  * green_choice + haa2 * green_choice2);
-                            U = (int) (haa  * blue_choice  + haa2 * blue_choice2);
-                            V = (int) (haa  * red_choice   + haa2 * red_choice2);
-                            T = (int) (haa  * alpha_choice + haa2 * alpha_choice2);
+                            blue = (int) (haa  * blue_choice  + haa2 * blue_choice2);
+                            green = (int) (haa  * green_choice + haa2 * green_choice2);
+                            red = (int) (haa  * red_choice   + haa2 * red_choice2);
+                            alpha = (int) (haa  * alpha_choice + haa2 * alpha_choice2);
                         }
                     }
                     // Clamping keeps each channel within 0 to 255 whatever the blending produced.
                     // With weights between 0 and 1, the blends themselves stay inside that range.
                     pixel = ColorBgra.FromBgra(
-                        Int32Util.ClampToByte(S), Int32Util.ClampToByte(U),
-                        Int32Util.ClampToByte(V), Int32Util.ClampToByte(T));
+                        Int32Util.ClampToByte(blue), Int32Util.ClampToByte(green),
+                        Int32Util.ClampToByte(red), Int32Util.ClampToByte(alpha));
 
                     dst[x, yy] = pixel;
                 }
