@@ -143,10 +143,10 @@ namespace CompotoolEffect
             configUI.SetPropertyControlValue(PropertyNames.Amount1, ControlInfoPropertyNames.SliderLargeChangeY, 0.25);
             configUI.SetPropertyControlValue(PropertyNames.Amount1, ControlInfoPropertyNames.UpDownIncrementY, 0.01);
 
-            Surface dstgeom = this.EnvironmentParameters.SourceSurface;
+            Surface sourceSurface = this.EnvironmentParameters.SourceSurface;
             // The current source image is shown under the position control, so the user can drag
             // the frame over the picture itself.
-            Bitmap image = dstgeom.CreateAliasedBitmap();
+            Bitmap image = sourceSurface.CreateAliasedBitmap();
 
             ImageResource img1 = ImageResource.FromImage(image);
             configUI.SetPropertyControlValue(PropertyNames.Amount1, ControlInfoPropertyNames.StaticImageUnderlay, img1);
@@ -204,19 +204,19 @@ namespace CompotoolEffect
             configUI.SetPropertyControlValue(PropertyNames.Amount6, ControlInfoPropertyNames.UpDownIncrement, 0.01);
 
             configUI.SetPropertyControlValue(PropertyNames.Amount7, ControlInfoPropertyNames.DisplayName, "grid type");
-            PropertyControlInfo amount6Control = configUI.FindControlForPropertyName(PropertyNames.Amount7);
+            PropertyControlInfo amount7Control = configUI.FindControlForPropertyName(PropertyNames.Amount7);
 
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option1, "main grid");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option2, "centres & diagonals only (blue)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option3, "thirds (red)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option4, "golden section (yellow)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option5, "horizon (green double line)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option6, "inscribed ellipse (cyan)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option7, "golden ratio diagonals");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option8, "fifths grid(red)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option9, "horizontal parallels (to straighten horizon)");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option10, "vertical parallels");
-            amount6Control.SetValueDisplayName(Amount7Options.Amount7Option11, "none");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option1, "main grid");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option2, "centres & diagonals only (blue)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option3, "thirds (red)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option4, "golden section (yellow)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option5, "horizon (green double line)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option6, "inscribed ellipse (cyan)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option7, "golden ratio diagonals");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option8, "fifths grid(red)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option9, "horizontal parallels (to straighten horizon)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option10, "vertical parallels");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option11, "none");
 
             configUI.SetPropertyControlValue(PropertyNames.Amount8, ControlInfoPropertyNames.DisplayName, "horizon height (parallel green line)");
             configUI.SetPropertyControlValue(PropertyNames.Amount8, ControlInfoPropertyNames.SliderLargeChange, 0.25);
@@ -312,14 +312,10 @@ namespace CompotoolEffect
 
                 // The weights sum to 1 and each channel is at most 255, so the truncated result
                 // stays within 0..255 before the byte cast.
-                int inter = (int)(((TL.B * qt + TR.B * qs) * qv + (BL.B * qt + BR.B * qs) * qu));
-                b = inter;
-                inter = (int)(((TL.G * qt + TR.G * qs) * qv + (BL.G * qt + BR.G * qs) * qu));
-                g = inter;
-                inter = (int)(((TL.R * qt + TR.R * qs) * qv + (BL.R * qt + BR.R * qs) * qu));
-                r = inter;
-                inter = (int)(((TL.A * qt + TR.A * qs) * qv + (BL.A * qt + BR.A * qs) * qu));
-                a = inter;
+                b = (int)(((TL.B * qt + TR.B * qs) * qv + (BL.B * qt + BR.B * qs) * qu));
+                g = (int)(((TL.G * qt + TR.G * qs) * qv + (BL.G * qt + BR.G * qs) * qu));
+                r = (int)(((TL.R * qt + TR.R * qs) * qv + (BL.R * qt + BR.R * qs) * qu));
+                a = (int)(((TL.A * qt + TR.A * qs) * qv + (BL.A * qt + BR.A * qs) * qu));
             }
 
             return ColorBgra.FromBgra((byte)b, (byte)g, (byte)r, (byte)a);
@@ -373,15 +369,10 @@ namespace CompotoolEffect
                 ColorBgra BL = src[i, j + 1];
                 ColorBgra BR = src[i + 1, j + 1];
 
-                int inter = (int)(((TL.B * qt + TR.B * qs) * qv + (BL.B * qt + BR.B * qs) * qu));
-                b = inter;
-                inter = (int)(((TL.G * qt + TR.G * qs) * qv + (BL.G * qt + BR.G * qs) * qu));
-                g = inter;
-                inter = (int)(((TL.R * qt + TR.R * qs) * qv + (BL.R * qt + BR.R * qs) * qu));
-                r = inter;
-                inter = (int)(((TL.A * qt + TR.A * qs) * qv + (BL.A * qt + BR.A * qs) * qu));
-
-                a = inter;
+                b = (int)(((TL.B * qt + TR.B * qs) * qv + (BL.B * qt + BR.B * qs) * qu));
+                g = (int)(((TL.G * qt + TR.G * qs) * qv + (BL.G * qt + BR.G * qs) * qu));
+                r = (int)(((TL.R * qt + TR.R * qs) * qv + (BL.R * qt + BR.R * qs) * qu));
+                a = (int)(((TL.A * qt + TR.A * qs) * qv + (BL.A * qt + BR.A * qs) * qu));
             }
 
             return ColorBgra.FromBgra((byte)b, (byte)g, (byte)r, (byte)a);
@@ -390,15 +381,15 @@ namespace CompotoolEffect
         void Render(Surface dst, Surface src, Rectangle rect)
         {
             ColorBgra CurrentPixel;
-            Rectangle rectx;
-            rectx = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
+            Rectangle selection;
+            selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
 
-            // R is the selection height and Wi its width. All frame sizes and centres are derived
+            // H is the selection height and W its width. All frame sizes and centres are derived
             // from the selection bounds, not from the whole image.
-            int R = rectx.Bottom - rectx.Top;
-            int Wi = rectx.Right - rectx.Left;
+            int H = selection.Bottom - selection.Top;
+            int W = selection.Right - selection.Left;
 
-            int r, g, b, a;
+            int b, g, r, a;
             double gold = 0.618034;
             double goldm = 1 - gold;
             double ratio = 1.0;
@@ -448,23 +439,23 @@ namespace CompotoolEffect
                 ratio = Amount3;
 
             if (Amount4 == 1)
-                ratio = (double)Wi / (double)R;
+                ratio = (double)W / H;
 
             // Inverting gives a portrait frame. For example, 1.5 becomes 0.667.
             if (Amount5 == true)
                 ratio = 1 / ratio;
 
-            // The frame size is based on the selection height. For R = 1000, ratio = 1.5 and size
+            // The frame size is based on the selection height. For H = 1000, ratio = 1.5 and size
             // 50 %, the frame is 750 × 500. It is not clamped, so a wide ratio can make the frame
             // wider than the image.
-            int customw = (int)((ratio * R) * (Amount6 / 100.00));
-            int customh = (int)((R) * Amount6 / 100.00);
-            // For a portrait selection the width is the base instead. For Wi = 600, ratio = 1.5
+            int customw = (int)((ratio * H) * (Amount6 / 100.00));
+            int customh = (int)((H) * Amount6 / 100.00);
+            // For a portrait selection the width is the base instead. For W = 600, ratio = 1.5
             // and 50 %, the frame is 300 × 200.
-            if (R > Wi)
+            if (H > W)
             {
-                customw = (int)((Wi) * (Amount6 / 100.00));
-                customh = (int)((1 / ratio) * (Wi) * (Amount6 / 100.00));
+                customw = (int)((W) * (Amount6 / 100.00));
+                customh = (int)((1 / ratio) * (W) * (Amount6 / 100.00));
             }
             int cxhalf = customw / 2;
             int cyhalf = customh / 2;
@@ -477,11 +468,11 @@ namespace CompotoolEffect
             double pi = Math.PI;
             double x, y;
 
-            // Lines are 1 px per 1000 px of the relevant side and never thinner than 1. For Wi =
+            // Lines are 1 px per 1000 px of the relevant side and never thinner than 1. For W =
             // 3500 they are 3 px.
-            int linethickness = Wi / 1000;
+            int linethickness = W / 1000;
             if (customh > customw)
-                linethickness = R / 1000;
+                linethickness = H / 1000;
             if (linethickness < 1)
                 linethickness = 1;
             int linecross = 2 * linethickness;
@@ -490,23 +481,19 @@ namespace CompotoolEffect
 
             // Position -1..1 moves the centre up to half the selection in each direction. Both
             // halves use integer division first.
-            double centrexshift = (double)(Wi / 2) * (double)(Amount1.First);
-            double centreyshift = (double)(R / 2) * (double)(Amount1.Second);
-            int centrex = (int)(rectx.Left + Wi / 2 + centrexshift);
-            int centrey = (int)(rectx.Top + R / 2 + centreyshift);
+            double centrexshift = (W / 2) * Amount1.First;
+            double centreyshift = (H / 2) * Amount1.Second;
+            int centrex = (int)(selection.Left + W / 2 + centrexshift);
+            int centrey = (int)(selection.Top + H / 2 + centreyshift);
 
             for (int j = rect.Top; j < rect.Bottom; j++)
             {
                 for (int i = rect.Left; i < rect.Right; i++)
                 {
                     CurrentPixel = src[i, j];
-                    // The red and blue channels are loaded crosswise here: r holds B and b holds
-                    // R. The final FromBgra(r, g, b, a) writes them back into the same slots, so
-                    // colours come through unchanged. Any tint such as "351 - r" therefore acts on
-                    // the blue channel, and "351 - b" on the red.
-                    r = CurrentPixel.B;
+                    b = CurrentPixel.B;
                     g = CurrentPixel.G;
-                    b = CurrentPixel.R;
+                    r = CurrentPixel.R;
                     a = CurrentPixel.A;
 
                     x = i - centrex;
@@ -516,19 +503,19 @@ namespace CompotoolEffect
 
                     // This replaces the plain source read above. Every pixel, inside the frame or
                     // out, shows the image turned by the chosen angle about the selection centre.
-                    CurrentPixel = rotpix(src, i, j, Wi, R, angle);
-                    r = CurrentPixel.B;
+                    CurrentPixel = rotpix(src, i, j, W, H, angle);
+                    b = CurrentPixel.B;
                     g = CurrentPixel.G;
-                    b = CurrentPixel.R;
+                    r = CurrentPixel.R;
                     a = CurrentPixel.A;
 
                     // Pixels outside the frame are dimmed by 50 per channel and made opaque.
                     // Negative values are clamped to 0 at the final write.
                     if (x > cxhalf || x < -cxhalf || y > cyhalf || y < -cyhalf)
                     {
-                        r = r - 50;
-                        g = g - 50;
                         b = b - 50;
+                        g = g - 50;
+                        r = r - 50;
                         a = 255;
                     }
                     else
@@ -543,33 +530,33 @@ namespace CompotoolEffect
                                 // pixel is on a diagonal when its slope lies between two slopes
                                 // whose x is offset by the line thickness either way. The first
                                 // two terms of the test draw the centre cross.
-                                double icospidestilt = (double)customh / (double)customw;
-                                double acospidestilt = Math.Atan(icospidestilt);
-                                double slopexadj = Math.Cos(acospidestilt) * linethickness;
-                                double slopeyadj = Math.Sin(acospidestilt) * linethickness;
+                                double diagslope = (double)customh / customw;
+                                double diagangle = Math.Atan(diagslope);
+                                double slopexadj = Math.Cos(diagangle) * linethickness;
+                                double slopeyadj = Math.Sin(diagangle) * linethickness;
 
                                 // When x equals the offset exactly, the divisor is 0. The slope is
                                 // then infinite and simply fails one side of the comparison;
                                 // nothing throws for doubles.
-                                double tiltslope = Math.Abs((double)y / (double)(x + slopexadj + slopeyadj));
-                                double tiltslope2 = Math.Abs((double)y / (double)(x - slopexadj - slopeyadj));
-                                if (((x > -linethickness) && (x < linethickness)) || ((y > -linethickness) && (y < linethickness)) || ((tiltslope2 > icospidestilt && tiltslope < icospidestilt) || (tiltslope2 < icospidestilt && tiltslope > icospidestilt)))
+                                double tiltslope = Math.Abs(y / (x + slopexadj + slopeyadj));
+                                double tiltslope2 = Math.Abs(y / (x - slopexadj - slopeyadj));
+                                if (((x > -linethickness) && (x < linethickness)) || ((y > -linethickness) && (y < linethickness)) || ((tiltslope2 > diagslope && tiltslope < diagslope) || (tiltslope2 < diagslope && tiltslope > diagslope)))
                                 {
                                     // Offsets above 255 make the result overshoot, and the final
                                     // clamp saturates it. This gives each guide family its own
                                     // tint instead of a pure inversion.
-                                    r = 351 - r;
+                                    b = 351 - b;
                                     g = 255 - g;
-                                    b = 255 - b;
+                                    r = 255 - r;
                                     a = 255;
                                     // dst is read here before this pixel is written in this pass,
                                     // so the outcome depends on what the destination already
                                     // holds.
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -580,20 +567,20 @@ namespace CompotoolEffect
                                 // Lines at ±half/3 from the centre are the thirds lines. For a 750
                                 // px wide frame, they fall at ±125, that is 250 px from each edge.
                                 // Integer division drops remainders.
-                                int cxquart = cxhalf / 3;
-                                int cyquart = cyhalf / 3;
+                                int cxthird = cxhalf / 3;
+                                int cythird = cyhalf / 3;
 
-                                if ((x > -(cxquart + linethickness)) && (x < -(cxquart - linethickness)) || (x > (cxquart - linethickness)) && (x < (cxquart + linethickness)) || (y > -(cyquart + linethickness)) && (y < -(cyquart - linethickness)) || (y > (cyquart - linethickness)) && (y < (cyquart + linethickness)))
+                                if ((x > -(cxthird + linethickness)) && (x < -(cxthird - linethickness)) || (x > (cxthird - linethickness)) && (x < (cxthird + linethickness)) || (y > -(cythird + linethickness)) && (y < -(cythird - linethickness)) || (y > (cythird - linethickness)) && (y < (cythird + linethickness)))
                                 {
-                                    r = 255 - r;
+                                    b = 255 - b;
                                     g = 255 - g;
-                                    b = 351 - b;
+                                    r = 351 - r;
                                     a = 255;
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -607,15 +594,15 @@ namespace CompotoolEffect
                                     ((y > (-cyhalf + goldm * customh - linethickness)) && (y < (-cyhalf + goldm * customh + linethickness))) || ((y > (-cyhalf + gold * customh - linethickness)) && (y < (-cyhalf + gold * customh + linethickness))))
 
                                 {
-                                    r = 255 - r;
+                                    b = 255 - b;
                                     g = 351 - g;
-                                    b = 351 - b;
+                                    r = 351 - r;
                                     a = 255;
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -627,15 +614,15 @@ namespace CompotoolEffect
                                 // the horizon, which leaves a gap around the horizon itself.
                                 if (y > horizonlevel - linethickness * 4 && y <= horizonlevel - linethickness * 2 || y > horizonlevel + linethickness * 2 && y <= horizonlevel + linethickness * 4)
                                 {
-                                    r = 255 - r;
-                                    g = 351 - g;
                                     b = 255 - b;
+                                    g = 351 - g;
+                                    r = 255 - r;
                                     a = 255;
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -649,15 +636,15 @@ namespace CompotoolEffect
                                 double dpyth = Math.Sqrt((x * x + (y * ratio) * (y * ratio)));
                                 if ((dpyth <= cxhalf + linethickness) && (dpyth > cxhalf - linethickness))
                                 {
-                                    r = 351 - r;
+                                    b = 351 - b;
                                     g = 351 - g;
-                                    b = 255 - b;
+                                    r = 255 - r;
                                     a = 255;
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -665,20 +652,20 @@ namespace CompotoolEffect
 
                             if (Amount7 == 6)
                             {
-                                double aspect = (double)customh / (double)customw;
+                                double aspect = (double)customh / customw;
                                 double angaspect = Math.Atan(aspect);
                                 double xadj = Math.Cos(angaspect) * linethickness;
                                 double yadj = Math.Sin(angaspect) * linethickness;
 
-                                double tiltslope = Math.Abs((double)y / (double)(x + xadj + yadj));
-                                double tiltslope2 = Math.Abs((double)y / (double)(x - xadj - yadj));
+                                double tiltslope = Math.Abs(y / (x + xadj + yadj));
+                                double tiltslope2 = Math.Abs(y / (x - xadj - yadj));
 
                                 // midslope is steep and midslope2 is shallow. Measured from the
                                 // bottom-left origin (y + cyhalf, x + cxhalf), the four steep
                                 // lines and four shallow lines pass through the golden points of
                                 // the frame edges.
-                                double midslope = (double)cyhalf / ((double)(cxhalf * goldm));
-                                double midslope2 = (double)(cyhalf * goldm) / (double)cxhalf;
+                                double midslope = cyhalf / (cxhalf * goldm);
+                                double midslope2 = cyhalf * goldm / cxhalf;
 
                                 // Steep lines use linecross, which is twice the thickness, on
                                 // their upper side so they do not look thinner than the shallow
@@ -688,15 +675,15 @@ namespace CompotoolEffect
                                     (y + cyhalf) > (midslope2 * (x + cxhalf)) - linethickness && (y + cyhalf) < (midslope2 * (x + cxhalf)) + linethickness || (y + cyhalf) > (midslope2 * (-x + cxhalf)) - linethickness && (y + cyhalf) < (midslope2 * (-x + cxhalf)) + linethickness ||
                                     ((y + cyhalf) - customh * gold > (midslope2 * (x + cxhalf)) - linethickness && (y + cyhalf) - customh * gold < (midslope2 * (x + cxhalf)) + linethickness) || ((y + cyhalf) - customh * gold > (midslope2 * (-x + cxhalf)) - linethickness && (y + cyhalf) - customh * gold < (midslope2 * (-x + cxhalf)) + linethickness))
                                 {
-                                    r = 255 - r;
+                                    b = 255 - b;
                                     g = 300 - g;
-                                    b = 321 - b;
+                                    r = 321 - r;
                                     a = 255;
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -706,15 +693,15 @@ namespace CompotoolEffect
 
                                     if (tiltslope2 > aspect && tiltslope < aspect || tiltslope2 < aspect && tiltslope > aspect)
                                     {
-                                        r = 255 - r;
+                                        b = 255 - b;
                                         g = 351 - g;
-                                        b = 351 - b;
+                                        r = 351 - r;
                                         a = 255;
                                         if (dst[i, j].A < 255)
                                         {
-                                            r = 000;
-                                            g = 000;
                                             b = 000;
+                                            g = 000;
+                                            r = 000;
                                             a = 255;
                                         }
                                     }
@@ -732,15 +719,15 @@ namespace CompotoolEffect
                                 if ((x > -(cxquint + linethickness)) && (x < -(cxquint - linethickness)) || (x > -(cxquint * 3 + linethickness)) && (x < -(cxquint * 3 - linethickness)) || (x > (cxquint - linethickness)) && (x < (cxquint + linethickness)) || (x > (cxquint * 3 - linethickness)) && (x < (cxquint * 3 + linethickness)) ||
                                     (y > -(cyquint + linethickness)) && (y < -(cyquint - linethickness)) || (y > -(cyquint * 3 + linethickness)) && (y < -(cyquint * 3 - linethickness)) || (y > (cyquint * 3 - linethickness)) && (y < (cyquint * 3 + linethickness)) || (y > (cyquint - linethickness)) && (y < (cyquint + linethickness)))
                                 {
-                                    r = 200 - r;
+                                    b = 200 - b;
                                     g = 200 - g;
-                                    b = 351 - b;
+                                    r = 351 - r;
                                     a = 255;
                                     if (dst[i, j].A < 255)
                                     {
-                                        r = 000;
-                                        g = 000;
                                         b = 000;
+                                        g = 000;
+                                        r = 000;
                                         a = 255;
                                     }
                                 }
@@ -757,15 +744,15 @@ namespace CompotoolEffect
 
                                     if ((y > -(hzlines + linethickness)) && (y < -(hzlines - linethickness)) || (y > (hzlines - linethickness)) && (y < (hzlines + linethickness)))
                                     {
-                                        r = 200 - r;
+                                        b = 200 - b;
                                         g = 200 - g;
-                                        b = 351 - b;
+                                        r = 351 - r;
                                         a = 255;
                                         if (dst[i, j].A < 255)
                                         {
-                                            r = 000;
-                                            g = 000;
                                             b = 000;
+                                            g = 000;
+                                            r = 000;
                                             a = 255;
                                         }
                                     }
@@ -783,15 +770,15 @@ namespace CompotoolEffect
 
                                     if ((x > -(vrlines + linethickness)) && (x < -(vrlines - linethickness)) || (x > (vrlines - linethickness)) && (x < (vrlines + linethickness)))
                                     {
-                                        r = 351 - r;
+                                        b = 351 - b;
                                         g = 200 - g;
-                                        b = 200 - b;
+                                        r = 200 - r;
                                         a = 255;
                                         if (dst[i, j].A < 255)
                                         {
-                                            r = 000;
-                                            g = 000;
                                             b = 000;
+                                            g = 000;
+                                            r = 000;
                                             a = 255;
                                         }
                                     }
@@ -805,22 +792,22 @@ namespace CompotoolEffect
                         // Only the selection's top-left customw × customh block gets the
                         // straightened crop. The test uses <=, so the block is one pixel larger
                         // than the frame on each axis.
-                        if (i - rectx.Left <= customw && j - rectx.Top <= customh)
+                        if (i - selection.Left <= customw && j - selection.Top <= customh)
                         {
-                            CurrentPixel = movedpix(src, i - rectx.Left, j - rectx.Top, rectx, Wi, R, cxhalf, cyhalf, angle);
-                            r = CurrentPixel.B;
+                            CurrentPixel = movedpix(src, i - selection.Left, j - selection.Top, selection, W, H, cxhalf, cyhalf, angle);
+                            b = CurrentPixel.B;
                             g = CurrentPixel.G;
-                            b = CurrentPixel.R;
+                            r = CurrentPixel.R;
                             a = CurrentPixel.A;
                         }
-                        else if (i - rectx.Left > customw || j - rectx.Top > customh)
+                        else if (i - selection.Left > customw || j - selection.Top > customh)
                         {
                             a = 000;
                         }
                     }
                     // The clamp is what keeps the overshooting tints, the -50 dimming and the
                     // overflowing offsets inside 0..255.
-                    dst[i, j] = ColorBgra.FromBgra(Int32Util.ClampToByte(r), Int32Util.ClampToByte(g), Int32Util.ClampToByte(b), Int32Util.ClampToByte(a));
+                    dst[i, j] = ColorBgra.FromBgra(Int32Util.ClampToByte(b), Int32Util.ClampToByte(g), Int32Util.ClampToByte(r), Int32Util.ClampToByte(a));
                 }
             }
         }
