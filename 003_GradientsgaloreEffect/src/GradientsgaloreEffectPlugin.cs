@@ -184,7 +184,7 @@ namespace GradientsgaloreEffect
             // the current image under it.
             Bitmap sourceImage = sourceSurface.CreateAliasedBitmap();
 
-            ImageResource propImage = ImageResource.FromImage((Image)sourceImage);
+            ImageResource propImage = ImageResource.FromImage(sourceImage);
             configUI.SetPropertyControlValue(PropertyNames.Amount1, ControlInfoPropertyNames.StaticImageUnderlay, propImage);
 
             configUI.SetPropertyControlValue(PropertyNames.Amount2, ControlInfoPropertyNames.DisplayName, String.Empty);
@@ -267,10 +267,10 @@ namespace GradientsgaloreEffect
             // 11; the tests in Render depend on that order.
             Amount8 = (byte)(int)((StaticListChoiceProperty)newToken.GetProperty(PropertyNames.Amount8)).Value;
             Amount9 = (byte)(int)((StaticListChoiceProperty)newToken.GetProperty(PropertyNames.Amount9)).Value;
-            Amount10 = (double)((DoubleProperty)newToken.GetProperty(PropertyNames.Amount10)).Value;
-            Amount11 = (double)((DoubleProperty)newToken.GetProperty(PropertyNames.Amount11)).Value;
-            Amount12 = (bool)((BooleanProperty)newToken.GetProperty(PropertyNames.Amount12)).Value;
-            Amount13 = (int)((Int32Property)newToken.GetProperty(PropertyNames.Amount13)).Value;
+            Amount10 = ((DoubleProperty)newToken.GetProperty(PropertyNames.Amount10)).Value;
+            Amount11 = ((DoubleProperty)newToken.GetProperty(PropertyNames.Amount11)).Value;
+            Amount12 = ((BooleanProperty)newToken.GetProperty(PropertyNames.Amount12)).Value;
+            Amount13 = ((Int32Property)newToken.GetProperty(PropertyNames.Amount13)).Value;
             Amount14 = (byte)((Int32Property)newToken.GetProperty(PropertyNames.Amount14)).Value;
             // The reseed button raises this value by one on each press, and it goes into the
             // random seed.
@@ -318,27 +318,27 @@ namespace GradientsgaloreEffect
         {
             Rectangle selection = this.EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             ColorBgra targetPixel;
-            int aa = Amount3.B;
-            int ab = Amount5.B;
-            int ac = Amount3.G;
-            int ad = Amount5.G;
-            int ae = Amount3.R;
-            int af = Amount5.R;
-            int ag = Amount4;
-            int ah = Amount6;
+            int b1 = Amount3.B;
+            int b2 = Amount5.B;
+            int g1 = Amount3.G;
+            int g2 = Amount5.G;
+            int r1 = Amount3.R;
+            int r2 = Amount5.R;
+            int a1 = Amount4;
+            int a2 = Amount6;
 
             if (Amount7 == true)
             {
-                aa = Amount5.B;
-                ac = Amount5.G;
-                ae = Amount5.R;
-                ag = Amount6;
+                b1 = Amount5.B;
+                g1 = Amount5.G;
+                r1 = Amount5.R;
+                a1 = Amount6;
 
 
-                ab = Amount3.B;
-                ad = Amount3.G;
-                af = Amount3.R;
-                ah = Amount4;
+                b2 = Amount3.B;
+                g2 = Amount3.G;
+                r2 = Amount3.R;
+                a2 = Amount4;
             }
 
             double graph = Amount10;
@@ -346,8 +346,8 @@ namespace GradientsgaloreEffect
             // The angle slider runs from -90 to 90 degrees and is converted to radians here.
             double degAngle = Amount11 / 180 * Math.PI;
 
-            double amount = 1.0f;
-            double inv = 1.0f - amount;
+            double amount = 1.0;
+            double inv = 1.0 - amount;
 
 
             double PI = System.Math.PI;
@@ -363,19 +363,19 @@ namespace GradientsgaloreEffect
 
             // A zero height selection would make this infinite or NaN; xScale then stretches plusY
             // so that shapes follow the selection's aspect ratio.
-            double xScale = (double)width / (double)height;
+            double xScale = (double)width / height;
 
 
             double q90 = PI / 2.0;
 
 
-            double ROADsin = Math.Sin(degAngle);
+            double sina = Math.Sin(degAngle);
             // sin(90 - a) is cos(a) and cos(90 - a) is sin(a), so xuv and yuv are the pixel offset
             // rotated by the chosen angle.
-            double vehiclesin = Math.Sin(q90 - degAngle);
+            double sinb = Math.Sin(q90 - degAngle);
 
-            double ROADcos = Math.Cos(degAngle);
-            double vehiclecos = Math.Cos(q90 - degAngle);
+            double cosa = Math.Cos(degAngle);
+            double cosb = Math.Cos(q90 - degAngle);
 
             double axisWidth = width / 2;
             double axisHeight = height / 2;
@@ -386,7 +386,7 @@ namespace GradientsgaloreEffect
 
             // The centre offset projected onto the gradient direction; the "1 into 2" and box
             // shapes add it so that moving the centre moves the ramp along the gradient.
-            double dynamicYoffset = (Amount1.Second) * (ROADcos) - (Amount1.First) * (ROADsin);
+            double dynamicYoffset = (Amount1.Second) * (cosa) - (Amount1.First) * (sina);
 
             int axisX = (int)(selection.Left + axisXoffset);
             int axisY = (int)(selection.Top + axisYoffset);
@@ -397,10 +397,10 @@ namespace GradientsgaloreEffect
 
             // worstDiag is the length of the selection rotated onto the gradient direction: at
             // angle 0 it is the full height, at 90 degrees the full width.
-            double worstDiag = 2 * Math.Sqrt(ROADcos * axisHeight * ROADcos * axisHeight + ROADsin * axisWidth * ROADsin * axisWidth);
+            double worstDiag = 2 * Math.Sqrt(cosa * axisHeight * cosa * axisHeight + sina * axisWidth * sina * axisWidth);
             // For shapes 4 to 8 this starting value is the normaliser, from the half sizes of the
             // selection whatever the centre; cases 2 and 3 overwrite it for the rest of the region.
-            double worstcross = Math.Sqrt(ROADsin * axisHeight * ROADsin * axisHeight + ROADcos * axisWidth * ROADcos * axisWidth);
+            double worstcross = Math.Sqrt(sina * axisHeight * sina * axisHeight + cosa * axisWidth * cosa * axisWidth);
 
             for (y = rect.Top; y < rect.Bottom; ++y)
             {
@@ -411,8 +411,8 @@ namespace GradientsgaloreEffect
                     // Y is negated so that positive adjY points up, as in a usual maths axis.
                     int adjY = -(y - axisY);
 
-                    xuv = adjX * ROADcos + -adjY * vehiclecos;
-                    yuv = adjX * ROADsin + adjY * vehiclesin;
+                    xuv = adjX * cosa + -adjY * cosb;
+                    yuv = adjX * sina + adjY * sinb;
 
                     if (Amount13 > 0)
                     {
@@ -447,17 +447,17 @@ namespace GradientsgaloreEffect
                     // itself.
                     if (Amount2 && Amount7 == false)
                     {
-                        aa = src_b;
-                        ac = src_g;
-                        ae = src_r;
-                        ag = src_a;
+                        b1 = src_b;
+                        g1 = src_g;
+                        r1 = src_r;
+                        a1 = src_a;
                     }
                     if (Amount2 && Amount7 == true)
                     {
-                        ab = src_b;
-                        ad = src_g;
-                        af = src_r;
-                        ah = src_a;
+                        b2 = src_b;
+                        g2 = src_g;
+                        r2 = src_r;
+                        a2 = src_a;
                     }
 
                     switch (Amount9)
@@ -484,15 +484,15 @@ namespace GradientsgaloreEffect
                             // Integer halves are used here, so for a 200x100 selection this gives
                             // sqrt(100*100 + 50*50) / 2, about 55.9, and the colour reaches 1 at
                             // roughly that distance from the centre.
-                            worstcross = Math.Sqrt((double)((height / 2) * (height / 2) + (width / 2) * (width / 2))) / 2;
-                            double Round = Math.Pow((Math.Pow((double)(adjX), 2) + Math.Pow((double)(adjY), 2)) * (xScale), (0.5));
+                            worstcross = Math.Sqrt((height / 2) * (height / 2) + (width / 2) * (width / 2)) / 2;
+                            double Round = Math.Pow((Math.Pow(adjX, 2) + Math.Pow(adjY, 2)) * (xScale), (0.5));
                             amount = graph + Round / worstcross;
                             break;
                         case 3:
                             if (xScale > 1)
                             { xScale = 1 / xScale; }
-                            worstcross = Math.Sqrt((double)((height / 2) * (height / 2) + (width / 2) * (width / 2))) / 2;
-                            double ConstrictedRound = Math.Pow((Math.Pow((double)(adjX), 2) + Math.Pow((double)(adjY), 2)) * (xScale), (0.5));
+                            worstcross = Math.Sqrt((height / 2) * (height / 2) + (width / 2) * (width / 2)) / 2;
+                            double ConstrictedRound = Math.Pow((Math.Pow(adjX, 2) + Math.Pow(adjY, 2)) * (xScale), (0.5));
                             amount = graph + ConstrictedRound / worstcross;
                             break;
                         case 4:
@@ -562,18 +562,18 @@ namespace GradientsgaloreEffect
                     // inv in 0..1.
                     if (amount > 1) { amount = 1; };
                     if (amount < 0) { amount = 0; };
-                    inv = 1.0f - amount;
+                    inv = 1.0 - amount;
 
 
                     //straight colour gradient, 
                     if (Amount8 < 3)
                     {
-                        // At amount 1 the pixel is colour 1 (aa and the others), and at 0 it is
+                        // At amount 1 the pixel is colour 1 (b1 and the others), and at 0 it is
                         // colour 2.
-                        src_b = (int)(aa * amount + ab * inv);
-                        src_g = (int)(ac * amount + ad * inv);
-                        src_r = (int)(ae * amount + af * inv);
-                        src_a = (int)(ag * amount + ah * inv);
+                        src_b = (int)(b1 * amount + b2 * inv);
+                        src_g = (int)(g1 * amount + g2 * inv);
+                        src_r = (int)(r1 * amount + r2 * inv);
+                        src_a = (int)(a1 * amount + a2 * inv);
                     }
 
                     //HSV rainbows
@@ -583,7 +583,7 @@ namespace GradientsgaloreEffect
                         int saturation = 100;
                         int value = 50;
                         // The HSV branch reads colours from Amount3 and Amount5 directly; only the
-                        // transparency comes from the ag and ah values swapped earlier.
+                        // transparency comes from the a1 and a2 values swapped earlier.
                         System.Drawing.Color colourA = Amount3.ToColor();
                         System.Drawing.Color colourB = Amount5.ToColor();
                         if (Amount7)
@@ -657,22 +657,20 @@ namespace GradientsgaloreEffect
                         src_b = targetPixel.B;
                         src_g = targetPixel.G;
                         src_r = targetPixel.R;
-                        src_a = (int)(ag * amount + ah * inv);
+                        src_a = (int)(a1 * amount + a2 * inv);
                     }
 
                     //computer color formulae
                     if (Amount8 >= 5)
                     {
-                        // Despite their names, rA, gA and bA hold the blended blue, green and red
-                        // channels in that order, matching src_b, src_g and src_r below.
-                        double rA = (amount) * aa + (inv) * ab;
-                        double gA = (amount) * ac + (inv) * ad;
-                        double bA = (amount) * ae + (inv) * af;
-                        double r_inv = 0;
-                        double g_inv = 0;
+                        double bA = (amount) * b1 + (inv) * b2;
+                        double gA = (amount) * g1 + (inv) * g2;
+                        double rA = (amount) * r1 + (inv) * r2;
                         double b_inv = 0;
-                        double rS = 0;
+                        double g_inv = 0;
+                        double r_inv = 0;
                         double bS = 0;
+                        double rS = 0;
                         double gS = 0;
                         // sinInv is 0 at both ends of the gradient, so the colour shift fades out
                         // and the two chosen colours still appear unchanged at the ends.
@@ -684,55 +682,55 @@ namespace GradientsgaloreEffect
                         double sinGreen = Math.Sin(inv * doublePI + (doublePI) * (1.0 / 3.0));
                         if (Amount8 == 5)
                         {
-                            rS = sinSpec;
+                            bS = sinSpec;
                             gS = sinCyan;
-                            bS = sinGreen;
+                            rS = sinGreen;
                         }
                         if (Amount8 == 6)
                         {
-                            rS = sinSpec;
-                            bS = sinCyan;
+                            bS = sinSpec;
+                            rS = sinCyan;
                             gS = sinGreen;
                         }
                         if (Amount8 == 7)
                         {
                             gS = sinSpec;
-                            bS = sinCyan;
-                            rS = sinGreen;
+                            rS = sinCyan;
+                            bS = sinGreen;
                         }
                         if (Amount8 == 8)
                         {
                             gS = sinSpec;
-                            rS = sinCyan;
-                            bS = sinGreen;
+                            bS = sinCyan;
+                            rS = sinGreen;
                         }
                         if (Amount8 == 9)
                         {
-                            bS = sinSpec;
-                            rS = sinCyan;
+                            rS = sinSpec;
+                            bS = sinCyan;
                             gS = sinGreen;
                         }
                         if (Amount8 == 10)
                         {
-                            bS = sinSpec;
+                            rS = sinSpec;
                             gS = sinCyan;
-                            rS = sinGreen;
+                            bS = sinGreen;
                         }
 
                         // A positive wave pushes the channel towards 255, and a negative one
                         // towards 0, in proportion to how much room is left; if the wave is
                         // exactly 0 the channel stays as it is.
-                        if (rS > 0) { r_inv = 255 - rA; }
-                        if (rS < 0) { r_inv = rA; }
-                        src_b = (int)(rS * r_inv * sinInv + rA);
+                        if (bS > 0) { b_inv = 255 - bA; }
+                        if (bS < 0) { b_inv = bA; }
+                        src_b = (int)(bS * b_inv * sinInv + bA);
 
                         if (gS > 0) { g_inv = 255 - gA; }
                         if (gS < 0) { g_inv = gA; }
                         src_g = (int)(gS * g_inv * sinInv + gA);
 
-                        if (bS > 0) { b_inv = 255 - bA; }
-                        if (bS < 0) { b_inv = bA; }
-                        src_r = (int)(bS * b_inv * sinInv + bA);
+                        if (rS > 0) { r_inv = 255 - rA; }
+                        if (rS < 0) { r_inv = rA; }
+                        src_r = (int)(rS * r_inv * sinInv + rA);
 
 
                     }
@@ -741,7 +739,7 @@ namespace GradientsgaloreEffect
                     {
                         // "On object only" caps the new alpha at the source alpha, so fully
                         // transparent pixels stay transparent.
-                        src_a = Math.Min((int)src[x, y].A, src_a);
+                        src_a = Math.Min(src[x, y].A, src_a);
                     }
 
                     // Channels are clamped to bytes here because the spectrum and blend sums can
