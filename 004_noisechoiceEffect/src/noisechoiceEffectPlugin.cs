@@ -189,14 +189,14 @@ namespace noisechoiceEffect
                     // Every pixel pulls the same fixed values from the generator whether or not it
                     // gets noise; the results are replaced with the source channels right after,
                     // keeping the sequence moving.
-                    int px1 = RandomNumber.Next(256);
-                    px1 = px.B;
-                    int px2 = RandomNumber.Next(256);
-                    px2 = px.G;
-                    int px3 = RandomNumber.Next(256);
-                    px3 = px.R;
-                    int px4 = RandomNumber.Next(256);
-                    px4 = px.A;
+                    int blue = RandomNumber.Next(256);
+                    blue = px.B;
+                    int green = RandomNumber.Next(256);
+                    green = px.G;
+                    int red = RandomNumber.Next(256);
+                    red = px.R;
+                    int alpha = RandomNumber.Next(256);
+                    alpha = px.A;
 
                     // Next(10) is evaluated again on each pass, so the number of draws this loop
                     // consumes varies and the noise pattern shifts.
@@ -208,8 +208,8 @@ namespace noisechoiceEffect
                     //if more than probability then leave px unchanged
                     if (RandomNumber.Next(256) > Amount1)
                     {
-                        // These pixels keep their source colour, because px1..px4 still hold the
-                        // source channels.
+                        // These pixels keep their source colour, because blue, green, red and alpha
+                        // still hold the source channels.
                         px = src[x, y];
                     }
                     else
@@ -220,10 +220,10 @@ namespace noisechoiceEffect
                                 {
                                     // With amount3 = 0.25 and source B = 200, a random 100 gives
                                     // 200*0.25 + 100*0.75 = 125.
-                                    px1 = (int)(px1 * amount3 + RandomNumber.Next(256) * inverse3);
-                                    px2 = (int)(px2 * amount3 + RandomNumber.Next(256) * inverse3);
-                                    px3 = (int)(px3 * amount3 + RandomNumber.Next(256) * inverse3);
-                                    px4 = (int)255;
+                                    blue = (int)(blue * amount3 + RandomNumber.Next(256) * inverse3);
+                                    green = (int)(green * amount3 + RandomNumber.Next(256) * inverse3);
+                                    red = (int)(red * amount3 + RandomNumber.Next(256) * inverse3);
+                                    alpha = 255;
                                     break;
                                 }
                             case 1:
@@ -232,20 +232,20 @@ namespace noisechoiceEffect
                                     // never fully reaches the primary colour.
                                     double randpara = RandomNumber.Next(256) / 256.0;
                                     double randparainv = 1.0 - randpara;
-                                    px1 = (int)(px1 * amount3 + (randpara * c1.B + randparainv * c2.B) * inverse3);
-                                    px2 = (int)(px2 * amount3 + (randpara * c1.G + randparainv * c2.G) * inverse3);
-                                    px3 = (int)(px3 * amount3 + (randpara * c1.R + randparainv * c2.R) * inverse3);
-                                    px4 = (int)(px4 * amount3 + (randpara * c1.A + randparainv * c2.A) * inverse3);
+                                    blue = (int)(blue * amount3 + (randpara * c1.B + randparainv * c2.B) * inverse3);
+                                    green = (int)(green * amount3 + (randpara * c1.G + randparainv * c2.G) * inverse3);
+                                    red = (int)(red * amount3 + (randpara * c1.R + randparainv * c2.R) * inverse3);
+                                    alpha = (int)(alpha * amount3 + (randpara * c1.A + randparainv * c2.A) * inverse3);
                                 }
                                 break;
                             case 2:
                                 {
 
                                     int pxg = RandomNumber.Next(256);
-                                    px1 = (int)(px1 * amount3 + pxg * inverse3);
-                                    px2 = (int)(px2 * amount3 + pxg * inverse3);
-                                    px3 = (int)(px3 * amount3 + pxg * inverse3);
-                                    px4 = (int)255;
+                                    blue = (int)(blue * amount3 + pxg * inverse3);
+                                    green = (int)(green * amount3 + pxg * inverse3);
+                                    red = (int)(red * amount3 + pxg * inverse3);
+                                    alpha = 255;
                                 }
                                 break;
                             case 3:
@@ -254,20 +254,20 @@ namespace noisechoiceEffect
                                     double rndpinv = 1.0 - rndp;
                                     // rndp and rndpinv add up to 1 here, so the mix is just c1;
                                     // the random draw is still used up.
-                                    px1 = (int)(px1 * amount3 + (rndp * c1.B + rndpinv * c1.B) * inverse3);
-                                    px2 = (int)(px2 * amount3 + (rndp * c1.G + rndpinv * c1.G) * inverse3);
-                                    px3 = (int)(px3 * amount3 + (rndp * c1.R + rndpinv * c1.R) * inverse3);
-                                    px4 = (int)(px4 * amount3 + (rndp * c1.A + rndpinv * c1.A) * inverse3);
+                                    blue = (int)(blue * amount3 + (rndp * c1.B + rndpinv * c1.B) * inverse3);
+                                    green = (int)(green * amount3 + (rndp * c1.G + rndpinv * c1.G) * inverse3);
+                                    red = (int)(red * amount3 + (rndp * c1.R + rndpinv * c1.R) * inverse3);
+                                    alpha = (int)(alpha * amount3 + (rndp * c1.A + rndpinv * c1.A) * inverse3);
                                 }
                                 break;
                             case 4:
                                 {
                                     double rndp = RandomNumber.Next(256) / 256.0;
                                     double rndpinv = 1.0 - rndp;
-                                    px1 = (int)(px1 * amount3 + (rndp * c2.B + rndpinv * c2.B) * inverse3);
-                                    px2 = (int)(px2 * amount3 + (rndp * c2.G + rndpinv * c2.G) * inverse3);
-                                    px3 = (int)(px3 * amount3 + (rndp * c2.R + rndpinv * c2.R) * inverse3);
-                                    px4 = (int)(px4 * amount3 + (rndp * c2.A + rndpinv * c2.A) * inverse3);
+                                    blue = (int)(blue * amount3 + (rndp * c2.B + rndpinv * c2.B) * inverse3);
+                                    green = (int)(green * amount3 + (rndp * c2.G + rndpinv * c2.G) * inverse3);
+                                    red = (int)(red * amount3 + (rndp * c2.R + rndpinv * c2.R) * inverse3);
+                                    alpha = (int)(alpha * amount3 + (rndp * c2.A + rndpinv * c2.A) * inverse3);
                                 }
                                 break;
                             case 5:
@@ -275,7 +275,7 @@ namespace noisechoiceEffect
                                     // Only alpha is changed; the colour channels remain those of
                                     // the source.
                                     int pg = RandomNumber.Next(256);
-                                    px4 = (int)(px4 * amount3 + pg * inverse3);
+                                    alpha = (int)(alpha * amount3 + pg * inverse3);
                                 }
                                 break;
                             default:
@@ -287,7 +287,7 @@ namespace noisechoiceEffect
                         {
                             // Applied after the colour switch, so it overrides whatever alpha the
                             // mode set.
-                            px4 = 0;
+                            alpha = 0;
                         }
 
                         //don't allow pixel to exceed source pixel transparency
@@ -296,20 +296,20 @@ namespace noisechoiceEffect
                             src[x, y].A > 0) && (src[x, y].A < 255))
                         {
 
-                            if (px4 < src[x, y].A)
+                            if (alpha < src[x, y].A)
                             {
-                                px4 = (int)(px4 * (((double)src[x, y].A) / 255.0));
+                                alpha = (int)(alpha * (src[x, y].A / 255.0));
                             }
                             else
                             {
-                                px4 = (int)src[x, y].A;
+                                alpha = src[x, y].A;
                             }
                         }
                     }
 
                     // Clamping guards against values outside 0..255; the blends stay in range as
                     // long as amount3 is within [0,1].
-                    px = ColorBgra.FromBgra(Int32Util.ClampToByte(px1), Int32Util.ClampToByte(px2), Int32Util.ClampToByte(px3), Int32Util.ClampToByte(px4));
+                    px = ColorBgra.FromBgra(Int32Util.ClampToByte(blue), Int32Util.ClampToByte(green), Int32Util.ClampToByte(red), Int32Util.ClampToByte(alpha));
                     dst[x, y] = px;
                 }
             }
