@@ -199,7 +199,7 @@ namespace recolourchoiceEffect
         protected override void OnCustomizeConfigUIWindowProperties(PropertyCollection props)
         {
             // Change the effect's window title
-            props[ControlInfoPropertyNames.WindowTitle].Value = ("recolour choice                          April 2012 Sample Author");
+            props[ControlInfoPropertyNames.WindowTitle].Value = "recolour choice                          April 2012 Sample Author";
             base.OnCustomizeConfigUIWindowProperties(props);
         }
 
@@ -224,21 +224,21 @@ namespace recolourchoiceEffect
                 for (int x = rect.Left; x < rect.Right; x++)
                 {
                     ColorBgra pixel = src[x, y];
-                    int pixelB = (int)pixel.B;
-                    int pixelG = (int)pixel.G;
-                    int pixelR = (int)pixel.R;
-                    int pixelA = (int)pixel.A;               
+                    int pixelB = pixel.B;
+                    int pixelG = pixel.G;
+                    int pixelR = pixel.R;
+                    int pixelA = pixel.A;               
 
                     //amount2 = detect color
-                    int amount2B = (int)Amount2.B;
-                    int amount2G = (int)Amount2.G;
-                    int amount2R = (int)Amount2.R;
+                    int amount2B = Amount2.B;
+                    int amount2G = Amount2.G;
+                    int amount2R = Amount2.R;
 
                     //amount4 = detect transparency                   
-                    int amount4B = Amount4;                    
+                    int amount4A = Amount4;                    
 
                     //convert tolerance
-                    double amount5tol = (double)(Amount5 / 100);
+                    double amount5tol = Amount5 / 100;
                     double amount5tolA = amount5tol * 255;  //255
                     double amount5tolP = amount5tol * 100;  //100
                     double amount5tolH = amount5tol * 360;  //360
@@ -251,9 +251,9 @@ namespace recolourchoiceEffect
                     double amount8blend = Amount8 / 100;
 
                     //amount6 = replacement colour
-                    int amount6B = (int)Amount6.B;
-                    int amount6G = (int)Amount6.G;
-                    int amount6R = (int)Amount6.R;
+                    int amount6B = Amount6.B;
+                    int amount6G = Amount6.G;
+                    int amount6R = Amount6.R;
 
                     //amount7 = replacement transparency
                     int amount7A = Amount7;
@@ -277,11 +277,11 @@ namespace recolourchoiceEffect
 
                     // Alpha difference against the detection transparency, shared by every mode
                     // that checks alpha.
-                    int xxxx = Math.Abs(pixelA - amount4B);
+                    int alphaDiff = Math.Abs(pixelA - amount4A);
                     // Hue wraps round at 360, so the difference is taken the short way round.
-                    double xxxH = Math.Min(Math.Abs(targetH - amount2H), 360 - Math.Abs(targetH - amount2H));
-                    double xxxS = Math.Abs(targetS - amount2S);
-                    double xxxV = Math.Abs(targetV - amount2V);
+                    double hueDiff = Math.Min(Math.Abs(targetH - amount2H), 360 - Math.Abs(targetH - amount2H));
+                    double saturationDiff = Math.Abs(targetS - amount2S);
+                    double valueDiff = Math.Abs(targetV - amount2V);
                     
                     // Each case only lowers foundSolidH when the pixel lies strictly inside
                     // tolerance; with a tolerance of 0 nothing passes the strict less-than test,
@@ -293,19 +293,19 @@ namespace recolourchoiceEffect
                         case 0:
                            
                             //Hue(color) tolerance
-                            if (xxxH < amount5tolH)
+                            if (hueDiff < amount5tolH)
                             {                                
                                 //Saturation (colorfulness) tolerance
-                                if (xxxS < amount5tolP)
+                                if (saturationDiff < amount5tolP)
                                 {
                                     //Value (brightness) tolerance
-                                    if (xxxV < amount5tolP)
+                                    if (valueDiff < amount5tolP)
                                     {
                                         // When Amount3 is off, alpha plays no part in matching.
-                                        if (Amount3 == false || (Amount3 == true && xxxx < amount5tolA)) 
+                                        if (Amount3 == false || (Amount3 == true && alphaDiff < amount5tolA)) 
                                         {                                            
                                             //calculate scale of similarity with restrictions
-                                            foundSolidH = (amount8blend) * (xxxH / amount5tolH + xxxS / amount5tolP + xxxV / amount5tolP);
+                                            foundSolidH = (amount8blend) * (hueDiff / amount5tolH + saturationDiff / amount5tolP + valueDiff / amount5tolP);
                                         }
                                     }
                                 }
@@ -328,7 +328,7 @@ namespace recolourchoiceEffect
                                     if (xR < amount5tolA)
                                     {
                                         // Same alpha gate as the HSV mode.
-                                        if ((Amount3 == true && xxxx < amount5tolA) || Amount3 == false)
+                                        if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                         {   
                                             //calculate scale of similarity with restrictions
                                             foundSolidH = (amount8blend) * (xB + xG + xR) / amount5tolA;
@@ -342,14 +342,14 @@ namespace recolourchoiceEffect
                         //check Euclidean (like a * a+ b * b  = c * c)
                         case 2:
                             // The straight-line distance between the two colours in B, G, R space.
-                            double xSab = Math.Sqrt((pixelB - amount2B) * (pixelB - amount2B) + (pixelG - amount2G) * (pixelG - amount2G) + (pixelR - amount2R) * (pixelR - amount2R));
+                            double distance = Math.Sqrt((pixelB - amount2B) * (pixelB - amount2B) + (pixelG - amount2G) * (pixelG - amount2G) + (pixelR - amount2R) * (pixelR - amount2R));
 
-                            if (xSab < amount5tolE)
+                            if (distance < amount5tolE)
                             {
-                                if ((Amount3 == true && xxxx < amount5tolA) || Amount3 == false)
+                                if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                 {                                    
                                     //calculate scale of similarity with restrictions
-                                    foundSolidH = (amount8blend) * xSab / amount5tolE;
+                                    foundSolidH = (amount8blend) * distance / amount5tolE;
                                 }
                             }
 
@@ -360,14 +360,14 @@ namespace recolourchoiceEffect
                             int pixSum = pixelB + pixelG + pixelR;
                             int amount2Sum = amount2B + amount2G + amount2R;
                             // The sum ranges from 0 to 765, matching the scale of amount5tolT.
-                            double wha = Math.Abs(pixSum - amount2Sum);
+                            double toneDiff = Math.Abs(pixSum - amount2Sum);
 
-                            if (wha < amount5tolT)
+                            if (toneDiff < amount5tolT)
                             {
-                                if ((Amount3 == true && xxxx < amount5tolA) || Amount3 == false)
+                                if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                 {
                                     //calculate scale of similarity with restrictions
-                                    foundSolidH = (amount8blend) * wha / amount5tolT;
+                                    foundSolidH = (amount8blend) * toneDiff / amount5tolT;
                                 }
                             }
 
@@ -375,15 +375,12 @@ namespace recolourchoiceEffect
 
                         //check Value channel (of HSV) only
                         case 4:
-                            // Same difference as xxxV, computed again for this mode.
-                            double xxV = Math.Abs(targetV - amount2V);
-
-                            if (xxV < amount5tolP)
+                            if (valueDiff < amount5tolP)
                             {
-                                if ((Amount3 == true && xxxx < amount5tolA) || Amount3 == false)
+                                if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                 {
                                     //calculate scale of similarity with restrictions
-                                    foundSolidH = (amount8blend) * xxV / amount5tolP;
+                                    foundSolidH = (amount8blend) * valueDiff / amount5tolP;
                                 }
                             }
 
@@ -391,14 +388,12 @@ namespace recolourchoiceEffect
 
                         //check Saturation channel (of HSV) only
                         case 5:
-                            double xxS = Math.Abs(targetS - amount2S);
-
-                            if (xxS < amount5tolP)
+                            if (saturationDiff < amount5tolP)
                             {
-                                if ((Amount3 == true && xxxx < amount5tolA) || Amount3 == false)
+                                if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                 {
                                     //calculate scale of similarity with restrictions
-                                    foundSolidH = (amount8blend) * xxS / amount5tolP;
+                                    foundSolidH = (amount8blend) * saturationDiff / amount5tolP;
                                 }
                             }
 
@@ -406,15 +401,12 @@ namespace recolourchoiceEffect
 
                         //check Hue channel (of HSV) only 
                         case 6:
-                            // The same wrapped difference as xxxH.
-                            double xxH = xxxH;
-
-                            if (xxH < amount5tolH)
+                            if (hueDiff < amount5tolH)
                             {
-                                if ((Amount3 == true && xxxx < amount5tolA) || Amount3 == false)
+                                if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                 {
                                     //calculate scale of similarity with restrictions
-                                    foundSolidH = (amount8blend) * xxH / amount5tolH;
+                                    foundSolidH = (amount8blend) * hueDiff / amount5tolH;
                                 }
                             }
 
@@ -424,10 +416,10 @@ namespace recolourchoiceEffect
                         case 7:
                             // This mode never checks Amount3, which is why the option text says it
                             // overrides the checkbox.
-                            if (xxxx < amount5tolA)
+                            if (alphaDiff < amount5tolA)
                             {
                                 //calculate scale of similarity
-                                foundSolidH = (amount8blend) * xxxx / amount5tolA;
+                                foundSolidH = (amount8blend) * alphaDiff / amount5tolA;
                             }
 
                             break;
@@ -478,10 +470,10 @@ namespace recolourchoiceEffect
                     }                    
                     
                     //Render 
-                    pixel = (ColorBgra.FromBgra((byte)Int32Util.ClampToByte(pixelB),
-                                                (byte)Int32Util.ClampToByte(pixelG),
-                                                (byte)Int32Util.ClampToByte(pixelR),
-                                                (byte)Int32Util.ClampToByte(pixelA)));
+                    pixel = ColorBgra.FromBgra(Int32Util.ClampToByte(pixelB),
+                                               Int32Util.ClampToByte(pixelG),
+                                               Int32Util.ClampToByte(pixelR),
+                                               Int32Util.ClampToByte(pixelA));
                     // The clamps above keep the mixed values inside 0 to 255 before they are
                     // packed back into a byte-per-channel pixel.
                     dst[x, y] = pixel;
