@@ -228,20 +228,20 @@ namespace contourJune2011v2Effect
 
         void Render(Surface dst, Surface src, Rectangle rect)
         {
-            GaussianBlurEffect myEffect = new GaussianBlurEffect(); // blurs the source into dst within a rectangle
-            PropertyCollection myPropertyCollection = myEffect.CreatePropertyCollection();
-            PropertyBasedEffectConfigToken blurToken = new PropertyBasedEffectConfigToken(myPropertyCollection);
+            GaussianBlurEffect blurEffect = new GaussianBlurEffect(); // blurs the source into dst within a rectangle
+            PropertyCollection blurProperties = blurEffect.CreatePropertyCollection();
+            PropertyBasedEffectConfigToken blurToken = new PropertyBasedEffectConfigToken(blurProperties);
             blurToken.SetPropertyValue(GaussianBlurEffect.PropertyNames.Radius, Amount1); // Radius
 
-            myEffect.SetRenderInfo(blurToken, new RenderArgs(dst), new RenderArgs(src));
+            blurEffect.SetRenderInfo(blurToken, new RenderArgs(dst), new RenderArgs(src));
 
             // The blur writes straight into dst, so every later dst read in this rectangle sees
             // blurred pixels, not the source.
-            myEffect.Render(new Rectangle[1] { rect }, 0, 1); // Render changes dst, the surface 
+            blurEffect.Render(new Rectangle[1] { rect }, 0, 1); // Render changes dst, the surface 
 
             // Main program.
 
-            double pi = 3.14159265358979323846; // irrational number (ratio of the circumference 
+            double pi = Math.PI; // irrational number (ratio of the circumference 
                                                 // of a circle to its diameter) and the base and 
                                                 // half-period of the basic sinusoidal functions 
                                                 // sin and cos.
@@ -261,7 +261,7 @@ namespace contourJune2011v2Effect
             int n = m / j; // wavelength of a contour period (light - dark threshold limit)/number of contours
             // Truncated toward zero: with n = 76 and ratio 0.5, o = 38, so the first 38 levels of
             // each period are the dark band and the rest the light band.
-            int o = (int)((n * Amount3)); // contour amsplitude that sets the Amount3 = ratio of contour to gap       
+            int o = (int)(n * Amount3); // contour amsplitude that sets the Amount3 = ratio of contour to gap       
 
             // Alter the image surface data pixel by pixel
             for (int r = rect.Top; r < rect.Bottom; r++)
@@ -303,7 +303,7 @@ namespace contourJune2011v2Effect
 
 
 
-                        double Y = (double)(F - l) / (double)(k - l); // variation on a white shading scale between
+                        double Y = (double)(F - l) / (k - l); // variation on a white shading scale between
                         // Fixed scale for the source: an opaque black pixel (W = 255) gives 0 and
                         // opaque white (W = 1020) gives 1, whatever the threshold settings.
                         double U = (W - 255) / 765.0;  // equivalent shading equation for the source image
@@ -347,7 +347,7 @@ namespace contourJune2011v2Effect
    // The rainbow modes use three sine wave functions for the colours red green and blue 
    // spaced 120 degrees apart in phase.
 
-                        double X = (double)(F - a) / (double)(b - a);
+                        double X = (double)(F - a) / (b - a);
 
    // sinusoidal function that transforms a linear variable X ranging from 0 to 1 
    // onto a sinusoidal variable "ultra dark " 0 to pi  
@@ -358,17 +358,17 @@ namespace contourJune2011v2Effect
                         double R0 = 1.0 - Q;
                         // Same fraction using the unblurred source value, so it can fall outside 0
                         // to 1 and the sine goes negative, giving the speckled look.
-                        double S = (double)(W - a) / (double)(b - a);      // applied to the source image          
+                        double S = (double)(W - a) / (b - a);      // applied to the source image          
                         double T = System.Math.Sin(S * pi);
 
 
 
   // repeat for the light extreme
 
-                       double  C = (double)(F - b) / (double)(e - b);
+                       double  C = (double)(F - b) / (e - b);
                        double  Q1 = System.Math.Sin(C * pi);
                        double  R1 = 1.0 - Q1;
-                       double  S1 = (double)(W - b) / (double)(e - b);
+                       double  S1 = (double)(W - b) / (e - b);
                        double  T1 = System.Math.Sin(S1 * pi);
  
 
@@ -501,18 +501,18 @@ namespace contourJune2011v2Effect
                                 // Measured from the dark threshold over one dark band width, so
                                 // the colour cycles once per band width across the whole range
                                 // rather than restarting in each band.
-                                double Y1 = (double)(F - l) / (double)(b - a); // variation on a white shading scale between  
+                                double Y1 = (double)(F - l) / (b - a); // variation on a white shading scale between  
                                 // The quarter-turn offset makes the blue channel start at its
                                 // peak; the three channels are then shifted by 240 and 120
                                 // degrees.
-                                double irrational = (double)(2.0 * pi * Y1 + pi / 2); // gives phases of 0, 120 & 240 degrees
-                                double irrational1 = irrational;
-                                double irrational2 = irrational + 4 * pi / 3;
-                                double irrational3 = irrational + 2 * pi / 3;
+                                double phase = 2.0 * pi * Y1 + pi / 2; // gives phases of 0, 120 & 240 degrees
+                                double phase1 = phase;
+                                double phase2 = phase + 4 * pi / 3;
+                                double phase3 = phase + 2 * pi / 3;
                                 // sin function! 
-                                B = (int)(BC * System.Math.Sin(irrational1)) + BC;
-                                G = (int)(GC * System.Math.Sin(irrational2)) + GC;
-                                R = (int)(RC * System.Math.Sin(irrational3)) + RC;
+                                B = (int)(BC * System.Math.Sin(phase1)) + BC;
+                                G = (int)(GC * System.Math.Sin(phase2)) + GC;
+                                R = (int)(RC * System.Math.Sin(phase3)) + RC;
                                 break;
                                 }
 
@@ -522,27 +522,27 @@ namespace contourJune2011v2Effect
                                 {
                                 // One full colour cycle across the whole threshold range, without
                                 // the offset used in case 12.
-                                double irrational = 2.0 * pi * Y; // gives phases of 0, 120 & 240 degrees
-                                double irrational1 = irrational;
-                                double irrational2 = irrational + 4 * pi / 3;
-                                double irrational3 = irrational + 2 * pi / 3;
-                                B = (int)(BC * System.Math.Sin(irrational1)) + BC;
-                                G = (int)(GC * System.Math.Sin(irrational2)) + GC;
-                                R = (int)(RC * System.Math.Sin(irrational3)) + RC;
+                                double phase = 2.0 * pi * Y; // gives phases of 0, 120 & 240 degrees
+                                double phase1 = phase;
+                                double phase2 = phase + 4 * pi / 3;
+                                double phase3 = phase + 2 * pi / 3;
+                                B = (int)(BC * System.Math.Sin(phase1)) + BC;
+                                G = (int)(GC * System.Math.Sin(phase2)) + GC;
+                                R = (int)(RC * System.Math.Sin(phase3)) + RC;
                                 break;
                                 }
 
                                 case 14:
                                 {
-                                double irrational = 2.0 * pi * Y; // gives phases of 0, 120 & 240 degrees
+                                double phase = 2.0 * pi * Y; // gives phases of 0, 120 & 240 degrees
                                 // Red takes the unshifted phase here, unlike cases 12 and 13 where
                                 // blue does, and the Q factor fades the colour to 0 at band edges.
-                                double irrational3 = irrational;
-                                double irrational1 = irrational + 4 * pi / 3;
-                                double irrational2 = irrational + 2 * pi / 3;
-                                B = (int)((BC * System.Math.Sin(irrational1) + BC) * Q);
-                                G = (int)((GC * System.Math.Sin(irrational2) + GC) * Q);
-                                R = (int)((RC * System.Math.Sin(irrational3) + RC) * Q);
+                                double phase3 = phase;
+                                double phase1 = phase + 4 * pi / 3;
+                                double phase2 = phase + 2 * pi / 3;
+                                B = (int)((BC * System.Math.Sin(phase1) + BC) * Q);
+                                G = (int)((GC * System.Math.Sin(phase2) + GC) * Q);
+                                R = (int)((RC * System.Math.Sin(phase3) + RC) * Q);
                                 break;
                                 }
 
@@ -574,13 +574,13 @@ namespace contourJune2011v2Effect
                                 {
                                 // Colour cycle follows Y, the overall position, while Q1 fades it
                                 // to zero at the edges of each light band.
-                                double irrational = 2.0 * pi * Y;
-                                double irrational1 = irrational;
-                                double irrational2 = irrational + 4 * pi / 3;
-                                double irrational3 = irrational + 2 * pi / 3;
-                                B = (int)((BS * System.Math.Sin(irrational1) + BS) * Q1);
-                                G = (int)((GS * System.Math.Sin(irrational2) + GS) * Q1);
-                                R = (int)((RS * System.Math.Sin(irrational3) + RS) * Q1);
+                                double phase = 2.0 * pi * Y;
+                                double phase1 = phase;
+                                double phase2 = phase + 4 * pi / 3;
+                                double phase3 = phase + 2 * pi / 3;
+                                B = (int)((BS * System.Math.Sin(phase1) + BS) * Q1);
+                                G = (int)((GS * System.Math.Sin(phase2) + GS) * Q1);
+                                R = (int)((RS * System.Math.Sin(phase3) + RS) * Q1);
                                 break;
                                 }
 
@@ -705,14 +705,14 @@ namespace contourJune2011v2Effect
                                 {
                                 // Measured from the dark threshold but scaled by the light band
                                 // width, so the colour cycles e - b levels at a time.
-                                double Y1 = (double)(F - l) / (double)(e - b); // nearly pure white
-                                double irrational = (double)(2.0 * pi * Y1 + pi / 2); // gives phases of 0, 120 & 240 degrees
-                                double irrational1 = irrational;
-                                double irrational2 = irrational + 4 * pi / 3;
-                                double irrational3 = irrational + 2 * pi / 3;
-                                B = (int)(BS * System.Math.Sin(irrational1)) + BS;
-                                G = (int)(GS * System.Math.Sin(irrational2)) + GS;
-                                R = (int)(RS * System.Math.Sin(irrational3)) + RS;
+                                double Y1 = (double)(F - l) / (e - b); // nearly pure white
+                                double phase = 2.0 * pi * Y1 + pi / 2; // gives phases of 0, 120 & 240 degrees
+                                double phase1 = phase;
+                                double phase2 = phase + 4 * pi / 3;
+                                double phase3 = phase + 2 * pi / 3;
+                                B = (int)(BS * System.Math.Sin(phase1)) + BS;
+                                G = (int)(GS * System.Math.Sin(phase2)) + GS;
+                                R = (int)(RS * System.Math.Sin(phase3)) + RS;
                                 break;
                                 }
 
@@ -723,13 +723,13 @@ namespace contourJune2011v2Effect
                                 // Hue depends only on the band index, so each contour is one flat
                                 // colour; n / m is about 1 / j, giving roughly two hue cycles over
                                 // all bands.
-                                double irrational = 4.0 * pi * (i * ((double)n / (double)m) + 0.5);
-                                double irrational1 = irrational;
-                                double irrational2 = irrational + 4 * pi / 3;
-                                double irrational3 = irrational + 2 * pi / 3;
-                                B = (int)(BS * System.Math.Sin(irrational1)) + BS;
-                                G = (int)(GS * System.Math.Sin(irrational2)) + GS;
-                                R = (int)(RS * System.Math.Sin(irrational3)) + RS;
+                                double phase = 4.0 * pi * (i * ((double)n / m) + 0.5);
+                                double phase1 = phase;
+                                double phase2 = phase + 4 * pi / 3;
+                                double phase3 = phase + 2 * pi / 3;
+                                B = (int)(BS * System.Math.Sin(phase1)) + BS;
+                                G = (int)(GS * System.Math.Sin(phase2)) + GS;
+                                R = (int)(RS * System.Math.Sin(phase3)) + RS;
                                 break;
                                 }
 
