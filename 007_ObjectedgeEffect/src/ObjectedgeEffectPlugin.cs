@@ -123,10 +123,10 @@ public class PluginSupportInfo : IPluginSupportInfo
 		ci.SetPropertyControlValue(PropertyNames.Amount7, ControlInfoPropertyNames.Description, "swap colours");
 
 		ci.SetPropertyControlValue(PropertyNames.Amount8, ControlInfoPropertyNames.DisplayName, "edge/middle transition");
-		PropertyControlInfo picSample8 = ci.FindControlForPropertyName(PropertyNames.Amount8);
-		picSample8.SetValueDisplayName(Amount8Options.Amount8Option1, "smooth");
-		picSample8.SetValueDisplayName(Amount8Options.Amount8Option2, "abrupt");
-		picSample8.SetValueDisplayName(Amount8Options.Amount8Option3, "stripey/patterned.....use blend slider");
+		PropertyControlInfo amount8Control = ci.FindControlForPropertyName(PropertyNames.Amount8);
+		amount8Control.SetValueDisplayName(Amount8Options.Amount8Option1, "smooth");
+		amount8Control.SetValueDisplayName(Amount8Options.Amount8Option2, "abrupt");
+		amount8Control.SetValueDisplayName(Amount8Options.Amount8Option3, "stripey/patterned.....use blend slider");
 		
 		return ci;
  
@@ -142,7 +142,7 @@ public class PluginSupportInfo : IPluginSupportInfo
         Amount3 = newToken.GetProperty<DoubleProperty>(PropertyNames.Amount3).Value;
         Amount4 = ColorBgra.FromOpaqueInt32((newToken.GetProperty<Int32Property>(PropertyNames.Amount4)).Value);
         Amount5 = newToken.GetProperty<DoubleProperty>(PropertyNames.Amount5).Value;
-        Amount6 = (double) ((Property<double>) newToken.GetProperty(PropertyNames.Amount6)).Value; 
+        Amount6 = ((Property<double>) newToken.GetProperty(PropertyNames.Amount6)).Value; 
         Amount7 = ((Property<bool>) newToken.GetProperty(PropertyNames.Amount7)).Value;
         // The choice property yields the enum boxed as object; casting through int gives its
         // index.
@@ -177,17 +177,17 @@ public class PluginSupportInfo : IPluginSupportInfo
     {
 		// The blur writes into dst for this rectangle first; the loop below reads its alpha back
 		// from dst before overwriting each pixel, so the blur must run before the loop.
-		GaussianBlurEffect gbe = new GaussianBlurEffect();
-		PropertyBasedEffectConfigToken gbt = new PropertyBasedEffectConfigToken((gbe as PropertyBasedEffect).CreatePropertyCollection());
-		gbt.SetPropertyValue(GaussianBlurEffect.PropertyNames.Radius, Amount1);
-		gbe.SetRenderInfo(gbt, new RenderArgs(dst), new RenderArgs(src));
+		GaussianBlurEffect blurEffect = new GaussianBlurEffect();
+		PropertyBasedEffectConfigToken blurToken = new PropertyBasedEffectConfigToken(blurEffect.CreatePropertyCollection());
+		blurToken.SetPropertyValue(GaussianBlurEffect.PropertyNames.Radius, Amount1);
+		blurEffect.SetRenderInfo(blurToken, new RenderArgs(dst), new RenderArgs(src));
 		// Only this rectangle is blurred, and the blur reads src around it, so each call's dst
 		// alpha is independent of other rectangles.
-		gbe.Render(new Rectangle[1]{rect}, 0, 1);
+		blurEffect.Render(new Rectangle[1]{rect}, 0, 1);
 		
         ColorBgra CurrentPixel;
-		ColorBgra P1 = Amount2;
-		ColorBgra P2 = Amount4;
+		ColorBgra edgeColour = Amount2;
+		ColorBgra middleColour = Amount4;
 		ColorBgra SrcPixel;
 		
         int a;
@@ -252,8 +252,8 @@ public class PluginSupportInfo : IPluginSupportInfo
 	
 				// The clamps keep BU and blend within 0..1, so the mix below stays a weighted
 				// average of two in-range values.
-				if (blend>1.0) {blend = 1.0f;}
-				if (blend<0.0) {blend = 0.0f;}
+				if (blend>1.0) {blend = 1.0;}
+				if (blend<0.0) {blend = 0.0;}
 				
 				double BU = 1.0 - blend;
 				RetA = Amount3;
@@ -261,51 +261,51 @@ public class PluginSupportInfo : IPluginSupportInfo
 
                 // Each channel is a linear mix of the chosen colour and the source pixel: with a
                 // mix of 0.5, colour 0 and source 200, the result is 100.
-                edB= (int)((P1.B * RetA) + (CurrentPixel.B * RetB));
-				edG= (int)((P1.G * RetA) + (CurrentPixel.G * RetB));
-				edR= (int)((P1.R * RetA) + (CurrentPixel.R * RetB));
+                edB= (int)((edgeColour.B * RetA) + (CurrentPixel.B * RetB));
+				edG= (int)((edgeColour.G * RetA) + (CurrentPixel.G * RetB));
+				edR= (int)((edgeColour.R * RetA) + (CurrentPixel.R * RetB));
 				
 				RetA = Amount5;
 				RetB = 1.0 - RetA;
 				
-				midB=(int)((P2.B*RetA)+(CurrentPixel.B*RetB));
-				midG=(int)((P2.G*RetA)+(CurrentPixel.G*RetB));
-				midR=(int)((P2.R*RetA)+(CurrentPixel.R*RetB));		
+				midB=(int)((middleColour.B*RetA)+(CurrentPixel.B*RetB));
+				midG=(int)((middleColour.G*RetA)+(CurrentPixel.G*RetB));
+				midR=(int)((middleColour.R*RetA)+(CurrentPixel.R*RetB));		
 
-				int edgeB = midB;
-				int edgeG = midG;
-				int edgeR = midR;
-				int origB = edB;
-				int origG = edG;
-				int origR = edR;
+				int innerB = midB;
+				int innerG = midG;
+				int innerR = midR;
+				int outerB = edB;
+				int outerG = edG;
+				int outerR = edR;
 				
 				// Swapping exchanges which mixed colour fills the interior (blend 0) and which
 				// fills the edge (blend 1).
 				if (Amount7)
 				{
-					edgeB = edB;
-					edgeG = edG;
-					edgeR = edR;	
-					origB = midB;
-					origG = midG;
-					origR = midR;		
+					innerB = edB;
+					innerG = edG;
+					innerR = edR;	
+					outerB = midB;
+					outerG = midG;
+					outerR = midR;		
 				}
 				
-				// At blend 0 the pixel takes the edge* values (middle mix unless swapped); at
-				// blend 1 it takes the orig* values.
-				b = (int)(BU * edgeB + blend * origB);
-				g = (int)(BU * edgeG + blend * origG);
-				r = (int)(BU * edgeR + blend * origR);
+				// At blend 0 the pixel takes the inner values (middle mix unless swapped); at
+				// blend 1 it takes the outer values.
+				b = (int)(BU * innerB + blend * outerB);
+				g = (int)(BU * innerG + blend * outerG);
+				r = (int)(BU * innerR + blend * outerR);
 
 				a = src[x,y].A; 
 				
-				// Pixels that are not fully opaque skip the gradient and get the orig* colour
+				// Pixels that are not fully opaque skip the gradient and get the outer colour
 				// outright, keeping their own alpha.
 				if (src[x,y].A < 255)
 				{
-					b = origB;
-					g = origG;
-					r = origR;
+					b = outerB;
+					g = outerG;
+					r = outerR;
 					a = src[x,y].A;
 				}
 				
