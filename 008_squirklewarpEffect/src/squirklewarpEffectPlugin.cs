@@ -300,17 +300,16 @@ namespace squirklewarpEffect
         private ColorBgra squirkle(Surface src, int x, int y, double X, double Y, double squirk, double rPo1, int W, int H, ColorBgra PC, double cosa, double cosb, double sina, double sinb)
         {
             ColorBgra pixel = src[x, y];
-            int b = (int)pixel.B;
-            int g = (int)pixel.G;
-            int r = (int)pixel.R;
-            int a = (int)pixel.A;
+            int b = pixel.B;
+            int g = pixel.G;
+            int r = pixel.R;
+            int a = pixel.A;
 
             Rectangle selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
-            double XsignFreeVar = Math.Abs(X);
-            double YsignFreeVar = Math.Abs(Y);
-            const double PIo1 = 3.1415926535897931;
-            double Atan1 = Amount6;
-            double Atan2 = Amount7 * PIo1;
+            double absX = Math.Abs(X);
+            double absY = Math.Abs(Y);
+            double magnification = Amount6;
+            double curvature = Amount7 * Math.PI;
             // Normalised radius, 0 at the centre and 1 at the edge, since the caller only sends
             // pixels with squirk <= rPo1. With rPo1 = 51 and squirk = 25.5 this is 0.5.
             double sRiPo1 = squirk / rPo1;
@@ -319,7 +318,7 @@ namespace squirklewarpEffect
             // The sign of X is kept here so curve types that use sN1 directly push the two sides
             // of the centre in opposite directions.
             double sN1 = Math.Sign(X) * sRiPo1;
-            double sN2 = (sN1 * Atan2);
+            double sN2 = (sN1 * curvature);
             double addColor = Amount10 / 100;
             double subColor = 1 - addColor;
             double mdStamp = 1;
@@ -329,125 +328,124 @@ namespace squirklewarpEffect
             double tiltyy = (Amount1.Second) * (H / 2);//middle y
             double tmpx2 = 1;
             double tmpy2 = 1;
-            byte compenv = Amount8;
-            switch (compenv)
+            switch (Amount8)
             {
                 case 0:
                     //(0)semi-squirkular curves
                     sN1 = Math.Pow((2.0 * Math.Pow((squirk / rPo1), Amount4)), (1.0 / Amount4));
-                    sN2 = sN1 * Atan2;
+                    sN2 = sN1 * curvature;
                     mdStamp = Math.Pow(sRiPo1, Amount4);
                     break;
                 case 1:
                     //(1)inverted semi-squirkular curves
                     sN1 = (1 - Math.Pow((2 * Math.Pow((squirk / rPo1), Amount4)), (1 / Amount4)));
-                    sN2 = sN1 * Atan2;
+                    sN2 = sN1 * curvature;
                     mdStamp = sRiPo1 * sRiPo1;
                     break;
                 case 2:
                     //(2)smooth rings/semicircle gaps
-                    sN2 = (Math.Cos(sN1 * Atan2));
+                    sN2 = (Math.Cos(sN1 * curvature));
                     mdStamp = sRiPo1;
                     break;
                 case 3:
                     //(3)rings/full circle gaps
                     sN1 = (rPo1 - squirk) / rPo1;
-                    sN2 = (Math.Cos(sN1 * Atan2));
+                    sN2 = (Math.Cos(sN1 * curvature));
                     mdStamp = sN1 * sN1;
                     break;
 
                 case 4:
                     //(4)cosh
-                    sN2 = Math.Cosh(sN1 * Atan2) - 1;
+                    sN2 = Math.Cosh(sN1 * curvature) - 1;
                     mdStamp = sRiPo1 * sRiPo1;
                     break;
                 case 5:
                     //(5)tanh
-                    sN2 = Math.Tanh(((rPo1 - squirk) / rPo1) * Atan2);
+                    sN2 = Math.Tanh(((rPo1 - squirk) / rPo1) * curvature);
                     mdStamp = 1 - Math.Abs(sN2);
                     break;
                 case 6:
                     //(6)sinh
                     sN1 = sRiPo1 * sRiPo1;
-                    sN2 = Math.Sinh(sN1 * Atan2);
+                    sN2 = Math.Sinh(sN1 * curvature);
                     mdStamp = sRiPo1 * sRiPo1;
                     break;
                 case 7:
                     //(7)smooth ripples more edge
-                    Atan1 = Amount6 / 2;
+                    magnification = Amount6 / 2;
                     // The period multiplier of 10 gives roughly ten times as many waves across the
                     // region as the smooth types.
-                    Atan2 = Amount7 * PIo1 * 10;
+                    curvature = Amount7 * Math.PI * 10;
                     sN1 = sRiPo1 * sRiPo1;
                     // Math.Tan grows without bound near odd multiples of pi/2, so some rings push
                     // samples far outside the image; the repeat modes or the bounds check below
                     // catch those.
-                    sN2 = Math.Tan(sN1 * Atan2);
-                    mdStamp = 1 - Math.Abs(Math.Cos(sN1 * Atan2));
+                    sN2 = Math.Tan(sN1 * curvature);
+                    mdStamp = 1 - Math.Abs(Math.Cos(sN1 * curvature));
                     break;
                 case 8:
                     //(|)new rings thin (lines go top bottom)
-                    Atan1 = Amount6 / 2;
-                    Atan2 = Amount7 * PIo1 * 10;
-                    sN2 = (Math.Abs(Math.Cos(sN1 * Atan2)));//addto...
+                    magnification = Amount6 / 2;
+                    curvature = Amount7 * Math.PI * 10;
+                    sN2 = (Math.Abs(Math.Cos(sN1 * curvature)));//addto...
                     mdStamp = 1 - sN2;
                     break;
                 case 9:
                     //(/)new rings leftbottom to topright (lines go diagonal)
-                    Atan1 = Amount6 / 2;
-                    Atan2 = Amount7 * PIo1 * 10;
-                    sN2 = (Math.Tan(sRiPo1 * Atan2));//addto...
+                    magnification = Amount6 / 2;
+                    curvature = Amount7 * Math.PI * 10;
+                    sN2 = (Math.Tan(sRiPo1 * curvature));//addto...
                     // Any tangent outside +/-0.5 is replaced by the width, which pushes the sample
                     // far off the image. That pixel then fails the bounds test, and the cleanup
                     // for type 9 further down repaints it.
                     if (sN2 > .5 || sN2 < -.5) sN2 = W;//limit wave and stop stripping
-                    mdStamp = Math.Abs(Math.Cos((Math.Abs(sN1) * Atan2) * 2 - (PIo1 / 3)));
+                    mdStamp = Math.Abs(Math.Cos((Math.Abs(sN1) * curvature) * 2 - (Math.PI / 3)));
                     break;
                 case 10:
                     //(\)new rings diagonal like above but diagonal other way (lines go diagonal)
-                    Atan1 = Amount6 / 2;
-                    Atan2 = Amount7 * PIo1 * 10;
-                    sN2 = (Math.Tan(sRiPo1 * Atan2));//addto...
+                    magnification = Amount6 / 2;
+                    curvature = Amount7 * Math.PI * 10;
+                    sN2 = (Math.Tan(sRiPo1 * curvature));//addto...
                     // Same cutoff as type 9 with a wider band of 0.9. The cleanup for type 10
                     // below uses matching thresholds of 0.89 and 0.9.
                     if (sN2 > .9 || sN2 < -.9) sN2 = W;//limit wave and stop stripping
-                    mdStamp = Math.Abs(Math.Cos((Math.Abs(sN1) * Atan2) * 2 - (PIo1 / 3)));
+                    mdStamp = Math.Abs(Math.Cos((Math.Abs(sN1) * curvature) * 2 - (Math.PI / 3)));
                     break;
                 case 11:
                     //(=)new rings thin diagonal (lines go diagonal)
 
-                    Atan1 = Amount6;
-                    Atan2 *= 100;
+                    magnification = Amount6;
+                    curvature *= 100;
                     sN1 = (Math.Pow((2.0 * Math.Pow((squirk / rPo1), Amount4)), (1.0 / Amount4)));
 
                     // Divides by |X| and |Y|, so on the rotated axes themselves this reaches
                     // infinity or NaN. The sample coordinate then fails the bounds comparison and
                     // the pixel keeps its source colour.
-                    sN2 = ((W / XsignFreeVar) * sN1 * Atan2 / H) + ((H / YsignFreeVar) * sN1 * Atan2 / W);//starburst
+                    sN2 = ((W / absX) * sN1 * curvature / H) + ((H / absY) * sN1 * curvature / W);//starburst
 
                     mdStamp = Math.Pow(sRiPo1, Amount4);
 
                     break;
                 case 12:
                     //(x)cross - usually used by edge lock false
-                    sN1 = (XsignFreeVar + YsignFreeVar) / rPo1;
-                    sN2 = sN1 * Atan2;
+                    sN1 = (absX + absY) / rPo1;
+                    sN2 = sN1 * curvature;
                     mdStamp = Math.Pow(sRiPo1, Amount4);
                     break;
                 case 13:
                     //(+)plus - usually used by edge lock false
-                    sN1 = (1 - ((XsignFreeVar + YsignFreeVar) / rPo1));
-                    sN2 = sN1 * Atan2;
+                    sN1 = (1 - ((absX + absY) / rPo1));
+                    sN2 = sN1 * curvature;
                     mdStamp = Math.Pow(sRiPo1, Amount4);
                     break;
                 case 14:
                     ///\pyramid
                     //diamond exponent like '33' results in an odd pyramid size (usually small) which works ok with this.
                     sN1 = (Math.Pow((2.0 * Math.Pow((squirk / rPo1), Amount4)), (1.0 / Amount4)));
-                    // The pyramid terms grow linearly with distance in pixels, so Atan2 is cut by
+                    // The pyramid terms grow linearly with distance in pixels, so curvature is cut by
                     // 100 to keep the push near the scale of the other types.
-                    Atan2 = Atan2 / 100;
-                    sN2 = ((XsignFreeVar) * sN1 * Atan2) * W / H + ((YsignFreeVar) * sN1 * Atan2) * H / W;//pyramid
+                    curvature = curvature / 100;
+                    sN2 = ((absX) * sN1 * curvature) * W / H + ((absY) * sN1 * curvature) * H / W;//pyramid
 
                     mdStamp = Math.Pow(sRiPo1, Amount4);
                     break;
@@ -456,12 +454,12 @@ namespace squirklewarpEffect
             // When edge lock is on, strength fades linearly to 0 at the edge, so the warped region
             // meets the untouched background with no seam. With lock off the full Amount6, or its
             // half for the ripple types, applies right up to the edge.
-            if (Amount9) Atan1 = Amount6 * (1 - squirk / rPo1);//not centered
+            if (Amount9) magnification = Amount6 * (1 - squirk / rPo1);//not centered
             // Rotates the displacement back by the angle's cos/sin pair, so (X, Y) in the rotated
             // frame becomes (rDif, mDif) in image space. mDif is subtracted from y because y grows
             // downward.
-            rDif = (sN2 * X * -cosa + sN2 * Y * -cosb) * Atan1;
-            mDif = (sN2 * Y * -sinb + sN2 * X * (sina)) * Atan1;
+            rDif = (sN2 * X * -cosa + sN2 * Y * -cosb) * magnification;
+            mDif = (sN2 * Y * -sinb + sN2 * X * (sina)) * magnification;
 
             // Measured from the selection's top-left corner, like W and H.
             double tmpx = x + rDif - selection.Left;//push
@@ -471,11 +469,10 @@ namespace squirklewarpEffect
             // runs from 0 to 1 over the last pixel and serves as a blend weight.
             double stmp1 = rPo1 - squirk;
 
-            byte compenv2 = Amount11;
             // Pattern 0 keeps the mdStamp chosen by the curve type. Every other pattern replaces
             // it, so mdStamp is always the shading weight, where 0 means no primary colour and 1
             // means full shading.
-            switch (compenv2)
+            switch (Amount11)
             {
                 case 1:
                     //default
@@ -489,23 +486,23 @@ namespace squirklewarpEffect
                     mdStamp = sN1 * sN1;//spiky
                     break;
                 case 4:
-                    mdStamp = 1 - Math.Abs((Math.Cos(sN1 * Atan2)));//squirkular copy
+                    mdStamp = 1 - Math.Abs((Math.Cos(sN1 * curvature)));//squirkular copy
                     break;
                 case 5:
                     mdStamp = 1 - sN2; //source squirkly
                     break;
                 case 6:
                     //source side
-                    mdStamp = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpx - tiltxx) / (W / 2)) * PIo1 / 2));
+                    mdStamp = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI / 2));
                     break;
                 case 7:
                     //source tb
-                    mdStamp = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpy - tiltyy) / (H / 2)) * PIo1 / 2));
+                    mdStamp = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI / 2));
                     break;
                 case 8:
                     //tri x/tri y to edge lock
-                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpx - tiltxx) / (W / 2)) * PIo1 * 2));
-                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpy - tiltyy) / (H / 2)) * PIo1 * 2));
+                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI * 2));
+                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI * 2));
                     mdStamp = 1 - (tmpx2 * tmpy2);
                     // Picks the product where y dominates and its complement otherwise, which
                     // gives the alternating harlequin tiles.
@@ -513,28 +510,28 @@ namespace squirklewarpEffect
                     break;
                 case 9:
                     //max horz or vert
-                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpx - tiltxx) / (W / 2)) * PIo1));
-                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpy - tiltyy) / (H / 2)) * PIo1));
+                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI));
+                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI));
                     mdStamp = (tmpx2);
                     if ((tmpy2) >= (tmpx2)) { mdStamp = (tmpy2); }
                     break;
                 case 10:
                     //max horz top/bot vert
-                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpx - tiltxx) / (W / 2)) * PIo1 / 2));
-                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((double)(tmpy - tiltyy) / (H / 2)) * PIo1 / 2));
+                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI / 2));
+                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI / 2));
                     mdStamp = (tmpx2);
                     if ((tmpy2) >= (tmpx2)) { mdStamp = (tmpy2); }
                     break;
                 case 11:
                     //harlequin
-                    tmpx2 =1 - Math.Abs(Math.Cos((Math.Abs((double)(tmpx - tiltxx) / (W / 2)) * PIo1) * 20));
-                    tmpy2 =1 - Math.Abs(Math.Cos((Math.Abs((double)(tmpy - tiltyy) / (H / 2)) * PIo1) * 20));
+                    tmpx2 =1 - Math.Abs(Math.Cos((Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI) * 20));
+                    tmpy2 =1 - Math.Abs(Math.Cos((Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI) * 20));
                     mdStamp = tmpx2*tmpy2;
                     break;
                 case 12:
                     //edge x
-                    tmpx2 = (Math.Abs(Math.Sin(Math.Abs((double)(tmpx + tiltxx) / (W / 4)) * PIo1 * 5)));
-                    tmpy2 = (Math.Abs(Math.Sin(Math.Abs((double)(tmpy - tiltyy) / (H / 4)) * PIo1 * 5)));
+                    tmpx2 = (Math.Abs(Math.Sin(Math.Abs((tmpx + tiltxx) / (W / 4)) * Math.PI * 5)));
+                    tmpy2 = (Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 4)) * Math.PI * 5)));
                     mdStamp = 1 - ((tmpy2+tmpx2)/2);
                     break;
                 case 0:
@@ -611,30 +608,30 @@ namespace squirklewarpEffect
                 double P1ys2 = 1 - P1ys1;
 
                 // These image coordinates lie inside the selection, as the test above checks.
-                int SP1x = (int)src[P1x, P1y].B;
-                int SP1y = (int)src[P1x, P1y].G;
-                int SP1xi = (int)src[P1x, P1y].R;
-                int SP1g = (int)src[P1x, P1y].A;
+                int SP1b = src[P1x, P1y].B;
+                int SP1g = src[P1x, P1y].G;
+                int SP1r = src[P1x, P1y].R;
+                int SP1a = src[P1x, P1y].A;
 
-                int SP2x = (int)src[P1x + 1, P1y].B;
-                int SP2y = (int)src[P1x + 1, P1y].G;
-                int SP2xi = (int)src[P1x + 1, P1y].R;
-                int SP2g = (int)src[P1x + 1, P1y].A;
+                int SP2b = src[P1x + 1, P1y].B;
+                int SP2g = src[P1x + 1, P1y].G;
+                int SP2r = src[P1x + 1, P1y].R;
+                int SP2a = src[P1x + 1, P1y].A;
 
-                int SP3x = (int)src[P1x, P1y + 1].B;
-                int SP3y = (int)src[P1x, P1y + 1].G;
-                int SP3xi = (int)src[P1x, P1y + 1].R;
-                int SP3g = (int)src[P1x, P1y + 1].A;
+                int SP3b = src[P1x, P1y + 1].B;
+                int SP3g = src[P1x, P1y + 1].G;
+                int SP3r = src[P1x, P1y + 1].R;
+                int SP3a = src[P1x, P1y + 1].A;
 
-                int SP4x = (int)src[P1x + 1, P1y + 1].B;
-                int SP4y = (int)src[P1x + 1, P1y + 1].G;
-                int SP4xi = (int)src[P1x + 1, P1y + 1].R;
-                int SP4g = (int)src[P1x + 1, P1y + 1].A;
+                int SP4b = src[P1x + 1, P1y + 1].B;
+                int SP4g = src[P1x + 1, P1y + 1].G;
+                int SP4r = src[P1x + 1, P1y + 1].R;
+                int SP4a = src[P1x + 1, P1y + 1].A;
 
-                int pixbx = (int)((SP1x * P1xs1 + SP2x * P1xs2) * P1ys1 + (SP3x * P1xs1 + SP4x * P1xs2) * P1ys2);
-                int pixgx = (int)((SP1y * P1xs1 + SP2y * P1xs2) * P1ys1 + (SP3y * P1xs1 + SP4y * P1xs2) * P1ys2);
-                int pixrx = (int)((SP1xi * P1xs1 + SP2xi * P1xs2) * P1ys1 + (SP3xi * P1xs1 + SP4xi * P1xs2) * P1ys2);
-                int pixax = (int)((SP1g * P1xs1 + SP2g * P1xs2) * P1ys1 + (SP3g * P1xs1 + SP4g * P1xs2) * P1ys2);
+                int pixbx = (int)((SP1b * P1xs1 + SP2b * P1xs2) * P1ys1 + (SP3b * P1xs1 + SP4b * P1xs2) * P1ys2);
+                int pixgx = (int)((SP1g * P1xs1 + SP2g * P1xs2) * P1ys1 + (SP3g * P1xs1 + SP4g * P1xs2) * P1ys2);
+                int pixrx = (int)((SP1r * P1xs1 + SP2r * P1xs2) * P1ys1 + (SP3r * P1xs1 + SP4r * P1xs2) * P1ys2);
+                int pixax = (int)((SP1a * P1xs1 + SP2a * P1xs2) * P1ys1 + (SP3a * P1xs1 + SP4a * P1xs2) * P1ys2);
 
 
                 // Shading mixes the primary colour with the unfiltered top-left neighbour, not
@@ -709,22 +706,19 @@ namespace squirklewarpEffect
         {
             Rectangle selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             ColorBgra PC = EnvironmentParameters.PrimaryColor;
-            double shade, shade1;
+            double rotatedX, rotatedY;
             int H = selection.Bottom - selection.Top; int W = selection.Right - selection.Left; int HorW1 = H;
             // The radius is measured against the longer side of the selection, so a Size of 100
             // gives a radius equal to that side.
             if (H < W) HorW1 = W;//Square shape tracks the longest side for <shape> size being 100%
-            double fcomplete = 2.0 * Math.PI;
-            double f1 = fcomplete / 2.0;
-            double f2 = f1 / 2.0;
             // Converts degrees to radians. For example, 45 degrees gives pi/4.
-            double trueAngle = (Amount2 / 180) * f1;
-            double s360 = Math.Sin(trueAngle);
+            double trueAngle = (Amount2 / 180) * Math.PI;
+            double sina = Math.Sin(trueAngle);
             // sin(pi/2 - a) equals cos(a) and cos(pi/2 - a) equals sin(a). The pairs below are
             // therefore a standard rotation written with mixed terms.
-            double s270 = Math.Sin(f2 - trueAngle);
-            double c360 = Math.Cos(trueAngle);
-            double c270 = Math.Cos(f2 - trueAngle);
+            double sinb = Math.Sin(Math.PI / 2 - trueAngle);
+            double cosa = Math.Cos(trueAngle);
+            double cosb = Math.Cos(Math.PI / 2 - trueAngle);
 
             //Amount1 tilt start <okay>
             double amount1x = W / 2 * (1 + Amount1.First);
@@ -748,10 +742,10 @@ namespace squirklewarpEffect
                     // y is negated so the rotation works with y pointing up.
                     int ydif = -(y - centery);
 
-                    shade = xdif * c360 + -ydif * c270;
-                    shade1 = xdif * s360 + ydif * s270;
-                    double realshaded1 = Math.Abs(shade);
-                    double realshadec1 = Math.Abs(shade1);
+                    rotatedX = xdif * cosa + -ydif * cosb;
+                    rotatedY = xdif * sina + ydif * sinb;
+                    double realshaded1 = Math.Abs(rotatedX);
+                    double realshadec1 = Math.Abs(rotatedY);
 
                     double realshaded = Math.Pow(realshaded1, power);
                     double realshadec = Math.Pow(realshadec1, power);
@@ -762,7 +756,7 @@ namespace squirklewarpEffect
                     //squirk <= coverarea
                     if (squirk <= rPo)
                     {
-                        dst[x, y] = squirkle(src, x, y, shade, shade1, squirk, rPo, W, H, PC, c360, c270, s360, s270);
+                        dst[x, y] = squirkle(src, x, y, rotatedX, rotatedY, squirk, rPo, W, H, PC, cosa, cosb, sina, sinb);
                     }
                     else if (squirk > rPo)
                     {
