@@ -158,34 +158,34 @@ namespace Object2colourEffect
             c3.SetValueDisplayName(Amount3Options.Amount3Option7, "unchanged");
 
             configUI.SetPropertyControlValue(PropertyNames.Amount4, ControlInfoPropertyNames.DisplayName, "TRANSLUCENT  (0 > A <255) 'edge' colour source");
-            PropertyControlInfo c4 = configUI.FindControlForPropertyName(PropertyNames.Amount4);
-            c4.SetValueDisplayName(Amount4Options.Amount4Option1, "from Colour wheel");
-            c4.SetValueDisplayName(Amount4Options.Amount4Option2, "Black");
-            c4.SetValueDisplayName(Amount4Options.Amount4Option3, "Primary");
-            c4.SetValueDisplayName(Amount4Options.Amount4Option4, "White");
-            c4.SetValueDisplayName(Amount4Options.Amount4Option5, "Secondary Colour");
-            c4.SetValueDisplayName(Amount4Options.Amount4Option6, "Greys from source");
-            c4.SetValueDisplayName(Amount4Options.Amount4Option7, "unchanged");
+            PropertyControlInfo amount4Control = configUI.FindControlForPropertyName(PropertyNames.Amount4);
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option1, "from Colour wheel");
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option2, "Black");
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option3, "Primary");
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option4, "White");
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option5, "Secondary Colour");
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option6, "Greys from source");
+            amount4Control.SetValueDisplayName(Amount4Options.Amount4Option7, "unchanged");
 
             configUI.SetPropertyControlValue(PropertyNames.Amount5, ControlInfoPropertyNames.DisplayName, "TRANSPARENT  (A = 0) 'clear' colour source (unseen)");
-            PropertyControlInfo c5 = configUI.FindControlForPropertyName(PropertyNames.Amount5);
-            c5.SetValueDisplayName(Amount5Options.Amount5Option1, "unchanged");
-            c5.SetValueDisplayName(Amount5Options.Amount5Option2, "White");
-            c5.SetValueDisplayName(Amount5Options.Amount5Option3, "Color wheel");
-            c5.SetValueDisplayName(Amount5Options.Amount5Option4, "Black");
-            c5.SetValueDisplayName(Amount5Options.Amount5Option5, "Primary");
-            c5.SetValueDisplayName(Amount5Options.Amount5Option6, "Secondary");
+            PropertyControlInfo amount5Control = configUI.FindControlForPropertyName(PropertyNames.Amount5);
+            amount5Control.SetValueDisplayName(Amount5Options.Amount5Option1, "unchanged");
+            amount5Control.SetValueDisplayName(Amount5Options.Amount5Option2, "White");
+            amount5Control.SetValueDisplayName(Amount5Options.Amount5Option3, "Color wheel");
+            amount5Control.SetValueDisplayName(Amount5Options.Amount5Option4, "Black");
+            amount5Control.SetValueDisplayName(Amount5Options.Amount5Option5, "Primary");
+            amount5Control.SetValueDisplayName(Amount5Options.Amount5Option6, "Secondary");
 
             // An empty display name leaves only the description text beside the checkbox.
             configUI.SetPropertyControlValue(PropertyNames.Amount6, ControlInfoPropertyNames.DisplayName, string.Empty);
             configUI.SetPropertyControlValue(PropertyNames.Amount6, ControlInfoPropertyNames.Description, "tick to reveal all at A = 255 (untick before render)");
 
             configUI.SetPropertyControlValue(PropertyNames.Amount7, ControlInfoPropertyNames.DisplayName, "preset options (overrides colour sources)");
-            PropertyControlInfo c7 = configUI.FindControlForPropertyName(PropertyNames.Amount7);
-            c7.SetValueDisplayName(Amount7Options.Amount7Option1, "none");
-            c7.SetValueDisplayName(Amount7Options.Amount7Option2, "'clean clear' (transparent to white only)");
-            c7.SetValueDisplayName(Amount7Options.Amount7Option3, "'clear to colourwheel only' (useful pre-blur)");
-            c7.SetValueDisplayName(Amount7Options.Amount7Option4, "pre shadow or alpha-mask (black & clear white)");
+            PropertyControlInfo amount7Control = configUI.FindControlForPropertyName(PropertyNames.Amount7);
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option1, "none");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option2, "'clean clear' (transparent to white only)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option3, "'clear to colourwheel only' (useful pre-blur)");
+            amount7Control.SetValueDisplayName(Amount7Options.Amount7Option4, "pre shadow or alpha-mask (black & clear white)");
 
             return configUI;
         } // end OnCreateConfigUI
@@ -234,8 +234,8 @@ namespace Object2colourEffect
             ColorBgra c1 = Amount1;
 
             ColorBgra px;
-            int pxb, pxg, pxr, pxrb, pxgb, pxbb;
-            int pxa, pxaa;
+            int pxb, pxg, pxr, origR, origG, origB;
+            int pxa, origA;
             int outr, outg, outb, outa;
 
             // A slider value of 40 gives colmix = 0.4.
@@ -247,26 +247,26 @@ namespace Object2colourEffect
                 {
                     px = src[x, y];
 
-                    pxbb = px.B;
+                    origB = px.B;
                     pxb = px.B;
                     outb = px.B;
 
-                    pxgb = px.G;
+                    origG = px.G;
                     pxg = px.G;
                     outg = px.G;
 
-                    pxrb = px.R;
+                    origR = px.R;
                     pxr = px.R;
                     outr = px.R;
 
-                    pxaa = px.A;
+                    origA = px.A;
                     pxa = px.A;
                     outa = px.A;
 
                     // Original alpha as a 0..1 fraction, for example A = 128 gives about 0.502. It
                     // is 1 for opaque pixels.
                     double al = pxa / 255d; // translucent
-                    int a; // needs to be integer for per pixel calc
+                    int grey; // needs to be integer for per pixel calc
 
                     byte amt3 = Amount3;
                     byte amt4 = Amount4;
@@ -296,8 +296,8 @@ namespace Object2colourEffect
                     }
 
                     // Exactly one of the opaque, translucent and clear branches applies, chosen by
-                    // the original alpha pxaa rather than by pxa.
-                    if (pxaa == 255) // opaque
+                    // the original alpha origA rather than by pxa.
+                    if (origA == 255) // opaque
                     {
                         switch (amt3)
                         {
@@ -333,19 +333,19 @@ namespace Object2colourEffect
                             case 5: // grey
                                 // Truncated mean of the channels, for example (10 + 20 + 31) / 3 =
                                 // 20.33, which becomes 20.
-                                a = (int)((pxb + pxg + pxr) / 3d);
-                                pxr = a;
-                                pxg = a;
-                                pxb = a;
+                                grey = (int)((pxb + pxg + pxr) / 3d);
+                                pxr = grey;
+                                pxg = grey;
+                                pxb = grey;
                                 break;
                             case 6: // unchanged
-                                pxb = pxbb;
-                                pxg = pxgb;
-                                pxr = pxrb;
+                                pxb = origB;
+                                pxg = origG;
+                                pxr = origR;
                                 break;
                         }
                     }
-                    if (pxaa > 0 && pxaa < 255) // trans
+                    if (origA > 0 && origA < 255) // trans
                     {
                         switch (amt4)
                         {
@@ -379,15 +379,15 @@ namespace Object2colourEffect
                                 pxa = (int)(s.A * al + 0.5);
                                 break;
                             case 5: // grey
-                                a = (int)((pxb + pxg + pxr) / 3d);
-                                pxr = a;
-                                pxg = a;
-                                pxb = a;
+                                grey = (int)((pxb + pxg + pxr) / 3d);
+                                pxr = grey;
+                                pxg = grey;
+                                pxb = grey;
                                 break;
                             case 6: // unchanged
-                                pxb = pxbb;
-                                pxg = pxgb;
-                                pxr = pxrb;
+                                pxb = origB;
+                                pxg = origG;
+                                pxr = origR;
                                 break;
                         }
                     }
@@ -397,25 +397,25 @@ namespace Object2colourEffect
 
                     // Linear blend of new and original values, truncated. With colmix 0.25, new
                     // 200 and old 100: 50 + 75 = 125. Alpha changes only for the primary and
-                    // secondary choices, since the others leave pxa equal to pxaa.
-                    if (pxaa > 0)
+                    // secondary choices, since the others leave pxa equal to origA.
+                    if (origA > 0)
                     {
-                        outb = (int)(colmix * pxb + clr * pxbb);
-                        outg = (int)(colmix * pxg + clr * pxgb);
-                        outr = (int)(colmix * pxr + clr * pxrb);
-                        outa = (int)(colmix * pxa + clr * pxaa);
+                        outb = (int)(colmix * pxb + clr * origB);
+                        outg = (int)(colmix * pxg + clr * origG);
+                        outr = (int)(colmix * pxr + clr * origR);
+                        outa = (int)(colmix * pxa + clr * origA);
                     }
 
                     // Clear pixels skip the mix: their colour is replaced outright, and alpha
                     // stays 0 unless reveal is ticked.
-                    if (pxaa == 0) //clear
+                    if (origA == 0) //clear
                     {
                         switch (amt5)
                         {
                             case 0: // unchanged
-                                outb = pxbb;
+                                outb = origB;
                                 outg = pxg;
-                                outr = pxrb;
+                                outr = origR;
                                 break;
                             case 1: // white
                                 outb = 255;
