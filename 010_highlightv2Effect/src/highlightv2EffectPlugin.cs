@@ -355,9 +355,8 @@ namespace highlightv2Effect
             int u, v;
             
             
-            // aw is the selection height and all is the selection width, in pixels.
-            int aw = selection.Bottom - selection.Top;
-            int all = selection.Right - selection.Left;
+            int selectionHeight = selection.Bottom - selection.Top;
+            int selectionWidth = selection.Right - selection.Left;
             
             double theta = Amount2 * Math.PI;
             double sinTheta = Math.Sin(theta);
@@ -370,13 +369,13 @@ namespace highlightv2Effect
             
             //Amount3 is flatness factor:
             
-            double center1 = ((all / 2)) * Amount1.First;
-            double center2 = ((aw / 2)) * Amount1.Second;
+            double center1 = ((selectionWidth / 2)) * Amount1.First;
+            double center2 = ((selectionHeight / 2)) * Amount1.Second;
             
             // Base radius is the selection's width plus height times Amount8, divided by 200. For
             // an 800 x 600 selection at Amount8 = 2, that gives 1400 * 2 / 200 = 14 px. The cast
             // to int truncates.
-            int radius0 = (int)((all + aw) * Amount8 / 200);
+            int radius0 = (int)((selectionWidth + selectionHeight) * Amount8 / 200);
             
             // Saturn works at half the base size, so its planet and rings fit in the same area as
             // the other styles.
@@ -405,8 +404,8 @@ namespace highlightv2Effect
             // so this starting value only covers styles that do not.
             double rainbowspace = fulltheta / 360;
             
-            int x0 = (int)(selection.Left + (all / 2) + center1);
-            int y0 = (int)(selection.Top + (aw / 2) + center2);
+            int x0 = (int)(selection.Left + (selectionWidth / 2) + center1);
+            int y0 = (int)(selection.Top + (selectionHeight / 2) + center2);
             
             // rays and barwidth are likewise overwritten by each style that draws rays. 2*pi
             // divided by the ray count gives the angle between neighbouring rays.
@@ -460,7 +459,7 @@ namespace highlightv2Effect
                     // weight, where 0 means all effect colour and 1 means all source. Adding 0.1
                     // avoids dividing by zero when radius1 truncates to 0. Beyond radius1 the
                     // weight exceeds 1, and the results are clamped at the end.
-                    double r0f = (double)r / (radius1 + 0.1);
+                    double r0f = r / (radius1 + 0.1);
                     // The three colour-cycling weights are one sine wave shifted by a third of a
                     // turn for each channel. They range over -1..1, so they can push a blend
                     // outside 0..255, which the final clamp absorbs.
@@ -470,8 +469,8 @@ namespace highlightv2Effect
                     // Three times r0f, so it reaches 1 at a third of radius1. Style 8 uses it for
                     // its small core.
                     double r0f3 = r * 3.0 / (radius1 + 0.1);
-                    double r0f5d5 = (double)r / (radius2 + 0.1);
-                    double r0f4 = (double)r / (radius3 + 0.1);
+                    double r0f5d5 = r / (radius2 + 0.1);
+                    double r0f4 = r / (radius3 + 0.1);
                     
                     // Slopes of the pixel's direction. When u or v is 0 the double division gives
                     // infinity, or NaN at the centre. NaN fails every comparison, so the exact
@@ -650,7 +649,7 @@ namespace highlightv2Effect
                                 // Position across the ring, from -0.5 at radius2 to +0.5 at
                                 // radius3. Its cosine is 1 at the ring's middle and 0 at both
                                 // edges, which fades the ring in and out.
-                                double radiusStep3 = (double)(r - radius2 - radiusStep2 / 2) / (double)radiusStep2;
+                                double radiusStep3 = (double)(r - radius2 - radiusStep2 / 2) / radiusStep2;
                                 double cosiner = Math.Cos(radiusStep3 * Math.PI);
                                 double sineiner = 1.0 - cosiner;
 
@@ -735,7 +734,7 @@ namespace highlightv2Effect
                         {
                             // Integer halving of radius1 happens before the conversion. The result
                             // reaches 1 at half the inner radius, where the core below ends.
-                            double radiusStep2 = (double)r / (double)(radius1 / 2);
+                            double radiusStep2 = (double)r / (radius1 / 2);
                             
                             // Soft disc out to the outer radius; this is the base glow the rays
                             // sit on.
@@ -1040,8 +1039,8 @@ namespace highlightv2Effect
                             // Position across the ring band: 0 at radius2 and 1 at radius3. It is
                             // computed before radius2 is raised below, so it uses the slider
                             // value.
-                            double r0f5d16 = (double)(r - radius2) / (double)(radius3 - radius2);
-                            double r0f9d5 = (double)rRound / (double)radius1;
+                            double r0f5d16 = (double)(r - radius2) / (radius3 - radius2);
+                            double r0f9d5 = (double)rRound / radius1;
                             
                             // Keeps the rings from starting inside the planet. Only ring
                             // membership below sees the raised value.
@@ -1497,7 +1496,7 @@ namespace highlightv2Effect
                                 barwidth = fulltheta / rays;
                                 rainbowspace = width * halftheta / 720;
                                 int rstep = radius3 - radius2;
-                                double rwstep = (double)(r - radius2 - rstep / 2) / (double)rstep;
+                                double rwstep = (double)(r - radius2 - rstep / 2) / rstep;
                                 double cosine = Math.Cos(rwstep * Math.PI);
                                 double sine12 = 1.0 - cosine;
                                 {
