@@ -70,7 +70,7 @@ namespace PsychocolourEffect
         /// </summary>
         protected override void OnSetRenderInfo(PropertyBasedEffectConfigToken newToken, RenderArgs dstArgs, RenderArgs srcArgs) 
         {
-            Amount1 = (double)newToken.GetProperty<DoubleProperty>(PropertyNames.Amount1).Value;
+            Amount1 = newToken.GetProperty<DoubleProperty>(PropertyNames.Amount1).Value;
             base.OnSetRenderInfo(newToken, dstArgs, srcArgs);
         }
 
@@ -102,10 +102,9 @@ namespace PsychocolourEffect
             // Whole part picks the algorithm and the fraction is the shift, e.g. 8.25 gives case 8
             // with mod 0.25.
             int whichAlg = (int) Amount1;
-            double softenSplit = (double) (Amount1 - whichAlg); 
-            double mod = softenSplit;
+            double mod = Amount1 - whichAlg;
             // One full turn; ratios in 0..1 times this map a channel onto a whole sine period.
-            double phase = Math.PI * 2;
+            double fullTurn = Math.PI * 2;
             // A third of a turn, so multiples 1, 2 and 3 offset the three channels evenly.
             double nudge = Math.PI * 2 / 3;
 
@@ -113,10 +112,10 @@ namespace PsychocolourEffect
                 for (int x = rect.Left; x < rect.Right; x++) {
 		            color = src [x, y];
 
-		            b = (int) color.B;
-		            g = (int) color.G;
-		            r = (int) color.R;
-		            a = (int) color.A;
+		            b = color.B;
+		            g = color.G;
+		            r = color.R;
+		            a = color.A;
 
 				    // Pure black takes its alpha as grey level, so opaque black becomes white
 				    // before the transparency step.
@@ -137,11 +136,11 @@ namespace PsychocolourEffect
 			        double sunshine = sum / 765;
 
 			        double ratioB = b/255.0;
-			        double shiftb = ratioB * phase;
+			        double shiftb = ratioB * fullTurn;
 			        double ratioG = g / 255.0;
-			        double shiftg = ratioG * phase;
+			        double shiftg = ratioG * fullTurn;
 			        double ratioR = r / 255.0;
-			        double shiftr = ratioR * phase;
+			        double shiftr = ratioR * fullTurn;
 
 
 			        // Later cases reuse locals declared in earlier ones; C# scopes them to the
@@ -161,17 +160,17 @@ namespace PsychocolourEffect
 					        double phase1 = 1 * nudge * mod;
 					        double phase2 = 2 * nudge * mod;
 					        double phase3 = 3 * nudge * mod;
-					        b = 128 + (int) (128 * (Math.Sin ((sunshine + phase1) * phase)));
-					        g = 128 + (int) (128 * (Math.Sin ((sunshine + phase2) * phase)));
-					        r = 128 + (int) (128 * (Math.Sin ((sunshine + phase3) * phase)));
+					        b = 128 + (int) (128 * (Math.Sin ((sunshine + phase1) * fullTurn)));
+					        g = 128 + (int) (128 * (Math.Sin ((sunshine + phase2) * fullTurn)));
+					        r = 128 + (int) (128 * (Math.Sin ((sunshine + phase3) * fullTurn)));
 					        break;
 
 				        case 2:
 					        // The +1 keeps the divisor nonzero when the other two channels are
 					        // both 0.
-					        phase1 = (((b + 255 * mod)/(g+r+1)) * phase);
-					        phase2 = (((g + 255 * mod)/(r+b+1)) * phase);
-					        phase3 = (((r + 255 * mod)/(b+g+1)) * phase);
+					        phase1 = (((b + 255 * mod)/(g+r+1)) * fullTurn);
+					        phase2 = (((g + 255 * mod)/(r+b+1)) * fullTurn);
+					        phase3 = (((r + 255 * mod)/(b+g+1)) * fullTurn);
 					        b = 128 - (int) (128 * (Math.Sin(phase1)));
 					        g = 128 - (int) (128 * (Math.Sin(phase2)));
 					        r = 128 - (int) (128 * (Math.Sin(phase3)));
@@ -179,39 +178,39 @@ namespace PsychocolourEffect
 
 				        case 3:
 					        ratioG = (g + r) / 510.0;
-					        shiftg = ratioG * phase;
+					        shiftg = ratioG * fullTurn;
 					        ratioR = (r + b) / 510.0;
-					        shiftr = ratioR * phase;
+					        shiftr = ratioR * fullTurn;
 					        ratioB = (b + g) / 510.0;
-					        shiftb = ratioB * phase;
+					        shiftb = ratioB * fullTurn;
 					        // Ratios above each use the channel values before any are changed,
 					        // since all three are computed first.
-					        b += (int) (b * (Math.Cos(shiftg + phase * mod)));
-					        g += (int) (g * (Math.Cos(shiftr + phase * mod)));
-					        r += (int) (r * (Math.Cos(shiftb + phase * mod)));
+					        b += (int) (b * (Math.Cos(shiftg + fullTurn * mod)));
+					        g += (int) (g * (Math.Cos(shiftr + fullTurn * mod)));
+					        r += (int) (r * (Math.Cos(shiftb + fullTurn * mod)));
 					        break;
 
 				        case 4:
 					        // Average of the three channels; each shift is mod times the channel's
 					        // distance from it.
-					        double fullPhase = sum / 3;
-					        double splt1 = fullPhase - b;
+					        double average = sum / 3;
+					        double splt1 = average - b;
 					        shiftb = mod * splt1;
-					        double splt2 = fullPhase - g;
+					        double splt2 = average - g;
 					        shiftg = mod * splt2;
-					        double splt3 = fullPhase - r;
+					        double splt3 = average - r;
 					        shiftr = mod * splt3;
-					        b = (int) ((double)b + (double)fullPhase * (Math.Sin(shiftb)));
-					        g = (int) ((double)g + (double)fullPhase * (Math.Sin(shiftg)));
-					        r = (int) ((double)r + (double)fullPhase * (Math.Sin(shiftr)));
+					        b = (int) (b + average * (Math.Sin(shiftb)));
+					        g = (int) (g + average * (Math.Sin(shiftg)));
+					        r = (int) (r + average * (Math.Sin(shiftr)));
 					        break;
 
 				        case 5:
 					        // The +0.01 avoids dividing by zero when mod is 0; small mod gives
 					        // very large phases.
-					        phase1 = phase * ratioB/(mod + .01);
-					        phase2 = phase * ratioG/(mod + .01);
-					        phase3 = phase * ratioR/(mod + .01);
+					        phase1 = fullTurn * ratioB/(mod + .01);
+					        phase2 = fullTurn * ratioG/(mod + .01);
+					        phase3 = fullTurn * ratioR/(mod + .01);
 					        b += (int) (b * (Math.Cos(phase1) - Math.Sin(phase1)));
 					        g += (int) (g * (Math.Cos(phase2) - Math.Sin(phase2)));
 					        r += (int) (r * (Math.Cos(phase3) - Math.Sin(phase3)));
@@ -250,62 +249,62 @@ namespace PsychocolourEffect
 					        // Sin here can be 0 (ratio 0, 0.5 or 1), making the division infinite
 					        // or NaN before the int cast; r is updated first and then feeds g, and
 					        // g feeds b.
-					        r = (int) ((b + g) * (mod / Math.Sin(ratioR * phase)) + (1 - mod) * r);
-					        g = (int) ((r + b) * (mod / Math.Sin(ratioG * phase)) + (1 - mod) * g);
-					        b = (int) ((g + r) * (mod / Math.Sin(ratioB * phase)) + (1 - mod) * b);
+					        r = (int) ((b + g) * (mod / Math.Sin(ratioR * fullTurn)) + (1 - mod) * r);
+					        g = (int) ((r + b) * (mod / Math.Sin(ratioG * fullTurn)) + (1 - mod) * g);
+					        b = (int) ((g + r) * (mod / Math.Sin(ratioB * fullTurn)) + (1 - mod) * b);
 
 					        break;
 
 				        case 8:
 					        // Unlike case 7, b is updated first and its new value feeds g, then r.
-					        b = (int) ((g + r) * (mod / Math.Sin((ratioR + ratioG) * phase * 2)) + (1 - mod) * b);
-					        g = (int) ((r + b) * (mod / Math.Sin((ratioR + ratioB) * phase * 2)) + (1 - mod) * g);
-					        r = (int) ((b + g) * (mod / Math.Sin((ratioB + ratioG) * phase * 2)) + (1 - mod) * r);
+					        b = (int) ((g + r) * (mod / Math.Sin((ratioR + ratioG) * fullTurn * 2)) + (1 - mod) * b);
+					        g = (int) ((r + b) * (mod / Math.Sin((ratioR + ratioB) * fullTurn * 2)) + (1 - mod) * g);
+					        r = (int) ((b + g) * (mod / Math.Sin((ratioB + ratioG) * fullTurn * 2)) + (1 - mod) * r);
 					        break;
 			 
 				        case 9:
-					        b += (int) (b * Math.Sin(shiftb + phase * 1 * mod));
-					        g += (int) (g * Math.Sin(shiftg + phase * 2 * mod));
-					        r += (int) (r * Math.Sin(shiftr + phase * 3 * mod));
+					        b += (int) (b * Math.Sin(shiftb + fullTurn * 1 * mod));
+					        g += (int) (g * Math.Sin(shiftg + fullTurn * 2 * mod));
+					        r += (int) (r * Math.Sin(shiftr + fullTurn * 3 * mod));
 					        break;
 
 				        case 10:
-					        b -= (int) (b * Math.Sin(shiftb + phase * (1 + ratioB) * mod));
-					        g -= (int) (g * Math.Sin(shiftg + phase * (2 + ratioG) * mod));
-					        r -= (int) (r * Math.Sin(shiftr + phase * (3 + ratioR)  * mod));
+					        b -= (int) (b * Math.Sin(shiftb + fullTurn * (1 + ratioB) * mod));
+					        g -= (int) (g * Math.Sin(shiftg + fullTurn * (2 + ratioG) * mod));
+					        r -= (int) (r * Math.Sin(shiftr + fullTurn * (3 + ratioR)  * mod));
 					        break;
 
 				        case 11:
-					        b = (int) (sum/3) -  (int) (sum * System.Math.Sin(shiftb + 1 * phase * ratioB * mod));
-					        g = (int) (sum/3) -  (int) (sum * System.Math.Sin(shiftg + 2 * phase * ratioG * mod));
-					        r = (int) (sum/3) -  (int) (sum * System.Math.Sin(shiftr + 3 * phase * ratioR * mod));
+					        b = (int) (sum/3) -  (int) (sum * System.Math.Sin(shiftb + 1 * fullTurn * ratioB * mod));
+					        g = (int) (sum/3) -  (int) (sum * System.Math.Sin(shiftg + 2 * fullTurn * ratioG * mod));
+					        r = (int) (sum/3) -  (int) (sum * System.Math.Sin(shiftr + 3 * fullTurn * ratioR * mod));
 					        break;
 
 				        case 12:
-					        b += (int) ((double)b * Math.Sin(shiftb * (mod + ratioB)));
-					        g += (int) ((double)g * Math.Sin(shiftg * (mod + ratioG)));
-					        r += (int) ((double)r * Math.Sin(shiftr * (mod + ratioR)));
+					        b += (int) (b * Math.Sin(shiftb * (mod + ratioB)));
+					        g += (int) (g * Math.Sin(shiftg * (mod + ratioG)));
+					        r += (int) (r * Math.Sin(shiftr * (mod + ratioR)));
 					        break;
 
 				        case 13:
 					        // Each channel adds a sine-scaled share of another; r uses the already
 					        // updated b.
-					        b += (int) ((double)g * Math.Sin(shiftb * (mod + ratioB)));
-					        g += (int) ((double)r * Math.Sin(shiftg * (mod + ratioG)));
-					        r += (int) ((double)b * Math.Sin(shiftr * (mod + ratioR)));
+					        b += (int) (g * Math.Sin(shiftb * (mod + ratioB)));
+					        g += (int) (r * Math.Sin(shiftg * (mod + ratioG)));
+					        r += (int) (b * Math.Sin(shiftr * (mod + ratioR)));
 					        break;
 
 				        case 14:
 					        // Same rotation reversed: g uses the updated b, and r the updated g.
-					        b += (int) ((double)r * Math.Sin(shiftb * (mod + ratioB)));
-					        g += (int) ((double)b * Math.Sin(shiftg * (mod + ratioG)));
-					        r += (int) ((double)g * Math.Sin(shiftr * (mod + ratioR)));
+					        b += (int) (r * Math.Sin(shiftb * (mod + ratioB)));
+					        g += (int) (b * Math.Sin(shiftg * (mod + ratioG)));
+					        r += (int) (g * Math.Sin(shiftr * (mod + ratioR)));
 					        break;
 
 				        case 15:
-					        b += (int) ((double)b * Math.Sin(shiftb * (mod + ratioG)));
-					        g += (int) ((double)g * Math.Sin(shiftg * (mod + ratioR)));
-					        r += (int) ((double)r * Math.Sin(shiftr * (mod + ratioB)));
+					        b += (int) (b * Math.Sin(shiftb * (mod + ratioG)));
+					        g += (int) (g * Math.Sin(shiftg * (mod + ratioR)));
+					        r += (int) (r * Math.Sin(shiftr * (mod + ratioB)));
 					        break;
                     }
 
