@@ -405,7 +405,6 @@ namespace FurBlurEffect
 
             double lVar = lengthVariation;
 
-            double vDegReadian = 3.141592653589793;
 
             // Degrees are shifted by 360 and multiplied by pi/180 × 1000, which gives thousandths
             // of a radian. This lets Random.Next pick integers that keep three decimal places, and
@@ -489,11 +488,11 @@ namespace FurBlurEffect
 
             
             // Upper length bound. Example: length 30 with variation 0.1 gives 33.
-            int mLengthJU = mLength + (int)((float)mLength * lVar);
+            int mLengthJU = mLength + (int)(mLength * lVar);
 
             // Lower length bound. Example: 30 − 3 gives 27. At a variation of 1 this is 0, and
             // such strands draw nothing.
-            int mLengthLO = mLength - (int)((float)mLength * lVar);
+            int mLengthLO = mLength - (int)(mLength * lVar);
 
             int mLengthUS = mLengthJU;
             
@@ -513,20 +512,18 @@ namespace FurBlurEffect
                 // Random.Next excludes its upper bound, so the start x stops at Right−2. This
                 // leaves room for the x+1 neighbour read in quality mode. The same applies to y
                 // below.
-                int ele = RandomNumber.Next(rect.Left, rect.Right - 1);
-                int elf = ele;
-                int ela = RandomNumber.Next(rect.Top, rect.Bottom - 1);
-                int elb = ela;
+                int startX = RandomNumber.Next(rect.Left, rect.Right - 1);
+                int startY = RandomNumber.Next(rect.Top, rect.Bottom - 1);
 
-                colorS = src.GetPointUnchecked(elf, elb);
+                colorS = src.GetPointUnchecked(startX, startY);
 			    int alpha = colorS.A;
 			    
                 
                 if (qual == true)
                 {
-                    colorb = src.GetPointUnchecked(elf + 1, elb);
-                    colorW = src.GetPointUnchecked(elf, elb + 1);
-                    colorE = src.GetPointUnchecked(elf + 1, elb + 1);
+                    colorb = src.GetPointUnchecked(startX + 1, startY);
+                    colorW = src.GetPointUnchecked(startX, startY + 1);
+                    colorE = src.GetPointUnchecked(startX + 1, startY + 1);
                     alpha = (colorS.A + colorb.A + colorW.A + colorE.A) / 4;
                    
                 }
@@ -564,7 +561,7 @@ namespace FurBlurEffect
 
                     if (twoAng == true && pn >= 1)
                     {
-                        aVarR += vDegReadian;
+                        aVarR += Math.PI;
                     }
 
                     
@@ -574,12 +571,12 @@ namespace FurBlurEffect
                     // sets it explicitly.
                     if (scurveV1 < scurveV2)
                     {
-                        curvA = (double)(RandomNumber.Next(scurveV1, scurveV2) / 1000.0);
+                        curvA = RandomNumber.Next(scurveV1, scurveV2) / 1000.0;
                     }
 
                     if (scurveV1 == scurveV2)
                     {
-                        curvA = (double)(scurveV1 / 1000.0);
+                        curvA = scurveV1 / 1000.0;
                     }
 
 
@@ -620,7 +617,7 @@ namespace FurBlurEffect
                     {
                         // Fur-on-fur mode takes the colour from dest, which already holds strands
                         // drawn earlier in this pass. Results therefore depend on drawing order.
-                        colorS = dest.GetPointUnchecked(elf, elb);
+                        colorS = dest.GetPointUnchecked(startX, startY);
                         cloB = colorS.B;
                         cloG = colorS.G;
                         cloR = colorS.R;
@@ -630,9 +627,9 @@ namespace FurBlurEffect
 
                     if (qual == true)
                     {
-                        colorb = src.GetPointUnchecked(elf + 1, elb);
-                        colorW = src.GetPointUnchecked(elf, elb + 1);
-                        colorE = src.GetPointUnchecked(elf + 1, elb + 1);
+                        colorb = src.GetPointUnchecked(startX + 1, startY);
+                        colorW = src.GetPointUnchecked(startX, startY + 1);
+                        colorE = src.GetPointUnchecked(startX + 1, startY + 1);
                         // The 2×2 source alpha average is recomputed here. It is not used for the
                         // threshold, which was already passed.
                         alpha = (colorS.A + colorb.A + colorW.A + colorE.A) / 4;
@@ -647,10 +644,10 @@ namespace FurBlurEffect
 
                         else if (startColour == true)
                         {
-                            colorS = dest.GetPointUnchecked(elf, elb);
-                            colorb = dest.GetPointUnchecked(elf + 1, elb);
-                            colorW = dest.GetPointUnchecked(elf, elb + 1);
-                            colorE = dest.GetPointUnchecked(elf + 1, elb + 1);
+                            colorS = dest.GetPointUnchecked(startX, startY);
+                            colorb = dest.GetPointUnchecked(startX + 1, startY);
+                            colorW = dest.GetPointUnchecked(startX, startY + 1);
+                            colorE = dest.GetPointUnchecked(startX + 1, startY + 1);
                             cloB = (colorS.B + colorb.B + colorW.B + colorE.B) / 4;
                             cloG = (colorS.G + colorb.G + colorW.G + colorE.G) / 4;
                             cloR = (colorS.R + colorb.R + colorW.R + colorE.R) / 4;
@@ -666,8 +663,8 @@ namespace FurBlurEffect
 
 
 
-                    double beginX = (double)(ele);
-                    double beginY = (double)(ela);
+                    double beginX = startX;
+                    double beginY = startY;
 
                     // variations for the fur angle
                     double vLengthJu, vLengthJuM, vLengthSm, vLengthSmM;
@@ -797,11 +794,11 @@ namespace FurBlurEffect
                             case CurT.Flour:
                                 // tan grows without bound near fuT 0.25 and 0.75, where its
                                 // argument reaches ±pi/2. That gives the sharp flourish kinks.
-                                ct = curvA * ctUn * Math.Tan(fuT * vDegReadian * 2.0 - vDegReadian) * 2.0;
+                                ct = curvA * ctUn * Math.Tan(fuT * Math.PI * 2.0 - Math.PI) * 2.0;
                                 break;
 
                             case CurT.Wiggle:
-                                ct = curvA * ctUn * Math.Cos(fuR * vDegReadian * 15.0) * 10.0;
+                                ct = curvA * ctUn * Math.Cos(fuR * Math.PI * 15.0) * 10.0;
                                 break;
 
                             case CurT.DoubleS:
@@ -1002,8 +999,8 @@ namespace FurBlurEffect
 
                                 ct = curvA * ctUn * 3.0;
 
-                                beginX = ele;
-                                beginY = ela;
+                                beginX = startX;
+                                beginY = startY;
                                 teMpTry = vRep;
                                 
                                 
@@ -1049,11 +1046,11 @@ namespace FurBlurEffect
                             // Colour drifts toward the primary colour by the mix amount as the
                             // strand grows. With mix 0 it stays the start colour, apart from
                             // integer truncation each step.
-                            cloB = (int)((float)cloB * fuR + ((pcColor.B * colM) + (cloB * colS)) * fuT);
-                            cloG = (int)((float)cloG * fuR + ((pcColor.G * colM) + (cloG * colS)) * fuT);
-                            cloR = (int)((float)cloR * fuR + ((pcColor.R * colM) + (cloR * colS)) * fuT);
+                            cloB = (int)(cloB * fuR + ((pcColor.B * colM) + (cloB * colS)) * fuT);
+                            cloG = (int)(cloG * fuR + ((pcColor.G * colM) + (cloG * colS)) * fuT);
+                            cloR = (int)(cloR * fuR + ((pcColor.R * colM) + (cloR * colS)) * fuT);
                             
-                            cloA = (int)((float)cloA * fuR + ((pcColor.A * colM) + (cloA * colS)) * fuT);
+                            cloA = (int)(cloA * fuR + ((pcColor.A * colM) + (cloA * colS)) * fuT);
                             
                             
 
@@ -1076,9 +1073,9 @@ namespace FurBlurEffect
 
                                 double alS = 1.0 - alR;
 
-                                bx = (int)((float)bx * alR + cloB * alS);
-                                gr = (int)((float)gr * alR + cloG * alS);
-                                re = (int)((float)re * alR + cloR * alS);
+                                bx = (int)(bx * alR + cloB * alS);
+                                gr = (int)(gr * alR + cloG * alS);
+                                re = (int)(re * alR + cloR * alS);
 
 
 
@@ -1096,9 +1093,9 @@ namespace FurBlurEffect
 
                                 double alSD = 1.0 - alRD;
 
-                                bxD = (int)((float)bxD * alRD + cloB * alSD);
-                                grD = (int)((float)grD * alRD + cloG * alSD);
-                                reD = (int)((float)reD * alRD + cloR * alSD);
+                                bxD = (int)(bxD * alRD + cloB * alSD);
+                                grD = (int)(grD * alRD + cloG * alSD);
+                                reD = (int)(reD * alRD + cloR * alSD);
 
                                 
 
@@ -1114,9 +1111,9 @@ namespace FurBlurEffect
 
                                 double alSW = 1.0 - alRW;
 
-                                bxW = (int)((float)bxW * alRW + cloB * alSW);
-                                grW = (int)((float)grW * alRW + cloG * alSW);
-                                reW = (int)((float)reW * alRW + cloR * alSW);
+                                bxW = (int)(bxW * alRW + cloB * alSW);
+                                grW = (int)(grW * alRW + cloG * alSW);
+                                reW = (int)(reW * alRW + cloR * alSW);
                                 
 
                                 
@@ -1133,9 +1130,9 @@ namespace FurBlurEffect
 
                                 double alSDW = 1.0 - alRDW;
 
-                                bxDW = (int)((float)bxDW * alRDW + cloB * alSDW);
-                                grDW = (int)((float)grDW * alRDW + cloG * alSDW);
-                                reDW = (int)((float)reDW * alRDW + cloR * alSDW);
+                                bxDW = (int)(bxDW * alRDW + cloB * alSDW);
+                                grDW = (int)(grDW * alRDW + cloG * alSDW);
+                                reDW = (int)(reDW * alRDW + cloR * alSDW);
                                 
 
                                 // Sub-pixel weights for the 2×2 spread. Example: vX 10.3 gives vXF
