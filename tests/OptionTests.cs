@@ -6,9 +6,10 @@ using static EffectTests.Images;
 namespace EffectTests
 {
     /// <summary>
-    /// The options that the effects' jobs rest on, each on a path that the job tests don't take.
+    /// The options that the effects' renders rest on, each on a path that the render tests don't
+    /// take.
     /// </summary>
-    public class BranchTests
+    public class OptionTests
     {
         [Fact]
         public void Squirkle_SolidMiddleFillsTheInsideAndTheLineWidthIsCappedAtTheSize()

@@ -9,10 +9,10 @@ using static EffectTests.Images;
 namespace EffectTests
 {
     /// <summary>
-    /// One test for each effect's job: render a small image through EffectHost's applying step and
-    /// check pixels of the result.
+    /// One test for each effect: render a small image through EffectHost's applying step and check
+    /// pixels of the result.
     /// </summary>
-    public class EffectJobTests
+    public class EffectRenderTests
     {
         [Fact]
         public void Squirkle_DrawsARingOfThePrimaryColourAroundTheMiddle()
