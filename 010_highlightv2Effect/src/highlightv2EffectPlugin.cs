@@ -337,20 +337,20 @@ namespace highlightv2Effect
             double opacity = 1.0 - transparency;
             
             double fulltheta = 2 * Math.PI;
-            double threetheta = fulltheta / 3;
-            double halftheta = Math.PI / 2;
-            double halfhalftheta = Math.PI / 4;
-            double twothirds = 2 * threetheta;
+            double thirdtheta = fulltheta / 3;
+            double quartertheta = Math.PI / 2;
+            double eighththeta = Math.PI / 4;
+            double twothirds = 2 * thirdtheta;
             double sixththeta = Math.PI / 3;
             double twelftheta = Math.PI / 6;
-            double thirtysixththeta = Math.PI / 36;
+            double seventysecondtheta = Math.PI / 36;
             // td is tan 60 degrees and ts is tan 30 degrees, used as slopes for the sea urchin and
             // odd orb spokes.
             double td = Math.Tan(sixththeta);
             double ts = Math.Tan(twelftheta);
 
             double fifththeta = fulltheta / 5;
-            double eighteenth = Math.PI / 10;
+            double twentieththeta = Math.PI / 10;
 
             int u, v;
             
@@ -363,7 +363,7 @@ namespace highlightv2Effect
             double cosTheta = Math.Cos(theta);
             // cos(pi/2 - theta) = sin(theta) and sin(pi/2 - theta) = cos(theta). Together with the
             // flipped realY, u and v below are a standard rotation of the offset by theta.
-            double minClockTheta = halftheta - theta;
+            double minClockTheta = quartertheta - theta;
             double sinClockTheta = Math.Sin(minClockTheta);
             double cosClockTheta = Math.Cos(minClockTheta);
             
@@ -463,14 +463,14 @@ namespace highlightv2Effect
                     // The three colour-cycling weights are one sine wave shifted by a third of a
                     // turn for each channel. They range over -1..1, so they can push a blend
                     // outside 0..255, which the final clamp absorbs.
-                    double r0fS = Math.Sin(r0f * fulltheta + twothirds);
-                    double r0fMsr = Math.Sin(r0f * fulltheta + threetheta);
-                    double r0fSr = Math.Sin(r0f * fulltheta + fulltheta);
+                    double r0fSinB = Math.Sin(r0f * fulltheta + twothirds);
+                    double r0fSinG = Math.Sin(r0f * fulltheta + thirdtheta);
+                    double r0fSinR = Math.Sin(r0f * fulltheta + fulltheta);
                     // Three times r0f, so it reaches 1 at a third of radius1. Style 8 uses it for
                     // its small core.
                     double r0f3 = r * 3.0 / (radius1 + 0.1);
-                    double r0f5d5 = r / (radius2 + 0.1);
-                    double r0f4 = r / (radius3 + 0.1);
+                    double r0fMiddle = r / (radius2 + 0.1);
+                    double r0fOuter = r / (radius3 + 0.1);
                     
                     // Slopes of the pixel's direction. When u or v is 0 the double division gives
                     // infinity, or NaN at the centre. NaN fails every comparison, so the exact
@@ -531,10 +531,10 @@ namespace highlightv2Effect
                                         (u <= -v - width && u > -v + width) ||
                                         (v <= -u + width && v >= -u - width))
                                     {
-                                        bPre = (int)(b2 * (1 - r0f5d5) + bPre * r0f5d5);
-                                        gPre = (int)(g2 * (1 - r0f5d5) + gPre * r0f5d5);
-                                        rPre = (int)(r2 * (1 - r0f5d5) + rPre * r0f5d5);
-                                        aPre = (int)(a2 * (1 - r0f5d5) + aPre * r0f5d5);
+                                        bPre = (int)(b2 * (1 - r0fMiddle) + bPre * r0fMiddle);
+                                        gPre = (int)(g2 * (1 - r0fMiddle) + gPre * r0fMiddle);
+                                        rPre = (int)(r2 * (1 - r0fMiddle) + rPre * r0fMiddle);
+                                        aPre = (int)(a2 * (1 - r0fMiddle) + aPre * r0fMiddle);
                                     }
                                 }
                                 
@@ -547,10 +547,10 @@ namespace highlightv2Effect
                                         (u <= -v - halfWidth && u > -v + width) ||
                                         (v <= -u + halfWidth && v >= -u - halfWidth))
                                     {
-                                        bPre = (int)(b3 * (1 - r0f5d5) + bPre * r0f5d5);
-                                        gPre = (int)(g3 * (1 - r0f5d5) + gPre * r0f5d5);
-                                        rPre = (int)(r3 * (1 - r0f5d5) + rPre * r0f5d5);
-                                        aPre = (int)(a3 * (1 - r0f5d5) + aPre * r0f5d5);
+                                        bPre = (int)(b3 * (1 - r0fMiddle) + bPre * r0fMiddle);
+                                        gPre = (int)(g3 * (1 - r0fMiddle) + gPre * r0fMiddle);
+                                        rPre = (int)(r3 * (1 - r0fMiddle) + rPre * r0fMiddle);
+                                        aPre = (int)(a3 * (1 - r0fMiddle) + aPre * r0fMiddle);
                                     }
                                 }
                                 
@@ -561,10 +561,10 @@ namespace highlightv2Effect
                                     if (u <= width && u >= -width ||
                                         v <= width && v > -width)
                                     {
-                                        bPre = (int)(b2 * (1 - r0f4) + bPre * r0f4);
-                                        gPre = (int)(g2 * (1 - r0f4) + gPre * r0f4);
-                                        rPre = (int)(r2 * (1 - r0f4) + rPre * r0f4);
-                                        aPre = (int)(a2 * (1 - r0f4) + aPre * r0f4);
+                                        bPre = (int)(b2 * (1 - r0fOuter) + bPre * r0fOuter);
+                                        gPre = (int)(g2 * (1 - r0fOuter) + gPre * r0fOuter);
+                                        rPre = (int)(r2 * (1 - r0fOuter) + rPre * r0fOuter);
+                                        aPre = (int)(a2 * (1 - r0fOuter) + aPre * r0fOuter);
                                     }
                                 }
                                 
@@ -573,10 +573,10 @@ namespace highlightv2Effect
                                     if (u <= halfWidth && u >= -halfWidth ||
                                         v <= halfWidth && v > -halfWidth)
                                     {
-                                        bPre = (int)(b3 * (1 - r0f4) + bPre * r0f4);
-                                        gPre = (int)(g3 * (1 - r0f4) + gPre * r0f4);
-                                        rPre = (int)(r3 * (1 - r0f4) + rPre * r0f4);
-                                        aPre = (int)(a3 * (1 - r0f4) + aPre * r0f4);
+                                        bPre = (int)(b3 * (1 - r0fOuter) + bPre * r0fOuter);
+                                        gPre = (int)(g3 * (1 - r0fOuter) + gPre * r0fOuter);
+                                        rPre = (int)(r3 * (1 - r0fOuter) + rPre * r0fOuter);
+                                        aPre = (int)(a3 * (1 - r0fOuter) + aPre * r0fOuter);
                                     }
                                 }
                                 // Small central spot, about twice the line width in radius, drawn
@@ -603,11 +603,11 @@ namespace highlightv2Effect
                         {
                             // Average of the outer and middle radii. It is used only for the
                             // central spot's fade.
-                            int count10 = (radius3 + radius2) / 2;
+                            int ringMiddleRadius = (radius3 + radius2) / 2;
                             // Without the 0.001 a pixel at r = 0 would have a weight of exactly 0.
-                            // If count10 is 0 the double division gives infinity or NaN rather
+                            // If ringMiddleRadius is 0 the double division gives infinity or NaN rather
                             // than throwing.
-                            double radiusStep1 = (double)r / (count10) + 0.001;
+                            double radiusStep1 = (double)r / (ringMiddleRadius) + 0.001;
 
                             if (r <= radius1)
                             {
@@ -622,13 +622,13 @@ namespace highlightv2Effect
                                         // Rainbow offsets: a sine of r0f times 128 is added to the
                                         // tint channel, so each channel swings about ±128 around
                                         // the tint as r moves out by one radius1.
-                                        int rmod = (int)(Math.Sin(r0f * fulltheta + threetheta) * 128) + b2;
+                                        int bmod = (int)(Math.Sin(r0f * fulltheta + thirdtheta) * 128) + b2;
                                         int gmod = (int)(Math.Sin(r0f * fulltheta + 0.0) * 128) + g2;
-                                        int bmod = (int)(Math.Sin(r0f * fulltheta + twothirds) * 128) + r2;
+                                        int rmod = (int)(Math.Sin(r0f * fulltheta + twothirds) * 128) + r2;
 
-                                        b5 = (int)(b3 * (1 - r0f) + rmod * r0f);
+                                        b5 = (int)(b3 * (1 - r0f) + bmod * r0f);
                                         g5 = (int)(g3 * (1 - r0f) + gmod * r0f);
-                                        r5 = (int)(r3 * (1 - r0f) + bmod * r0f);
+                                        r5 = (int)(r3 * (1 - r0f) + rmod * r0f);
                                         a5 = a3;
                                         bPre = (int)(b5 * (1 - r0f) + b1 * r0f);                                        
                                         gPre = (int)(g5 * (1 - r0f) + g1 * r0f);
@@ -644,35 +644,35 @@ namespace highlightv2Effect
                             {
                                 rays = 19;
                                 barwidth = fulltheta / rays;
-                                rainbowspace = width * halftheta / 720;
+                                rainbowspace = width * quartertheta / 720;
                                 int radiusStep2 = radius3 - radius2;
                                 // Position across the ring, from -0.5 at radius2 to +0.5 at
                                 // radius3. Its cosine is 1 at the ring's middle and 0 at both
                                 // edges, which fades the ring in and out.
                                 double radiusStep3 = (double)(r - radius2 - radiusStep2 / 2) / radiusStep2;
-                                double cosiner = Math.Cos(radiusStep3 * Math.PI);
-                                double sineiner = 1.0 - cosiner;
+                                double cosine = Math.Cos(radiusStep3 * Math.PI);
+                                double oneMinusCosine = 1.0 - cosine;
 
                                 for (int count = 0; count < rays; count++)
                                 {
                                     if ((vOrient >= Math.Tan(count * barwidth - rainbowspace) && vOrient <= Math.Tan(count * barwidth + rainbowspace)) || (vOrientInv >= Math.Tan(count * barwidth - rainbowspace) && vOrientInv <= Math.Tan(count * barwidth + rainbowspace)))  //lines 
                                     {
                                         {
-                                            int rmod = (int)(Math.Sin(r0f * fulltheta + threetheta) * 128) + b2;
+                                            int bmod = (int)(Math.Sin(r0f * fulltheta + thirdtheta) * 128) + b2;
                                             int gmod = (int)(Math.Sin(r0f * fulltheta + 0.0) * 128) + g2;
-                                            int bmod = (int)(Math.Sin(r0f * fulltheta + twothirds) * 128) + r2;
+                                            int rmod = (int)(Math.Sin(r0f * fulltheta + twothirds) * 128) + r2;
 
-                                            b5 = (int)(b3 * (1 - r0f5d5) + rmod * r0f5d5);
-                                            g5 = (int)(g3 * (1 - r0f5d5) + gmod * r0f5d5);
-                                            r5 = (int)(r3 * (1 - r0f5d5) + bmod * r0f5d5);
+                                            b5 = (int)(b3 * (1 - r0fMiddle) + bmod * r0fMiddle);
+                                            g5 = (int)(g3 * (1 - r0fMiddle) + gmod * r0fMiddle);
+                                            r5 = (int)(r3 * (1 - r0fMiddle) + rmod * r0fMiddle);
                                             a5 = a3;
                                             // Only a sixth of the colour is applied: at the ring's
                                             // middle this is (b5 + 5 * b1) / 6. Integer division
                                             // truncates the source part.
-                                            bPre = (int)((b5 * cosiner + b1 * sineiner) / 6) + b1 * 5 / 6;
-                                            gPre = (int)((g5 * cosiner + g1 * sineiner) / 6) + g1 * 5 / 6;
-                                            rPre = (int)((r5 * cosiner + r1 * sineiner) / 6) + r1 * 5 / 6;
-                                            aPre = (int)((a5 * cosiner + a1 * sineiner) / 6) + a1 * 5 / 6;
+                                            bPre = (int)((b5 * cosine + b1 * oneMinusCosine) / 6) + b1 * 5 / 6;
+                                            gPre = (int)((g5 * cosine + g1 * oneMinusCosine) / 6) + g1 * 5 / 6;
+                                            rPre = (int)((r5 * cosine + r1 * oneMinusCosine) / 6) + r1 * 5 / 6;
+                                            aPre = (int)((a5 * cosine + a1 * oneMinusCosine) / 6) + a1 * 5 / 6;
                                         }
                                     }
                                 }
@@ -685,14 +685,14 @@ namespace highlightv2Effect
                                     (u <= -v - width && u > -v + width) ||
                                     (v <= -u + width && v >= -u - width))
                                 {
-                                    b5 = (int)(b3 * (1 - r0f5d5) + b2 * r0f5d5);
-                                    g5 = (int)(g3 * (1 - r0f5d5) + g2 * r0f5d5);
-                                    r5 = (int)(r3 * (1 - r0f5d5) + r2 * r0f5d5);
-                                    a5 = (int)(a3 * (1 - r0f5d5) + a2 * r0f5d5);
-                                    bPre = (int)(b5 * (1 - r0f5d5) + b1 * r0f5d5);
-                                    gPre = (int)(g5 * (1 - r0f5d5) + g1 * r0f5d5);
-                                    rPre = (int)(r5 * (1 - r0f5d5) + r1 * r0f5d5);
-                                    aPre = (int)(a5 * (1 - r0f5d5) + a1 * r0f5d5);
+                                    b5 = (int)(b3 * (1 - r0fMiddle) + b2 * r0fMiddle);
+                                    g5 = (int)(g3 * (1 - r0fMiddle) + g2 * r0fMiddle);
+                                    r5 = (int)(r3 * (1 - r0fMiddle) + r2 * r0fMiddle);
+                                    a5 = (int)(a3 * (1 - r0fMiddle) + a2 * r0fMiddle);
+                                    bPre = (int)(b5 * (1 - r0fMiddle) + b1 * r0fMiddle);
+                                    gPre = (int)(g5 * (1 - r0fMiddle) + g1 * r0fMiddle);
+                                    rPre = (int)(r5 * (1 - r0fMiddle) + r1 * r0fMiddle);
+                                    aPre = (int)(a5 * (1 - r0fMiddle) + a1 * r0fMiddle);
                                 }
                             }
                             
@@ -706,14 +706,14 @@ namespace highlightv2Effect
                                     (u <= -width && u >= width) ||
                                     (v <= width && v >= -width))
                                 {
-                                    b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                    g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                    r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                    a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
-                                    bPre = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                    gPre = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                    rPre = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                    aPre = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                    b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                    g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                    r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                    a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
+                                    bPre = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                    gPre = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                    rPre = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                    aPre = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                 }
                             }
                             // Central spot with a radius of 3.5 times the line width. It is drawn
@@ -740,15 +740,15 @@ namespace highlightv2Effect
                             // sit on.
                             if (r <= radius3)
                             {
-                                b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                bPre = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                gPre = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                rPre = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                aPre = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                bPre = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                gPre = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                rPre = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                aPre = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                             }
                             
                             if (r <= radius2)
@@ -762,20 +762,20 @@ namespace highlightv2Effect
                                     {
                                         if ((vOrient >= Math.Tan(count * barwidth - rainbowspace) && vOrient <= Math.Tan(count * barwidth + rainbowspace)) || (vOrientInv >= Math.Tan(count * barwidth - rainbowspace) && vOrientInv <= Math.Tan(count * barwidth + rainbowspace)))  //lines 
                                         {
-                                            b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                            g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                            r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                            a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                            b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                            g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                            r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                            a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
      
-                                            b6 = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                            g6 = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                            r6 = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                            a6 = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                            b6 = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                            g6 = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                            r6 = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                            a6 = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                             
-                                            bPre = (int)(b5 * (1 - r0f5d5) + b6 * r0f5d5);
-                                            gPre = (int)(g5 * (1 - r0f5d5) + g6 * r0f5d5);
-                                            rPre = (int)(r5 * (1 - r0f5d5) + r6 * r0f5d5);
-                                            aPre = (int)(a5 * (1 - r0f5d5) + a6 * r0f5d5);
+                                            bPre = (int)(b5 * (1 - r0fMiddle) + b6 * r0fMiddle);
+                                            gPre = (int)(g5 * (1 - r0fMiddle) + g6 * r0fMiddle);
+                                            rPre = (int)(r5 * (1 - r0fMiddle) + r6 * r0fMiddle);
+                                            aPre = (int)(a5 * (1 - r0fMiddle) + a6 * r0fMiddle);
                                         }
                                     }
                                 }
@@ -794,20 +794,20 @@ namespace highlightv2Effect
                                 {
                                     if ((vOrient >= Math.Tan(count * barwidth + rotate - rainbowspace) && vOrient <= Math.Tan(count * barwidth + rotate + rainbowspace)) || (vOrientInv >= Math.Tan(count * barwidth - rotate - rainbowspace) && vOrientInv <= Math.Tan(count * barwidth - rotate + rainbowspace)))  //lines 
                                     {
-                                        b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                        g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                        r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                        a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                        b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                        g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                        r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                        a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                        b6 = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                        g6 = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                        r6 = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                        a6 = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                        b6 = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                        g6 = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                        r6 = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                        a6 = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                         
-                                        bPre = (int)(b5 * (1 - r0f5d5) + b6 * r0f5d5);
-                                        gPre = (int)(g5 * (1 - r0f5d5) + g6 * r0f5d5);
-                                        rPre = (int)(r5 * (1 - r0f5d5) + r6 * r0f5d5);
-                                        aPre = (int)(a5 * (1 - r0f5d5) + a6 * r0f5d5);
+                                        bPre = (int)(b5 * (1 - r0fMiddle) + b6 * r0fMiddle);
+                                        gPre = (int)(g5 * (1 - r0fMiddle) + g6 * r0fMiddle);
+                                        rPre = (int)(r5 * (1 - r0fMiddle) + r6 * r0fMiddle);
+                                        aPre = (int)(a5 * (1 - r0fMiddle) + a6 * r0fMiddle);
                                     }
                                 }
                             }
@@ -816,15 +816,15 @@ namespace highlightv2Effect
                             // already drawn rather than over the source.
                             if (r <= radius1 / 2)
                             {
-                                    b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                    g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                    r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                    a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                    b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                    g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                    r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                    a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                    b6 = (int)(b5 * (1 - r0f4) + bPre * r0f4);
-                                    g6 = (int)(g5 * (1 - r0f4) + gPre * r0f4);
-                                    r6 = (int)(r5 * (1 - r0f4) + rPre * r0f4);
-                                    a6 = (int)(a5 * (1 - r0f4) + aPre * r0f4);
+                                    b6 = (int)(b5 * (1 - r0fOuter) + bPre * r0fOuter);
+                                    g6 = (int)(g5 * (1 - r0fOuter) + gPre * r0fOuter);
+                                    r6 = (int)(r5 * (1 - r0fOuter) + rPre * r0fOuter);
+                                    a6 = (int)(a5 * (1 - r0fOuter) + aPre * r0fOuter);
                                     
                                     bPre = (int)(b5 * (1 - radiusStep2) + b6 * radiusStep2);
                                     gPre = (int)(g5 * (1 - radiusStep2) + g6 * radiusStep2);
@@ -840,32 +840,32 @@ namespace highlightv2Effect
                         case 3:
                         {
                             // Spines get wider toward the centre: the band half-width is radius1 *
-                            // width / r. With radius1 = 28, width = 2 and r = 7, that is 8 px. rm
+                            // width / r. With radius1 = 28, width = 2 and r = 7, that is 8 px. rAtLeast1
                             // is clamped to 1 so that r = 0 does not divide by zero.
                             if (r <= radius1)
                             {
-                                int rm = r;
-                                if (rm == 0)
+                                int rAtLeast1 = r;
+                                if (rAtLeast1 == 0)
                                 {
-                                    rm = 1;
+                                    rAtLeast1 = 1;
                                 }
-                                int width1 = (int)(radius1 * width / rm);
-                                int width2 = (int)(radius1 * width * 2.0 / rm);
+                                int width1 = (int)(radius1 * width / rAtLeast1);
+                                int width2 = (int)(radius1 * width * 2.0 / rAtLeast1);
                                 
                                 // Slopes for spines at 15 degrees, 45 degrees and 75 degrees,
                                 // mirrored by negating u. The 75-degree spine uses twice the
                                 // width.
                                 double angle1 = twelftheta / 2;
-                                double theta90cw = Math.Tan(angle1); 
-                                double theta45 = Math.Tan(halfhalftheta);
-                                double angle2 = twelftheta + halfhalftheta;
-                                double theta90ccw = Math.Tan(angle2);
-                                if ((v >= theta90cw * u - width1 && v <= theta90cw * u + width1) ||     //cw
-                                    (v >= theta45 * u - width1 && v <= theta45 * u + width1) ||    //cw
-                                    (v >= theta90ccw * u - width2 && v <= theta90ccw * u + width2) ||  //ccw
-                                    (v >= theta90cw * -u - width1 && v <= theta90cw * -u + width1) ||     //cw-negative
-                                    (v >= theta45 * -u - width1 && v <= theta45 * -u + width1) ||    //cw-negative
-                                    (v >= theta90ccw * -u - width2 && v <= theta90ccw * -u + width2))  //ccw-negative
+                                double slope15 = Math.Tan(angle1); 
+                                double slope45 = Math.Tan(eighththeta);
+                                double angle2 = twelftheta + eighththeta;
+                                double slope75 = Math.Tan(angle2);
+                                if ((v >= slope15 * u - width1 && v <= slope15 * u + width1) ||     //cw
+                                    (v >= slope45 * u - width1 && v <= slope45 * u + width1) ||    //cw
+                                    (v >= slope75 * u - width2 && v <= slope75 * u + width2) ||  //ccw
+                                    (v >= slope15 * -u - width1 && v <= slope15 * -u + width1) ||     //cw-negative
+                                    (v >= slope45 * -u - width1 && v <= slope45 * -u + width1) ||    //cw-negative
+                                    (v >= slope75 * -u - width2 && v <= slope75 * -u + width2))  //ccw-negative
                                 {
                                     b5 = (int)(b3 * (1 - r0f) + b2 * r0f);
                                     g5 = (int)(g3 * (1 - r0f) + g2 * r0f);
@@ -881,12 +881,12 @@ namespace highlightv2Effect
                             
                             if (r <= radius2)
                             {
-                                int rm1 = r;
-                                if (rm1 == 0)
+                                int rAtLeast1 = r;
+                                if (rAtLeast1 == 0)
                                 {
-                                    rm1 = 1;
+                                    rAtLeast1 = 1;
                                 }
-                                int width3 = (int)(radius2 * width / rm1);
+                                int width3 = (int)(radius2 * width / rAtLeast1);
                                 
                                 // Spines at ±30 degrees and along the v axis, widening toward the
                                 // centre in the same way as above.
@@ -894,27 +894,27 @@ namespace highlightv2Effect
                                     (v >= ts * -u - width3 && v <= ts * -u + width3) || 
                                     ((u >= -width3 && u <= width3))) //lines y = ax
                                 {
-                                    b5 = (int)(b3 * (1 - r0f5d5) + b2 * r0f5d5);
-                                    g5 = (int)(g3 * (1 - r0f5d5) + g2 * r0f5d5);
-                                    r5 = (int)(r3 * (1 - r0f5d5) + r2 * r0f5d5);
-                                    a5 = (int)(a3 * (1 - r0f5d5) + a2 * r0f5d5);
+                                    b5 = (int)(b3 * (1 - r0fMiddle) + b2 * r0fMiddle);
+                                    g5 = (int)(g3 * (1 - r0fMiddle) + g2 * r0fMiddle);
+                                    r5 = (int)(r3 * (1 - r0fMiddle) + r2 * r0fMiddle);
+                                    a5 = (int)(a3 * (1 - r0fMiddle) + a2 * r0fMiddle);
                                 
-                                    bPre = (int)(b5 * (1 - r0f5d5) + b1 * r0f5d5);
-                                    gPre = (int)(g5 * (1 - r0f5d5) + g1 * r0f5d5);
-                                    rPre = (int)(r5 * (1 - r0f5d5) + r1 * r0f5d5);
-                                    aPre = (int)(a5 * (1 - r0f5d5) + a1 * r0f5d5);
+                                    bPre = (int)(b5 * (1 - r0fMiddle) + b1 * r0fMiddle);
+                                    gPre = (int)(g5 * (1 - r0fMiddle) + g1 * r0fMiddle);
+                                    rPre = (int)(r5 * (1 - r0fMiddle) + r1 * r0fMiddle);
+                                    aPre = (int)(a5 * (1 - r0fMiddle) + a1 * r0fMiddle);
                                 }
                             }
                             
                             if (r <= radius3)
                             {
-                                int rm1 = r;
-                                if (rm1 == 0)
+                                int rAtLeast1 = r;
+                                if (rAtLeast1 == 0)
                                 {
-                                    rm1 = 1;
+                                    rAtLeast1 = 1;
                                 }
-                                int width3 = (int)(radius3 * width / rm1);    
-                                int width5 = (int)(radius3 * halfWidth / rm1);   
+                                int width3 = (int)(radius3 * width / rAtLeast1);    
+                                int width5 = (int)(radius3 * halfWidth / rAtLeast1);   
                                 
                                 // Spines at ±60 degrees and along the u axis, which is half as
                                 // wide. Together with the layer above this makes 12 spines out to
@@ -923,15 +923,15 @@ namespace highlightv2Effect
                                     (v >= td * -u - width3 && v <= td * -u + width3) || 
                                     ((v >= -width5 && v <= width5)))  //lines y = ax
                                 {
-                                    b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                    g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                    r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                    a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                    b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                    g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                    r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                    a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
                                 
-                                    bPre = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                    gPre = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                    rPre = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                    aPre = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                    bPre = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                    gPre = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                    rPre = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                    aPre = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                 }
                             }
                             
@@ -943,32 +943,32 @@ namespace highlightv2Effect
                         case 4:
                         {
                             // r > 0 already excludes the centre, so the clamp below never changes
-                            // rmz.
+                            // rAtLeast1.
                             if (r <= radius3 && r > 0)
                             {
-                                int rmz = r;
-                                if (rmz == 0)
+                                int rAtLeast1 = r;
+                                if (rAtLeast1 == 0)
                                 {
-                                    rmz = 1;
+                                    rAtLeast1 = 1;
                                 }
                                 // Integer r / 2 makes the width swell in the middle of the range
                                 // and fall to 0 at radius3. With radius3 = 84, width = 2 and r =
                                 // 40: 44 * 2 * 20 / 40 = 44.
-                                int width1 = (int)((radius3 - r) * width * (r / 2) / rmz);
+                                int width1 = (int)((radius3 - r) * width * (r / 2) / rAtLeast1);
                                 
                                 if ((v >= ts * u - width1 && v <= ts * u + width1) ||
                                     (v >= ts * -u - width1 && v <= ts * -u + width1) || 
                                     ((u >= -width1 && u <= width1)))  //lines y = ax
                                 {
-                                    b5 = (int)(b3 * (1 - r0fS) + b2 * r0fS);
-                                    g5 = (int)(g3 * (1 - r0fMsr) + g2 * r0fMsr);
-                                    r5 = (int)(r3 * (1 - r0fSr) + r2 * r0fSr);
-                                    a5 = (int)(a3 * (1 - r0fSr) + a2 * r0fSr);
+                                    b5 = (int)(b3 * (1 - r0fSinB) + b2 * r0fSinB);
+                                    g5 = (int)(g3 * (1 - r0fSinG) + g2 * r0fSinG);
+                                    r5 = (int)(r3 * (1 - r0fSinR) + r2 * r0fSinR);
+                                    a5 = (int)(a3 * (1 - r0fSinR) + a2 * r0fSinR);
                                 
-                                    bPre = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                    gPre = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                    rPre = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                    aPre = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                    bPre = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                    gPre = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                    rPre = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                    aPre = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                 }
                             }
                             
@@ -985,10 +985,10 @@ namespace highlightv2Effect
                                         (r > 0 && vOrientInv >= Math.Tan(count * barwidth - rainbowspace) && vOrientInv <= Math.Tan(count * barwidth + rainbowspace)))   //lines x = ay
                                     
                                     {
-                                        b5 = (int)(b3 * (1 - r0fS) + b2 * r0fS);
-                                        g5 = (int)(g3 * (1 - r0fMsr) + g2 * r0fMsr);
-                                        r5 = (int)(r3 * (1 - r0fSr) + r2 * r0fSr);
-                                        a5 = (int)(a3 * (1 - r0fSr) + a2 * r0fSr);
+                                        b5 = (int)(b3 * (1 - r0fSinB) + b2 * r0fSinB);
+                                        g5 = (int)(g3 * (1 - r0fSinG) + g2 * r0fSinG);
+                                        r5 = (int)(r3 * (1 - r0fSinR) + r2 * r0fSinR);
+                                        a5 = (int)(a3 * (1 - r0fSinR) + a2 * r0fSinR);
                                 
                                         // Weights of 0.5 and 1.5 do not add up to 1, so the source
                                         // can be brightened beyond 255. The final clamp keeps the
@@ -1005,27 +1005,27 @@ namespace highlightv2Effect
                             {
                                 // Integer scale that grows with r squared, clamped to at least 1,
                                 // which narrows the spokes quickly as r grows.
-                                int rmz1 = (int)(r * r / ((width + 1) * radius0));
-                                if (rmz1 == 0)
+                                int rScale = (int)(r * r / ((width + 1) * radius0));
+                                if (rScale == 0)
                                 {
-                                    rmz1 = 1;
+                                    rScale = 1;
                                 }
-                                int width2 = (int)((radius2 * width - r) / rmz1);
+                                int width2 = (int)((radius2 * width - r) / rScale);
                                 if ((v >= ts * u - width2 && v <= ts * u + width2) ||
                                     (v >= ts * -u - width2 && v <= ts * -u + width2) || 
                                     ((u >= -width2 && u <= width2)))  //lines y = ax
                                 {
-                                    b5 = (int)(b3 * (1 - r0fS) + b2 * r0fS);
-                                    g5 = (int)(g3 * (1 - r0fMsr) + g2 * r0fMsr);
-                                    r5 = (int)(r3 * (1 - r0fSr) + r2 * r0fSr);
+                                    b5 = (int)(b3 * (1 - r0fSinB) + b2 * r0fSinB);
+                                    g5 = (int)(g3 * (1 - r0fSinG) + g2 * r0fSinG);
+                                    r5 = (int)(r3 * (1 - r0fSinR) + r2 * r0fSinR);
                                     a5 = a3;
                                 
                                     // Weights of 0.8 and 1.2 likewise favour the source and rely
                                     // on the final clamp.
-                                    bPre = (int)(b5 * (1 - r0f5d5) * 0.8 + b1 * r0f5d5 * 1.2);
-                                    gPre = (int)(g5 * (1 - r0f5d5) * 0.8 + g1 * r0f5d5 * 1.2);
-                                    rPre = (int)(r5 * (1 - r0f5d5) * 0.8 + r1 * r0f5d5 * 1.2);
-                                    aPre = (int)(a5 * (1 - r0f5d5) + a1 * r0f5d5);
+                                    bPre = (int)(b5 * (1 - r0fMiddle) * 0.8 + b1 * r0fMiddle * 1.2);
+                                    gPre = (int)(g5 * (1 - r0fMiddle) * 0.8 + g1 * r0fMiddle * 1.2);
+                                    rPre = (int)(r5 * (1 - r0fMiddle) * 0.8 + r1 * r0fMiddle * 1.2);
+                                    aPre = (int)(a5 * (1 - r0fMiddle) + a1 * r0fMiddle);
                                 }
                             }
                             
@@ -1139,15 +1139,15 @@ namespace highlightv2Effect
                                         
                                         {
 
-                                            b5 = (int)(b3 * (1 - r0fS) + b2 * r0fS);
-                                            g5 = (int)(g3 * (1 - r0fMsr) + g2 * r0fMsr);
-                                            r5 = (int)(r3 * (1 - r0fSr) + r2 * r0fSr);
+                                            b5 = (int)(b3 * (1 - r0fSinB) + b2 * r0fSinB);
+                                            g5 = (int)(g3 * (1 - r0fSinG) + g2 * r0fSinG);
+                                            r5 = (int)(r3 * (1 - r0fSinR) + r2 * r0fSinR);
                                             a5 = a3;
 
-                                            bPre = (int)(b5 * (1 - r0f5d5) + b1 * r0f5d5);
-                                            gPre = (int)(g5 * (1 - r0f5d5) + g1 * r0f5d5);
-                                            rPre = (int)(r5 * (1 - r0f5d5) + r1 * r0f5d5);
-                                            aPre = (int)(a5 * (1 - r0f5d5) + a1 * r0f5d5);
+                                            bPre = (int)(b5 * (1 - r0fMiddle) + b1 * r0fMiddle);
+                                            gPre = (int)(g5 * (1 - r0fMiddle) + g1 * r0fMiddle);
+                                            rPre = (int)(r5 * (1 - r0fMiddle) + r1 * r0fMiddle);
+                                            aPre = (int)(a5 * (1 - r0fMiddle) + a1 * r0fMiddle);
                                         }
                                     }
                                 }
@@ -1163,20 +1163,20 @@ namespace highlightv2Effect
 
                                     // 0 on the arm's centre line and 1 at its edge, so the arm
                                     // fades into the source sideways.
-                                    double line = Math.Abs((vOrientInv1 - halftheta * count) / rainbowspaceS);
+                                    double line = Math.Abs((vOrientInv1 - quartertheta * count) / rainbowspaceS);
 
-                                    if (r <= radius3 && vOrientInv1 >= count * halftheta - rainbowspaceS && vOrientInv1 <= count * halftheta + rainbowspaceS)
+                                    if (r <= radius3 && vOrientInv1 >= count * quartertheta - rainbowspaceS && vOrientInv1 <= count * quartertheta + rainbowspaceS)
                                     {
                                         {
-                                            b5 = (int)(b3 * (1 - r0fS) + b2 * r0fS);
-                                            g5 = (int)(g3 * (1 - r0fMsr) + g2 * r0fMsr);
-                                            r5 = (int)(r3 * (1 - r0fSr) + r2 * r0fSr);
-                                            a5 = (int)(a3 * (1 - r0fSr) + a2 * r0fSr);
+                                            b5 = (int)(b3 * (1 - r0fSinB) + b2 * r0fSinB);
+                                            g5 = (int)(g3 * (1 - r0fSinG) + g2 * r0fSinG);
+                                            r5 = (int)(r3 * (1 - r0fSinR) + r2 * r0fSinR);
+                                            a5 = (int)(a3 * (1 - r0fSinR) + a2 * r0fSinR);
 
-                                            b6 = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                            g6 = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                            r6 = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                            a6 = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                            b6 = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                            g6 = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                            r6 = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                            a6 = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                             
                                             bPre = (int)(b1 * line + b6 * (1 - line));
                                             gPre = (int)(g1 * line + g6 * (1 - line));
@@ -1199,13 +1199,13 @@ namespace highlightv2Effect
                             {
                                 if (radius3 < radius1)
                                 {
-                                    r0f4 = r0f; 
+                                    r0fOuter = r0f; 
                                 }
                                 
-                                b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
                                 
                                 bPre = (int)(b5 * (1 - r0f) + b1 * r0f);
                                 gPre = (int)(g5 * (1 - r0f) + g1 * r0f);
@@ -1215,7 +1215,7 @@ namespace highlightv2Effect
                             
                             if (r <= radius3)
                             {
-                                rainbowspace = thirtysixththeta * width;
+                                rainbowspace = seventysecondtheta * width;
                                 if ((v >= Math.Tan(twelftheta - rainbowspace) * u && v <= Math.Tan(twelftheta + rainbowspace) * u) || 
                                     (-v <= Math.Tan(twelftheta - rainbowspace) * u && -v >= Math.Tan(twelftheta + rainbowspace) * u) ||
                                     (v >= Math.Tan(-twelftheta - rainbowspace) * u && v <= Math.Tan(-twelftheta + rainbowspace) * u) || 
@@ -1223,15 +1223,15 @@ namespace highlightv2Effect
                                     (u >= Math.Tan(-rainbowspace) * v && u <= Math.Tan(rainbowspace) * v) || 
                                     (-u <= Math.Tan(-rainbowspace) * v && -u >= Math.Tan(rainbowspace) * v))
                                 {
-                                    b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                    g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                    r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                    a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                    b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                    g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                    r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                    a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                    bPre = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                    gPre = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                    rPre = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                    aPre = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                    bPre = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                    gPre = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                    rPre = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                    aPre = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                 }
                             }
                             
@@ -1271,15 +1271,15 @@ namespace highlightv2Effect
                                     // spokes.
                                     if ((vOrient >= Math.Tan(count * barwidth - rainbowspace) && vOrient <= Math.Tan(count * barwidth + rainbowspace)))  //lines 
                                     {
-                                        b5 = (int)(b3 * (1 - r0f5d5) + b2 * r0f5d5);
-                                        g5 = (int)(g3 * (1 - r0f5d5) + g2 * r0f5d5);
-                                        r5 = (int)(r3 * (1 - r0f5d5) + r2 * r0f5d5);
-                                        a5 = (int)(a3 * (1 - r0f5d5) + a2 * r0f5d5);
+                                        b5 = (int)(b3 * (1 - r0fMiddle) + b2 * r0fMiddle);
+                                        g5 = (int)(g3 * (1 - r0fMiddle) + g2 * r0fMiddle);
+                                        r5 = (int)(r3 * (1 - r0fMiddle) + r2 * r0fMiddle);
+                                        a5 = (int)(a3 * (1 - r0fMiddle) + a2 * r0fMiddle);
                                         
-                                        bPre = (int)(b5 * (1 - r0f5d5) + bPre * r0f5d5);
-                                        gPre = (int)(g5 * (1 - r0f5d5) + gPre * r0f5d5);
-                                        rPre = (int)(r5 * (1 - r0f5d5) + rPre * r0f5d5);
-                                        aPre = (int)(a5 * (1 - r0f5d5) + aPre * r0f5d5);
+                                        bPre = (int)(b5 * (1 - r0fMiddle) + bPre * r0fMiddle);
+                                        gPre = (int)(g5 * (1 - r0fMiddle) + gPre * r0fMiddle);
+                                        rPre = (int)(r5 * (1 - r0fMiddle) + rPre * r0fMiddle);
+                                        aPre = (int)(a5 * (1 - r0fMiddle) + aPre * r0fMiddle);
                                     }
                                 }
                             }
@@ -1314,15 +1314,15 @@ namespace highlightv2Effect
                                 if (r <= radius3 && vOrientInv1 >= count * sixththeta + twelftheta - rainbowspaceS && vOrientInv1 <= count * sixththeta + twelftheta + rainbowspaceS)
                                 
                                 {
-                                        b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                        g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                        r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                        a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                        b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                        g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                        r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                        a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                        b6 = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                        g6 = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                        r6 = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                        a6 = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                        b6 = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                        g6 = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                        r6 = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                        a6 = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                         
                                         bPre = (int)(b1 * line2 + b6 * (1 - line2));
                                         gPre = (int)(g1 * line2 + g6 * (1 - line2));
@@ -1332,15 +1332,15 @@ namespace highlightv2Effect
                                 if (r <= radius2 && vOrientInv1 >= count * sixththeta + twelftheta - rainbowspaceH && vOrientInv1 <= count * sixththeta + twelftheta + rainbowspaceH)
                                 
                                 {   
-                                        b5 = (int)(b3 * (1 - r0f5d5) + b2 * r0f5d5);
-                                        g5 = (int)(g3 * (1 - r0f5d5) + g2 * r0f5d5);
-                                        r5 = (int)(r3 * (1 - r0f5d5) + r2 * r0f5d5);
-                                        a5 = (int)(a3 * (1 - r0f5d5) + a2 * r0f5d5);
+                                        b5 = (int)(b3 * (1 - r0fMiddle) + b2 * r0fMiddle);
+                                        g5 = (int)(g3 * (1 - r0fMiddle) + g2 * r0fMiddle);
+                                        r5 = (int)(r3 * (1 - r0fMiddle) + r2 * r0fMiddle);
+                                        a5 = (int)(a3 * (1 - r0fMiddle) + a2 * r0fMiddle);
 
-                                        b6 = (int)(b5 * (1 - r0f5d5) + bPre * r0f5d5);
-                                        g6 = (int)(g5 * (1 - r0f5d5) + gPre * r0f5d5);
-                                        r6 = (int)(r5 * (1 - r0f5d5) + rPre * r0f5d5);
-                                        a6 = (int)(a5 * (1 - r0f5d5) + aPre * r0f5d5);
+                                        b6 = (int)(b5 * (1 - r0fMiddle) + bPre * r0fMiddle);
+                                        g6 = (int)(g5 * (1 - r0fMiddle) + gPre * r0fMiddle);
+                                        r6 = (int)(r5 * (1 - r0fMiddle) + rPre * r0fMiddle);
+                                        a6 = (int)(a5 * (1 - r0fMiddle) + aPre * r0fMiddle);
 
                                         bPre = (int)(bPre * line1 + b6 * (1 - line1));
                                         gPre = (int)(gPre * line1 + g6 * (1 - line1));
@@ -1396,20 +1396,20 @@ namespace highlightv2Effect
                             {
                                 double vOrientInv1 = Math.Atan2(v, Math.Abs(u)); 
                                 rainbowspace = width * Math.PI / 180;
-                                double line = Math.Abs((vOrientInv1 - eighteenth - fifththeta * count) / rainbowspace);
+                                double line = Math.Abs((vOrientInv1 - twentieththeta - fifththeta * count) / rainbowspace);
 
-                                if (r <= radius3 && vOrientInv1 >= count * fifththeta + eighteenth - rainbowspace && vOrientInv1 <= count * fifththeta + eighteenth + rainbowspace)
+                                if (r <= radius3 && vOrientInv1 >= count * fifththeta + twentieththeta - rainbowspace && vOrientInv1 <= count * fifththeta + twentieththeta + rainbowspace)
                                 
                                 {       
-                                        b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                        g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                        r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                        a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                        b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                        g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                        r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                        a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                        b6 = (int)(b5 * (1 - r0f4) + b1 * r0f4);
-                                        g6 = (int)(g5 * (1 - r0f4) + g1 * r0f4);
-                                        r6 = (int)(r5 * (1 - r0f4) + r1 * r0f4);
-                                        a6 = (int)(a5 * (1 - r0f4) + a1 * r0f4);
+                                        b6 = (int)(b5 * (1 - r0fOuter) + b1 * r0fOuter);
+                                        g6 = (int)(g5 * (1 - r0fOuter) + g1 * r0fOuter);
+                                        r6 = (int)(r5 * (1 - r0fOuter) + r1 * r0fOuter);
+                                        a6 = (int)(a5 * (1 - r0fOuter) + a1 * r0fOuter);
                                         
                                         bPre = (int)(b1 * line + b6 * (1 - line));
                                         gPre = (int)(g1 * line + g6 * (1 - line));
@@ -1426,33 +1426,33 @@ namespace highlightv2Effect
                                     double vOrientInv1 = Math.Atan2(v, Math.Abs(u)); 
                                     rainbowspace = width * Math.PI / 9;
                                     // Band half-width narrows toward radius2, as the cube of (1 -
-                                    // r0f5d5) * rainbowspace, so the arms come to a point.
-                                    double noguh = (1 - r0f5d5) * rainbowspace;
-                                    double noguh3 = noguh * noguh * noguh;
-                                    double tootal = Math.Abs(vOrientInv1 - (count * fifththeta + eighteenth));
-                                    // This works out to 2 * noguh3, so deevider1 runs from 0 on
+                                    // r0fMiddle) * rainbowspace, so the arms come to a point.
+                                    double taper = (1 - r0fMiddle) * rainbowspace;
+                                    double armHalfWidth = taper * taper * taper;
+                                    double armOffset = Math.Abs(vOrientInv1 - (count * fifththeta + twentieththeta));
+                                    // This works out to 2 * armHalfWidth, so armFade runs from 0 on
                                     // the arm's centre line to 0.5 at its edge.
-                                    double deevider = tootal + noguh3 - (tootal - noguh3);
-                                    double deevider1 = tootal / deevider;
+                                    double divisor = armOffset + armHalfWidth - (armOffset - armHalfWidth);
+                                    double armFade = armOffset / divisor;
 
                                     {
-                                        if (vOrientInv1 >= count * fifththeta + eighteenth - noguh3 && vOrientInv1 <= count * fifththeta + eighteenth + noguh3)
+                                        if (vOrientInv1 >= count * fifththeta + twentieththeta - armHalfWidth && vOrientInv1 <= count * fifththeta + twentieththeta + armHalfWidth)
                                         
                                         {
-                                                b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                                g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                                r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                                a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                                b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                                g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                                r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                                a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
 
-                                                b6 = (int)(b5 * (1 - r0f5d5) + bPre * r0f5d5);
-                                                g6 = (int)(g5 * (1 - r0f5d5) + gPre * r0f5d5);
-                                                r6 = (int)(r5 * (1 - r0f5d5) + rPre * r0f5d5);
-                                                a6 = (int)(a5 * (1 - r0f5d5) + aPre * r0f5d5);
+                                                b6 = (int)(b5 * (1 - r0fMiddle) + bPre * r0fMiddle);
+                                                g6 = (int)(g5 * (1 - r0fMiddle) + gPre * r0fMiddle);
+                                                r6 = (int)(r5 * (1 - r0fMiddle) + rPre * r0fMiddle);
+                                                a6 = (int)(a5 * (1 - r0fMiddle) + aPre * r0fMiddle);
                                                 
-                                                bPre = (int)(b6 * (1 - deevider1) + bPre * deevider1);
-                                                gPre = (int)(g6 * (1 - deevider1) + gPre * deevider1);
-                                                rPre = (int)(r6 * (1 - deevider1) + rPre * deevider1);
-                                                aPre = (int)(a6 * (1 - deevider1) + aPre * deevider1);
+                                                bPre = (int)(b6 * (1 - armFade) + bPre * armFade);
+                                                gPre = (int)(g6 * (1 - armFade) + gPre * armFade);
+                                                rPre = (int)(r6 * (1 - armFade) + rPre * armFade);
+                                                aPre = (int)(a6 * (1 - armFade) + aPre * armFade);
                                         }
                                     }
                                 }
@@ -1465,13 +1465,13 @@ namespace highlightv2Effect
                             {
                                 if (radius3 < radius1)
                                 {
-                                    r0f4 = r0f;
+                                    r0fOuter = r0f;
                                 }
 
-                                b5 = (int)(b3 * (1 - r0f4) + b2 * r0f4);
-                                g5 = (int)(g3 * (1 - r0f4) + g2 * r0f4);
-                                r5 = (int)(r3 * (1 - r0f4) + r2 * r0f4);
-                                a5 = (int)(a3 * (1 - r0f4) + a2 * r0f4);
+                                b5 = (int)(b3 * (1 - r0fOuter) + b2 * r0fOuter);
+                                g5 = (int)(g3 * (1 - r0fOuter) + g2 * r0fOuter);
+                                r5 = (int)(r3 * (1 - r0fOuter) + r2 * r0fOuter);
+                                a5 = (int)(a3 * (1 - r0fOuter) + a2 * r0fOuter);
                                 
                                 bPre = (int)(b5 * (1 - r0f) + bPre * r0f);
                                 gPre = (int)(g5 * (1 - r0f) + gPre * r0f);
@@ -1494,29 +1494,29 @@ namespace highlightv2Effect
                             {
                                 rays = 31;
                                 barwidth = fulltheta / rays;
-                                rainbowspace = width * halftheta / 720;
+                                rainbowspace = width * quartertheta / 720;
                                 int rstep = radius3 - radius2;
                                 double rwstep = (double)(r - radius2 - rstep / 2) / rstep;
                                 double cosine = Math.Cos(rwstep * Math.PI);
-                                double sine12 = 1.0 - cosine;
+                                double oneMinusCosine = 1.0 - cosine;
                                 {
                                     for (int count = 0; count < rays; count++)
                                     {
                                         if ((vOrient >= Math.Tan(count * barwidth - rainbowspace) && vOrient <= Math.Tan(count * barwidth + rainbowspace)) || (vOrientInv >= Math.Tan(count * barwidth - rainbowspace) && vOrientInv <= Math.Tan(count * barwidth + rainbowspace)))  //lines 
                                         {
-                                            int rmod = (int)(Math.Sin(r0f * fulltheta + threetheta) * 128) + b2;
+                                            int bmod = (int)(Math.Sin(r0f * fulltheta + thirdtheta) * 128) + b2;
                                             int gmod = (int)(Math.Sin(r0f * fulltheta + 0.0) * 128) + g2;
-                                            int bmod = (int)(Math.Sin(r0f * fulltheta + twothirds) * 128) + r2;
+                                            int rmod = (int)(Math.Sin(r0f * fulltheta + twothirds) * 128) + r2;
 
-                                            b5 = (int)(b3 * (1 - r0f5d5) + rmod * r0f5d5);
-                                            g5 = (int)(g3 * (1 - r0f5d5) + gmod * r0f5d5);
-                                            r5 = (int)(r3 * (1 - r0f5d5) + bmod * r0f5d5);
+                                            b5 = (int)(b3 * (1 - r0fMiddle) + bmod * r0fMiddle);
+                                            g5 = (int)(g3 * (1 - r0fMiddle) + gmod * r0fMiddle);
+                                            r5 = (int)(r3 * (1 - r0fMiddle) + rmod * r0fMiddle);
                                             a5 = a3;
                                         
-                                            bPre = (int)((b5 * cosine + b1 * sine12));
-                                            gPre = (int)((g5 * cosine + g1 * sine12));
-                                            rPre = (int)((r5 * cosine + r1 * sine12));
-                                            aPre = (int)((a5 * cosine + a1 * sine12));
+                                            bPre = (int)((b5 * cosine + b1 * oneMinusCosine));
+                                            gPre = (int)((g5 * cosine + g1 * oneMinusCosine));
+                                            rPre = (int)((r5 * cosine + r1 * oneMinusCosine));
+                                            aPre = (int)((a5 * cosine + a1 * oneMinusCosine));
                                         }
                                     }
                                 }
