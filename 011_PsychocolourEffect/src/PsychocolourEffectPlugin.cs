@@ -106,7 +106,7 @@ namespace PsychocolourEffect
             // One full turn; ratios in 0..1 times this map a channel onto a whole sine period.
             double fullTurn = Math.PI * 2;
             // A third of a turn, so multiples 1, 2 and 3 offset the three channels evenly.
-            double nudge = Math.PI * 2 / 3;
+            double nudge = fullTurn / 3;
 
 			for (int y = rect.Top; y < rect.Bottom; y++) {
                 for (int x = rect.Left; x < rect.Right; x++) {
@@ -133,7 +133,7 @@ namespace PsychocolourEffect
 
 			        double sum = b + g + r;
 			        // Mean brightness in 0..1 for in-range channels: sum 765 gives 1.
-			        double sunshine = sum / 765;
+			        double brightness = sum / 765;
 
 			        double ratioB = b/255.0;
 			        double shiftb = ratioB * fullTurn;
@@ -160,9 +160,9 @@ namespace PsychocolourEffect
 					        double phase1 = 1 * nudge * mod;
 					        double phase2 = 2 * nudge * mod;
 					        double phase3 = 3 * nudge * mod;
-					        b = 128 + (int) (128 * (Math.Sin ((sunshine + phase1) * fullTurn)));
-					        g = 128 + (int) (128 * (Math.Sin ((sunshine + phase2) * fullTurn)));
-					        r = 128 + (int) (128 * (Math.Sin ((sunshine + phase3) * fullTurn)));
+					        b = 128 + (int) (128 * (Math.Sin ((brightness + phase1) * fullTurn)));
+					        g = 128 + (int) (128 * (Math.Sin ((brightness + phase2) * fullTurn)));
+					        r = 128 + (int) (128 * (Math.Sin ((brightness + phase3) * fullTurn)));
 					        break;
 
 				        case 2:
@@ -194,12 +194,12 @@ namespace PsychocolourEffect
 					        // Average of the three channels; each shift is mod times the channel's
 					        // distance from it.
 					        double average = sum / 3;
-					        double splt1 = average - b;
-					        shiftb = mod * splt1;
-					        double splt2 = average - g;
-					        shiftg = mod * splt2;
-					        double splt3 = average - r;
-					        shiftr = mod * splt3;
+					        double offsetB = average - b;
+					        shiftb = mod * offsetB;
+					        double offsetG = average - g;
+					        shiftg = mod * offsetG;
+					        double offsetR = average - r;
+					        shiftr = mod * offsetR;
 					        b = (int) (b + average * (Math.Sin(shiftb)));
 					        g = (int) (g + average * (Math.Sin(shiftg)));
 					        r = (int) (r + average * (Math.Sin(shiftr)));
