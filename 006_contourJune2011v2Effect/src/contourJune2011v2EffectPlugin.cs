@@ -310,7 +310,7 @@ namespace contourJune2011v2Effect
 
                         // Scales shaded modes past full strength; products over 255 are clamped
                         // when the pixel is written.
-                        double amenifier = 1.5; // value above 1 offers enhancement of extreme colours
+                        double enhancement = 1.5; // value above 1 offers enhancement of extreme colours
 
 
                         int BC = Amount6.B;
@@ -430,9 +430,9 @@ namespace contourJune2011v2Effect
                                 {
                                 // B C according to amplified linear rate of change of darks times  
                                 // the sin function of the darks
-                                B = (int)((BC * Y) * Q * amenifier);
-                                G = (int)((GC * Y) * Q * amenifier);
-                                R = (int)((RC * Y) * Q * amenifier);
+                                B = (int)((BC * Y) * Q * enhancement);
+                                G = (int)((GC * Y) * Q * enhancement);
+                                R = (int)((RC * Y) * Q * enhancement);
                                 A = AC;
                                 break;
                                 }
@@ -440,9 +440,9 @@ namespace contourJune2011v2Effect
                                 case 6:
                                 {
                                 // Use U and T for the source image. 
-                                B = (int)((BC * U) * T * amenifier);
-                                G = (int)((GC * U) * T * amenifier);
-                                R = (int)((RC * U) * T * amenifier);
+                                B = (int)((BC * U) * T * enhancement);
+                                G = (int)((GC * U) * T * enhancement);
+                                R = (int)((RC * U) * T * enhancement);
                                 A = AC;
                                 break;
                                 }
@@ -633,9 +633,9 @@ namespace contourJune2011v2Effect
                                 case 6:
                                 {
                                 // BSS according to linear rate of change of lights;
-                                B = (int)((BS * Y) * Q1 * amenifier);
-                                G = (int)((GS * Y) * Q1 * amenifier);
-                                R = (int)((RS * Y) * Q1 * amenifier);
+                                B = (int)((BS * Y) * Q1 * enhancement);
+                                G = (int)((GS * Y) * Q1 * enhancement);
+                                R = (int)((RS * Y) * Q1 * enhancement);
                                 A = AS;
                                 break;
                                 }
@@ -643,9 +643,9 @@ namespace contourJune2011v2Effect
                                case 7:
                                 {
                                 // use U and T1 for the source image.
-                                B = (int)((BS * U) * T1 * amenifier);
-                                G = (int)((GS * U) * T1 * amenifier);
-                                R = (int)((RS * U) * T1 * amenifier);
+                                B = (int)((BS * U) * T1 * enhancement);
+                                G = (int)((GS * U) * T1 * enhancement);
+                                R = (int)((RS * U) * T1 * enhancement);
                                 A = AS;
                                 break;
                                 }
