@@ -194,7 +194,7 @@ public class PluginSupportInfo : IPluginSupportInfo
 		int b;
 		int g;
 		int r;
-		int dsta;
+		int blurredAlpha;
 		
         double blend = 0.5;
 		
@@ -205,8 +205,8 @@ public class PluginSupportInfo : IPluginSupportInfo
 		int midB = 255;
 		int midG = 255;
 		int midR = 255;
-		double RetA;
-		double RetB;
+		double mix;
+		double inverseMix;
 
         for (int y = rect.Top; y < rect.Bottom; y++)
         {
@@ -218,7 +218,7 @@ public class PluginSupportInfo : IPluginSupportInfo
                 b = SrcPixel.B;
                 g = SrcPixel.G;
                 r = SrcPixel.R;
-                dsta = dst[x,y].A;
+                blurredAlpha = dst[x,y].A;
 
                 CurrentPixel = src[x,y];
 				
@@ -226,7 +226,7 @@ public class PluginSupportInfo : IPluginSupportInfo
 				// difference grows near the edge and stays near 0 deep inside. The divisor runs
 				// from 1 (blend slider at -1) to 255 (at +1); at the default 0 it is 128, so a
 				// difference of 64 gives a blend of 0.5.
-				blend = Math.Abs (a - dsta) / (128.0 + Amount6 * 127.0);
+				blend = Math.Abs (a - blurredAlpha) / (128.0 + Amount6 * 127.0);
 				
 		
 				switch(Amount8)
@@ -250,27 +250,27 @@ public class PluginSupportInfo : IPluginSupportInfo
 					break;
 				}
 	
-				// The clamps keep BU and blend within 0..1, so the mix below stays a weighted
+				// The clamps keep inverseBlend and blend within 0..1, so the mix below stays a weighted
 				// average of two in-range values.
 				if (blend>1.0) {blend = 1.0;}
 				if (blend<0.0) {blend = 0.0;}
 				
-				double BU = 1.0 - blend;
-				RetA = Amount3;
-				RetB = 1.0 - RetA;
+				double inverseBlend = 1.0 - blend;
+				mix = Amount3;
+				inverseMix = 1.0 - mix;
 
                 // Each channel is a linear mix of the chosen colour and the source pixel: with a
                 // mix of 0.5, colour 0 and source 200, the result is 100.
-                edB= (int)((edgeColour.B * RetA) + (CurrentPixel.B * RetB));
-				edG= (int)((edgeColour.G * RetA) + (CurrentPixel.G * RetB));
-				edR= (int)((edgeColour.R * RetA) + (CurrentPixel.R * RetB));
+                edB= (int)((edgeColour.B * mix) + (CurrentPixel.B * inverseMix));
+				edG= (int)((edgeColour.G * mix) + (CurrentPixel.G * inverseMix));
+				edR= (int)((edgeColour.R * mix) + (CurrentPixel.R * inverseMix));
 				
-				RetA = Amount5;
-				RetB = 1.0 - RetA;
+				mix = Amount5;
+				inverseMix = 1.0 - mix;
 				
-				midB=(int)((middleColour.B*RetA)+(CurrentPixel.B*RetB));
-				midG=(int)((middleColour.G*RetA)+(CurrentPixel.G*RetB));
-				midR=(int)((middleColour.R*RetA)+(CurrentPixel.R*RetB));		
+				midB=(int)((middleColour.B*mix)+(CurrentPixel.B*inverseMix));
+				midG=(int)((middleColour.G*mix)+(CurrentPixel.G*inverseMix));
+				midR=(int)((middleColour.R*mix)+(CurrentPixel.R*inverseMix));		
 
 				int innerB = midB;
 				int innerG = midG;
@@ -293,9 +293,9 @@ public class PluginSupportInfo : IPluginSupportInfo
 				
 				// At blend 0 the pixel takes the inner values (middle mix unless swapped); at
 				// blend 1 it takes the outer values.
-				b = (int)(BU * innerB + blend * outerB);
-				g = (int)(BU * innerG + blend * outerG);
-				r = (int)(BU * innerR + blend * outerR);
+				b = (int)(inverseBlend * innerB + blend * outerB);
+				g = (int)(inverseBlend * innerG + blend * outerG);
+				r = (int)(inverseBlend * innerR + blend * outerR);
 
 				a = src[x,y].A; 
 				
