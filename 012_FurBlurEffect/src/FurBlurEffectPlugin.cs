@@ -456,13 +456,13 @@ namespace FurBlurEffect
 
             ColorBgra pcColor = this.EnvironmentParameters.PrimaryColor;
 
-            ColorBgra bytp;
-            ColorBgra bytpD;
-            ColorBgra bytpDW;
-            ColorBgra bytpW;
-            ColorBgra colorb;
+            ColorBgra destPixel;
+            ColorBgra destPixelD;
+            ColorBgra destPixelDW;
+            ColorBgra destPixelW;
+            ColorBgra colorD;
             ColorBgra colorW;
-            ColorBgra colorE;
+            ColorBgra colorDW;
             ColorBgra colorS;
 
             // base source colour
@@ -500,10 +500,10 @@ namespace FurBlurEffect
 
             // Curl range in thousandths, so integer random picks keep three decimals. Example:
             // curvature 0.1 gives curvA 0.02, and a curl variation of 0.1 gives 18.
-            int scurveV1 = (int)(curvA * (1.0 - curvVari) * 1000.0);
+            int curvAMin = (int)(curvA * (1.0 - curvVari) * 1000.0);
 
             // The same example gives 22, so each strand's curl is picked from 0.018 to 0.022.
-            int scurveV2 = (int)(curvA * (1.0 + curvVari) * 1000.0);
+            int curvAMax = (int)(curvA * (1.0 + curvVari) * 1000.0);
 
             
 
@@ -521,10 +521,10 @@ namespace FurBlurEffect
                 
                 if (qual == true)
                 {
-                    colorb = src.GetPointUnchecked(startX + 1, startY);
+                    colorD = src.GetPointUnchecked(startX + 1, startY);
                     colorW = src.GetPointUnchecked(startX, startY + 1);
-                    colorE = src.GetPointUnchecked(startX + 1, startY + 1);
-                    alpha = (colorS.A + colorb.A + colorW.A + colorE.A) / 4;
+                    colorDW = src.GetPointUnchecked(startX + 1, startY + 1);
+                    alpha = (colorS.A + colorD.A + colorW.A + colorDW.A) / 4;
                    
                 }
 
@@ -569,14 +569,14 @@ namespace FurBlurEffect
                     
                     // Equal bounds would make Random.Next return the lower value. The next test
                     // sets it explicitly.
-                    if (scurveV1 < scurveV2)
+                    if (curvAMin < curvAMax)
                     {
-                        curvA = RandomNumber.Next(scurveV1, scurveV2) / 1000.0;
+                        curvA = RandomNumber.Next(curvAMin, curvAMax) / 1000.0;
                     }
 
-                    if (scurveV1 == scurveV2)
+                    if (curvAMin == curvAMax)
                     {
-                        curvA = scurveV1 / 1000.0;
+                        curvA = curvAMin / 1000.0;
                     }
 
 
@@ -627,31 +627,31 @@ namespace FurBlurEffect
 
                     if (qual == true)
                     {
-                        colorb = src.GetPointUnchecked(startX + 1, startY);
+                        colorD = src.GetPointUnchecked(startX + 1, startY);
                         colorW = src.GetPointUnchecked(startX, startY + 1);
-                        colorE = src.GetPointUnchecked(startX + 1, startY + 1);
+                        colorDW = src.GetPointUnchecked(startX + 1, startY + 1);
                         // The 2×2 source alpha average is recomputed here. It is not used for the
                         // threshold, which was already passed.
-                        alpha = (colorS.A + colorb.A + colorW.A + colorE.A) / 4;
+                        alpha = (colorS.A + colorD.A + colorW.A + colorDW.A) / 4;
 
                         if (startColour == false)
                         {
-                            cloB = (colorS.B + colorb.B + colorW.B + colorE.B) / 4;
-                            cloG = (colorS.G + colorb.G + colorW.G + colorE.G) / 4;
-                            cloR = (colorS.R + colorb.R + colorW.R + colorE.R) / 4;
-                            cloA = (colorS.A + colorb.A + colorW.A + colorE.A) / 4;
+                            cloB = (colorS.B + colorD.B + colorW.B + colorDW.B) / 4;
+                            cloG = (colorS.G + colorD.G + colorW.G + colorDW.G) / 4;
+                            cloR = (colorS.R + colorD.R + colorW.R + colorDW.R) / 4;
+                            cloA = (colorS.A + colorD.A + colorW.A + colorDW.A) / 4;
                         }
 
                         else if (startColour == true)
                         {
                             colorS = dest.GetPointUnchecked(startX, startY);
-                            colorb = dest.GetPointUnchecked(startX + 1, startY);
+                            colorD = dest.GetPointUnchecked(startX + 1, startY);
                             colorW = dest.GetPointUnchecked(startX, startY + 1);
-                            colorE = dest.GetPointUnchecked(startX + 1, startY + 1);
-                            cloB = (colorS.B + colorb.B + colorW.B + colorE.B) / 4;
-                            cloG = (colorS.G + colorb.G + colorW.G + colorE.G) / 4;
-                            cloR = (colorS.R + colorb.R + colorW.R + colorE.R) / 4;
-                            cloA = (colorS.A + colorb.A + colorW.A + colorE.A) / 4;
+                            colorDW = dest.GetPointUnchecked(startX + 1, startY + 1);
+                            cloB = (colorS.B + colorD.B + colorW.B + colorDW.B) / 4;
+                            cloG = (colorS.G + colorD.G + colorW.G + colorDW.G) / 4;
+                            cloR = (colorS.R + colorD.R + colorW.R + colorDW.R) / 4;
+                            cloA = (colorS.A + colorD.A + colorW.A + colorDW.A) / 4;
                         }
 
 
@@ -667,14 +667,14 @@ namespace FurBlurEffect
                     double beginY = startY;
 
                     // variations for the fur angle
-                    double vLengthJu, vLengthJuM, vLengthSm, vLengthSmM;
+                    double vAngleJu, vAngleJuM, vAngleSm, vAngleSmM;
 
-                    vLengthJu = aVarR + (aVarR * curvA);
+                    vAngleJu = aVarR + (aVarR * curvA);
 
-                    vLengthSm = aVarR - (aVarR * curvA);
+                    vAngleSm = aVarR - (aVarR * curvA);
 
-                    vLengthJuM = aVarR - (aVarR * curvA);
-                    vLengthSmM = aVarR + (aVarR * curvA);
+                    vAngleJuM = aVarR - (aVarR * curvA);
+                    vAngleSmM = aVarR + (aVarR * curvA);
                     double vPiTi3 = aVarR + Math.PI - (aVarR * curvA);
                     double vPiTi4 = aVarR + Math.PI + (aVarR * curvA);
 
@@ -694,7 +694,7 @@ namespace FurBlurEffect
                             if (vWRan < vRep)
                             {
 
-                                double vLenFri = aVarR;
+                                double vAngleFri = aVarR;
 
                                 // Frizz jitters the current direction by ±vFriz of its value.
                                 // Example: frizz 0.1 gives vFriz 0.002, and at 7.854 rad that is
@@ -705,10 +705,10 @@ namespace FurBlurEffect
 
                                 if (veFriMin < veFriMax)
                                 {
-                                    vLenFri = RandomNumber.Next(veFriMin, veFriMax) / 1000.0;
+                                    vAngleFri = RandomNumber.Next(veFriMin, veFriMax) / 1000.0;
                                 }
 
-                                aVarR = vLenFri;
+                                aVarR = vAngleFri;
 
                                 // Zigzag shapes switch between two fixed angles, so those angles
                                 // are jittered too, or frizz would have no effect on them.
@@ -716,24 +716,24 @@ namespace FurBlurEffect
                                 {
                                     // frizz the lower angle
 
-                                    int vLenFriJMI = (int)((vLengthSm - (vLengthSm * vFriz)) * 1000.0);
+                                    int vAngleSmFriMin = (int)((vAngleSm - (vAngleSm * vFriz)) * 1000.0);
 
-                                    int vLenFriJMA = (int)((vLengthSm + (vLengthSm * vFriz)) * 1000.0);
+                                    int vAngleSmFriMax = (int)((vAngleSm + (vAngleSm * vFriz)) * 1000.0);
 
-                                    if (vLenFriJMI < vLenFriJMA)
+                                    if (vAngleSmFriMin < vAngleSmFriMax)
                                     {
-                                        vLengthSm = RandomNumber.Next(vLenFriJMI, vLenFriJMA) / 1000.0;
+                                        vAngleSm = RandomNumber.Next(vAngleSmFriMin, vAngleSmFriMax) / 1000.0;
                                     }
 
                                     // frizz the upper angle
 
-                                    int vLenFriSMI = (int)((vLengthJu - (vLengthJu * vFriz)) * 1000.0);
+                                    int vAngleJuFriMin = (int)((vAngleJu - (vAngleJu * vFriz)) * 1000.0);
 
-                                    int vLenFriSMA = (int)((vLengthJu + (vLengthJu * vFriz)) * 1000.0);
+                                    int vAngleJuFriMax = (int)((vAngleJu + (vAngleJu * vFriz)) * 1000.0);
 
-                                    if (vLenFriSMI < vLenFriSMA)
+                                    if (vAngleJuFriMin < vAngleJuFriMax)
                                     {
-                                        vLengthJu = RandomNumber.Next(vLenFriSMI, vLenFriSMA) / 1000.0;
+                                        vAngleJu = RandomNumber.Next(vAngleJuFriMin, vAngleJuFriMax) / 1000.0;
                                     }
 
                                 }
@@ -762,9 +762,9 @@ namespace FurBlurEffect
                         // about 1.19 rad over 19 steps.
                         double ctUn = 62.5 / mLengthUS;
 
-                        double teMp = 1.0;
+                        double segmentLength = 1.0;
 
-                        double teMpTry = 1.0;
+                        double stepLength = 1.0;
 
 
                         switch (curtype)
@@ -831,13 +831,13 @@ namespace FurBlurEffect
                                 if (fuT < 0.25)
                                 {
 
-                                    aVarR = vLengthJuM;
+                                    aVarR = vAngleJuM;
                                 }
 
                                 if (fuT >= 0.25 && fuT < 0.5)
                                 {
 
-                                    aVarR = vLengthSmM;
+                                    aVarR = vAngleSmM;
                                 }
 
                                 if (fuT >= 0.5 && fuT < 0.75)
@@ -864,70 +864,70 @@ namespace FurBlurEffect
                                    if (fuT < 0.1)
                                    {
 
-                                        aVarR = vLengthJu;
+                                        aVarR = vAngleJu;
 
                                     }
 
                                    if (fuT >= 0.1 && fuT < 0.2)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
                                    if (fuT >= 0.2 && fuT < 0.3)
                                    {
 
-                                       aVarR = vLengthJu;
+                                       aVarR = vAngleJu;
 
                                    }
 
                                    if (fuT >= 0.3 && fuT < 0.4)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
                                    if (fuT >= 0.4 && fuT < 0.5)
                                    {
 
-                                       aVarR = vLengthJu;
+                                       aVarR = vAngleJu;
 
                                    }
 
                                    if (fuT >= 0.5 && fuT < 0.6)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
                                    if (fuT >= 0.6 && fuT < 0.7)
                                    {
 
-                                       aVarR = vLengthJu;
+                                       aVarR = vAngleJu;
 
                                    }
 
                                    if (fuT >= 0.7 && fuT < 0.8)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
                                    if (fuT >= 0.8 && fuT < 0.9)
                                    {
 
-                                       aVarR = vLengthJu;
+                                       aVarR = vAngleJu;
 
                                    }
 
                                    if (fuT >= 0.9)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
@@ -944,28 +944,28 @@ namespace FurBlurEffect
                                    if (fuT < 0.25)
                                    {
 
-                                       aVarR = vLengthJu;
+                                       aVarR = vAngleJu;
 
                                    }
 
                                    if (fuT >= 0.25 && fuT < 0.5)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
                                    if (fuT >= 0.5 && fuT < 0.75)
                                    {
 
-                                       aVarR = vLengthJu;
+                                       aVarR = vAngleJu;
 
                                    }
 
                                    if (fuT >= 0.75)
                                    {
 
-                                       aVarR = vLengthSm;
+                                       aVarR = vAngleSm;
 
                                    }
 
@@ -977,14 +977,14 @@ namespace FurBlurEffect
                                 // Exp9 splits the strand into about 11 segments. Each segment
                                 // starts with a strong positive turn and ends with a weaker
                                 // negative one. Between the two limits no turn is added.
-                                teMp = mLengthUS / 11.0;
+                                segmentLength = mLengthUS / 11.0;
 
-                                if (vRep % teMp < mLengthUS / 17.0)
+                                if (vRep % segmentLength < mLengthUS / 17.0)
                                 {
                                     ct = (Math.Abs(curvA)) * 7.0;
                                 }
 
-                                if (vRep % teMp >= mLengthUS / 13.0)
+                                if (vRep % segmentLength >= mLengthUS / 13.0)
                                 {
                                     ct = -(Math.Abs(curvA)) * 5.0;
                                 }
@@ -1001,7 +1001,7 @@ namespace FurBlurEffect
 
                                 beginX = startX;
                                 beginY = startY;
-                                teMpTry = vRep;
+                                stepLength = vRep;
                                 
                                 
                                 break;
@@ -1023,7 +1023,7 @@ namespace FurBlurEffect
                         double vX, vY, vR;
 
                         // Step length is 1 pixel except in old spiral mode.
-                        vR = teMpTry;
+                        vR = stepLength;
 
                         vX = beginX + (cosDeg *vR);
                         vY = beginY + (sinDeg *vR);
@@ -1058,12 +1058,12 @@ namespace FurBlurEffect
                             {
 
 
-                                bytp = dest.GetPointUnchecked(viX, viY);
+                                destPixel = dest.GetPointUnchecked(viX, viY);
 
-                                int bx = bytp.B;
-                                int gr = bytp.G;
-                                int re = bytp.R;
-                                int al = bytp.A;
+                                int bx = destPixel.B;
+                                int gr = destPixel.G;
+                                int re = destPixel.R;
+                                int al = destPixel.A;
 
 
                                 // Existing dest alpha decides the base. An opaque pixel keeps its
@@ -1081,12 +1081,12 @@ namespace FurBlurEffect
 
 
 
-                                bytpD = dest.GetPointUnchecked(viX1, viY);
+                                destPixelD = dest.GetPointUnchecked(viX1, viY);
 
-                                int bxD = bytpD.B;
-                                int grD = bytpD.G;
-                                int reD = bytpD.R;
-                                int alD = bytpD.A;
+                                int bxD = destPixelD.B;
+                                int grD = destPixelD.G;
+                                int reD = destPixelD.R;
+                                int alD = destPixelD.A;
 
 
                                 double alRD = alD / 255.0;
@@ -1100,12 +1100,12 @@ namespace FurBlurEffect
                                 
 
 
-                                bytpW = dest.GetPointUnchecked(viX, viY1);
+                                destPixelW = dest.GetPointUnchecked(viX, viY1);
 
-                                int bxW = bytpW.B;
-                                int grW = bytpW.G;
-                                int reW = bytpW.R;
-                                int alW = bytpW.A;
+                                int bxW = destPixelW.B;
+                                int grW = destPixelW.G;
+                                int reW = destPixelW.R;
+                                int alW = destPixelW.A;
 
                                 double alRW = alW / 255.0;
 
@@ -1119,12 +1119,12 @@ namespace FurBlurEffect
                                 
                                
 
-                                bytpDW = dest.GetPointUnchecked(viX1, viY1);
+                                destPixelDW = dest.GetPointUnchecked(viX1, viY1);
 
-                                int bxDW = bytpDW.B;
-                                int grDW = bytpDW.G;
-                                int reDW = bytpDW.R;
-                                int alDW = bytpDW.A;
+                                int bxDW = destPixelDW.B;
+                                int grDW = destPixelDW.G;
+                                int reDW = destPixelDW.R;
+                                int alDW = destPixelDW.A;
 
                                 double alRDW = alDW / 255.0;
 
@@ -1145,123 +1145,123 @@ namespace FurBlurEffect
 
                                 double vYFR = 1.0 - vYF;
 
-                                double sucR = (cloB * blR + (bx * blT)) * vXFR + (bx * vXF);
-                                double srocsa = sucR * vYFR + bx * vYF;
+                                double rowB = (cloB * blR + (bx * blT)) * vXFR + (bx * vXF);
+                                double spreadB = rowB * vYFR + bx * vYF;
 
-                                double sucR1 = (cloG * blR + (gr * blT)) * vXFR + (gr * vXF);
-                                double srocsa1 = sucR1 * vYFR + gr * vYF;
+                                double rowG = (cloG * blR + (gr * blT)) * vXFR + (gr * vXF);
+                                double spreadG = rowG * vYFR + gr * vYF;
 
-                                double sucR2 = (cloR * blR + (re * blT)) * vXFR + (re * vXF);
-                                double srocsa2 = sucR2 * vYFR + re * vYF;
+                                double rowR = (cloR * blR + (re * blT)) * vXFR + (re * vXF);
+                                double spreadR = rowR * vYFR + re * vYF;
 
-                                double sucR3 = (cloA * blR + (al * blT)) * vXFR + (al * vXF);
-                                double srocsa3 = sucR3 * vYFR + al * vYF;
+                                double rowA = (cloA * blR + (al * blT)) * vXFR + (al * vXF);
+                                double spreadA = rowA * vYFR + al * vYF;
 
 
-                                int roccoR = (int)srocsa;
-                                int roccoR1 = (int)srocsa1;
-                                int roccoR2 = (int)srocsa2;
-                                int roccoR3 = (int)srocsa3;
+                                int outB = (int)spreadB;
+                                int outG = (int)spreadG;
+                                int outR = (int)spreadR;
+                                int outA = (int)spreadA;
 
 
 
                                 // ClampToByte keeps each channel in 0..255 after truncation.
-                                bytp = ColorBgra.FromBgra(Int32Util.ClampToByte(roccoR), Int32Util.ClampToByte(roccoR1), Int32Util.ClampToByte(roccoR2), Int32Util.ClampToByte(roccoR3));
+                                destPixel = ColorBgra.FromBgra(Int32Util.ClampToByte(outB), Int32Util.ClampToByte(outG), Int32Util.ClampToByte(outR), Int32Util.ClampToByte(outA));
 
-                                dest[viX, viY] = bytp;
-
-
-
-                                double sucRD = (cloB * blR + (bxD * blT)) * vXF + (bxD * vXFR);
-                                double srocsaD = sucRD * vYFR + bxD * vYF;
-
-                                double sucR1D = (cloG * blR + (grD * blT)) * vXF + (grD * vXFR);
-                                double srocsa1D = sucR1D * vYFR + grD * vYF;
-
-                                double sucR2D = (cloR * blR + (reD * blT)) * vXF + (reD * vXFR);
-                                double srocsa2D = sucR2D * vYFR + reD * vYF;
-
-                                double sucR3D = (cloA * blR + (alD * blT)) * vXF + (alD * vXFR);
-                                double srocsa3D = sucR3D * vYFR + alD * vYF;
-
-
-                                int roccoRD = (int)srocsaD;
-                                int roccoR1D = (int)srocsa1D;
-                                int roccoR2D = (int)srocsa2D;
-                                int roccoR3D = (int)srocsa3D;
+                                dest[viX, viY] = destPixel;
 
 
 
-                                bytpD = ColorBgra.FromBgra(Int32Util.ClampToByte(roccoRD), Int32Util.ClampToByte(roccoR1D), Int32Util.ClampToByte(roccoR2D), Int32Util.ClampToByte(roccoR3D));
+                                double rowBD = (cloB * blR + (bxD * blT)) * vXF + (bxD * vXFR);
+                                double spreadBD = rowBD * vYFR + bxD * vYF;
 
-                                dest[viX1, viY] = bytpD;
+                                double rowGD = (cloG * blR + (grD * blT)) * vXF + (grD * vXFR);
+                                double spreadGD = rowGD * vYFR + grD * vYF;
 
+                                double rowRD = (cloR * blR + (reD * blT)) * vXF + (reD * vXFR);
+                                double spreadRD = rowRD * vYFR + reD * vYF;
 
-                                double sucRW = (cloB * blR + (bxW * blT)) * vXFR + (bxW * vXF);
-                                double srocsaW = sucRW * vYF + bxW * vYFR;
-
-                                double sucR1W = (cloG * blR + (grW * blT)) * vXFR + (grW * vXF);
-                                double srocsa1W = sucR1W * vYF + grW * vYFR;
-
-                                double sucR2W = (cloR * blR + (reW * blT)) * vXFR + (reW * vXF);
-                                double srocsa2W = sucR2W * vYF + reW * vYFR;
-
-                                double sucR3W = (cloA * blR + (alW * blT)) * vXFR + (alW * vXF);
-                                double srocsa3W = sucR3W * vYF + alW * vYFR;
+                                double rowAD = (cloA * blR + (alD * blT)) * vXF + (alD * vXFR);
+                                double spreadAD = rowAD * vYFR + alD * vYF;
 
 
-                                int roccoRW = (int)srocsaW;
-                                int roccoR1W = (int)srocsa1W;
-                                int roccoR2W = (int)srocsa2W;
-                                int roccoR3W = (int)srocsa3W;
+                                int outBD = (int)spreadBD;
+                                int outGD = (int)spreadGD;
+                                int outRD = (int)spreadRD;
+                                int outAD = (int)spreadAD;
 
 
 
-                                bytpW = ColorBgra.FromBgra(Int32Util.ClampToByte(roccoRW), Int32Util.ClampToByte(roccoR1W), Int32Util.ClampToByte(roccoR2W), Int32Util.ClampToByte(roccoR3W));
+                                destPixelD = ColorBgra.FromBgra(Int32Util.ClampToByte(outBD), Int32Util.ClampToByte(outGD), Int32Util.ClampToByte(outRD), Int32Util.ClampToByte(outAD));
 
-                               dest[viX, viY1] = bytpW;
-
-
-                               double sucRDW = (cloB * blR + (bxDW * blT)) * vXF + (bxDW * vXFR);
-                               double srocsaDW = sucRDW * vYF + bxDW * vYFR;
-
-                               double sucR1DW = (cloG * blR + (grDW * blT)) * vXF + (grDW * vXFR);
-                               double srocsa1DW = sucR1DW * vYF + grDW * vYFR;
-
-                               double sucR2DW = (cloR * blR + (reDW * blT)) * vXF + (reDW * vXFR);
-                               double srocsa2DW = sucR2DW * vYF + reDW * vYFR;
-
-                               double sucR3DW = (cloA * blR + (alDW * blT)) * vXF + (alDW * vXFR);
-                               double srocsa3DW = sucR3DW * vYF + alDW * vYFR;
+                                dest[viX1, viY] = destPixelD;
 
 
-                               int roccoRDW = (int)srocsaDW;
-                               int roccoR1DW = (int)srocsa1DW;
-                               int roccoR2DW = (int)srocsa2DW;
-                               int roccoR3DW = (int)srocsa3DW;
+                                double rowBW = (cloB * blR + (bxW * blT)) * vXFR + (bxW * vXF);
+                                double spreadBW = rowBW * vYF + bxW * vYFR;
+
+                                double rowGW = (cloG * blR + (grW * blT)) * vXFR + (grW * vXF);
+                                double spreadGW = rowGW * vYF + grW * vYFR;
+
+                                double rowRW = (cloR * blR + (reW * blT)) * vXFR + (reW * vXF);
+                                double spreadRW = rowRW * vYF + reW * vYFR;
+
+                                double rowAW = (cloA * blR + (alW * blT)) * vXFR + (alW * vXF);
+                                double spreadAW = rowAW * vYF + alW * vYFR;
+
+
+                                int outBW = (int)spreadBW;
+                                int outGW = (int)spreadGW;
+                                int outRW = (int)spreadRW;
+                                int outAW = (int)spreadAW;
 
 
 
-                              bytpDW = ColorBgra.FromBgra(Int32Util.ClampToByte(roccoRDW), Int32Util.ClampToByte(roccoR1DW), Int32Util.ClampToByte(roccoR2DW), Int32Util.ClampToByte(roccoR3DW));
+                                destPixelW = ColorBgra.FromBgra(Int32Util.ClampToByte(outBW), Int32Util.ClampToByte(outGW), Int32Util.ClampToByte(outRW), Int32Util.ClampToByte(outAW));
 
-                               dest[viX1, viY1] = bytpDW;
+                               dest[viX, viY1] = destPixelW;
+
+
+                               double rowBDW = (cloB * blR + (bxDW * blT)) * vXF + (bxDW * vXFR);
+                               double spreadBDW = rowBDW * vYF + bxDW * vYFR;
+
+                               double rowGDW = (cloG * blR + (grDW * blT)) * vXF + (grDW * vXFR);
+                               double spreadGDW = rowGDW * vYF + grDW * vYFR;
+
+                               double rowRDW = (cloR * blR + (reDW * blT)) * vXF + (reDW * vXFR);
+                               double spreadRDW = rowRDW * vYF + reDW * vYFR;
+
+                               double rowADW = (cloA * blR + (alDW * blT)) * vXF + (alDW * vXFR);
+                               double spreadADW = rowADW * vYF + alDW * vYFR;
+
+
+                               int outBDW = (int)spreadBDW;
+                               int outGDW = (int)spreadGDW;
+                               int outRDW = (int)spreadRDW;
+                               int outADW = (int)spreadADW;
+
+
+
+                              destPixelDW = ColorBgra.FromBgra(Int32Util.ClampToByte(outBDW), Int32Util.ClampToByte(outGDW), Int32Util.ClampToByte(outRDW), Int32Util.ClampToByte(outADW));
+
+                               dest[viX1, viY1] = destPixelDW;
                             }
 
 
                             if (qual == false)
                             {
 
-                                bytp = dest.GetPointUnchecked(viX, viY);
+                                destPixel = dest.GetPointUnchecked(viX, viY);
 
-                                int bx = bytp.B;
-                                int gr = bytp.G;
-                                int re = bytp.R;
-                                int al = bytp.A;
+                                int bx = destPixel.B;
+                                int gr = destPixel.G;
+                                int re = destPixel.R;
+                                int al = destPixel.A;
 
                                 // In one-pixel mode, a destination pixel below the start alpha
                                 // threshold is replaced by the strand colour before blending.
                                 // Alpha is still blended from the old value.
-                                if (bytp.A < sob)
+                                if (destPixel.A < sob)
                                 {
 
                                     bx = cloB;
@@ -1270,15 +1270,15 @@ namespace FurBlurEffect
                                 }
 
 
-                                int Ai = (int)(cloB * blR + (bx * blT));
-                                int Bi = (int)(cloG * blR + (gr * blT));
-                                int Ci = (int)(cloR * blR + (re * blT));
-                                int Di = (int)(cloA * blR + (al * blT));
+                                int outB = (int)(cloB * blR + (bx * blT));
+                                int outG = (int)(cloG * blR + (gr * blT));
+                                int outR = (int)(cloR * blR + (re * blT));
+                                int outA = (int)(cloA * blR + (al * blT));
 
 
-                                bytp = ColorBgra.FromBgra(Int32Util.ClampToByte(Ai), Int32Util.ClampToByte(Bi), Int32Util.ClampToByte(Ci), Int32Util.ClampToByte(Di));
+                                destPixel = ColorBgra.FromBgra(Int32Util.ClampToByte(outB), Int32Util.ClampToByte(outG), Int32Util.ClampToByte(outR), Int32Util.ClampToByte(outA));
 
-                                dest[viX, viY] = bytp;
+                                dest[viX, viY] = destPixel;
                             }
 
 
