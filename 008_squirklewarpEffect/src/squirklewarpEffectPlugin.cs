@@ -297,7 +297,7 @@ namespace squirklewarpEffect
         /// rotated axes and squirk is its shape distance from the centre. The result is always
         /// clamped to bytes, so intermediate channel sums may leave 0..255 freely.
         /// </summary>
-        private ColorBgra squirkle(Surface src, int x, int y, double X, double Y, double squirk, double rPo1, int W, int H, ColorBgra PC, double cosa, double cosb, double sina, double sinb)
+        private ColorBgra squirkle(Surface src, int x, int y, double X, double Y, double squirk, double outerRadius, int W, int H, ColorBgra primaryColor, double cosa, double cosb, double sina, double sinb)
         {
             ColorBgra pixel = src[x, y];
             int b = pixel.B;
@@ -311,64 +311,64 @@ namespace squirklewarpEffect
             double magnification = Amount6;
             double curvature = Amount7 * Math.PI;
             // Normalised radius, 0 at the centre and 1 at the edge, since the caller only sends
-            // pixels with squirk <= rPo1. With rPo1 = 51 and squirk = 25.5 this is 0.5.
-            double sRiPo1 = squirk / rPo1;
+            // pixels with squirk <= outerRadius. With outerRadius = 51 and squirk = 25.5 this is 0.5.
+            double normalisedRadius = squirk / outerRadius;
             double rDif = 0;
             double mDif = 0;
             // The sign of X is kept here so curve types that use sN1 directly push the two sides
             // of the centre in opposite directions.
-            double sN1 = Math.Sign(X) * sRiPo1;
+            double sN1 = Math.Sign(X) * normalisedRadius;
             double sN2 = (sN1 * curvature);
             double addColor = Amount10 / 100;
             double subColor = 1 - addColor;
-            double mdStamp = 1;
+            double shadeWeight = 1;
             // W / 2 is integer division, so an odd width loses half a pixel: W = 101 gives 50.
             // These offsets feed only the shading patterns that measure from the middle.
-            double tiltxx = (Amount1.First) * (W / 2);//middle x
-            double tiltyy = (Amount1.Second) * (H / 2);//middle y
-            double tmpx2 = 1;
-            double tmpy2 = 1;
+            double middleX = (Amount1.First) * (W / 2);//middle x
+            double middleY = (Amount1.Second) * (H / 2);//middle y
+            double shadeX = 1;
+            double shadeY = 1;
             switch (Amount8)
             {
                 case 0:
                     //(0)semi-squirkular curves
-                    sN1 = Math.Pow((2.0 * Math.Pow((squirk / rPo1), Amount4)), (1.0 / Amount4));
+                    sN1 = Math.Pow((2.0 * Math.Pow((squirk / outerRadius), Amount4)), (1.0 / Amount4));
                     sN2 = sN1 * curvature;
-                    mdStamp = Math.Pow(sRiPo1, Amount4);
+                    shadeWeight = Math.Pow(normalisedRadius, Amount4);
                     break;
                 case 1:
                     //(1)inverted semi-squirkular curves
-                    sN1 = (1 - Math.Pow((2 * Math.Pow((squirk / rPo1), Amount4)), (1 / Amount4)));
+                    sN1 = (1 - Math.Pow((2 * Math.Pow((squirk / outerRadius), Amount4)), (1 / Amount4)));
                     sN2 = sN1 * curvature;
-                    mdStamp = sRiPo1 * sRiPo1;
+                    shadeWeight = normalisedRadius * normalisedRadius;
                     break;
                 case 2:
                     //(2)smooth rings/semicircle gaps
                     sN2 = (Math.Cos(sN1 * curvature));
-                    mdStamp = sRiPo1;
+                    shadeWeight = normalisedRadius;
                     break;
                 case 3:
                     //(3)rings/full circle gaps
-                    sN1 = (rPo1 - squirk) / rPo1;
+                    sN1 = (outerRadius - squirk) / outerRadius;
                     sN2 = (Math.Cos(sN1 * curvature));
-                    mdStamp = sN1 * sN1;
+                    shadeWeight = sN1 * sN1;
                     break;
 
                 case 4:
                     //(4)cosh
                     sN2 = Math.Cosh(sN1 * curvature) - 1;
-                    mdStamp = sRiPo1 * sRiPo1;
+                    shadeWeight = normalisedRadius * normalisedRadius;
                     break;
                 case 5:
                     //(5)tanh
-                    sN2 = Math.Tanh(((rPo1 - squirk) / rPo1) * curvature);
-                    mdStamp = 1 - Math.Abs(sN2);
+                    sN2 = Math.Tanh(((outerRadius - squirk) / outerRadius) * curvature);
+                    shadeWeight = 1 - Math.Abs(sN2);
                     break;
                 case 6:
                     //(6)sinh
-                    sN1 = sRiPo1 * sRiPo1;
+                    sN1 = normalisedRadius * normalisedRadius;
                     sN2 = Math.Sinh(sN1 * curvature);
-                    mdStamp = sRiPo1 * sRiPo1;
+                    shadeWeight = normalisedRadius * normalisedRadius;
                     break;
                 case 7:
                     //(7)smooth ripples more edge
@@ -376,85 +376,85 @@ namespace squirklewarpEffect
                     // The period multiplier of 10 gives roughly ten times as many waves across the
                     // region as the smooth types.
                     curvature = Amount7 * Math.PI * 10;
-                    sN1 = sRiPo1 * sRiPo1;
+                    sN1 = normalisedRadius * normalisedRadius;
                     // Math.Tan grows without bound near odd multiples of pi/2, so some rings push
                     // samples far outside the image; the repeat modes or the bounds check below
                     // catch those.
                     sN2 = Math.Tan(sN1 * curvature);
-                    mdStamp = 1 - Math.Abs(Math.Cos(sN1 * curvature));
+                    shadeWeight = 1 - Math.Abs(Math.Cos(sN1 * curvature));
                     break;
                 case 8:
                     //(|)new rings thin (lines go top bottom)
                     magnification = Amount6 / 2;
                     curvature = Amount7 * Math.PI * 10;
                     sN2 = (Math.Abs(Math.Cos(sN1 * curvature)));//addto...
-                    mdStamp = 1 - sN2;
+                    shadeWeight = 1 - sN2;
                     break;
                 case 9:
                     //(/)new rings leftbottom to topright (lines go diagonal)
                     magnification = Amount6 / 2;
                     curvature = Amount7 * Math.PI * 10;
-                    sN2 = (Math.Tan(sRiPo1 * curvature));//addto...
+                    sN2 = (Math.Tan(normalisedRadius * curvature));//addto...
                     // Any tangent outside +/-0.5 is replaced by the width, which pushes the sample
                     // far off the image. That pixel then fails the bounds test, and the cleanup
                     // for type 9 further down repaints it.
                     if (sN2 > .5 || sN2 < -.5) sN2 = W;//limit wave and stop stripping
-                    mdStamp = Math.Abs(Math.Cos((Math.Abs(sN1) * curvature) * 2 - (Math.PI / 3)));
+                    shadeWeight = Math.Abs(Math.Cos((Math.Abs(sN1) * curvature) * 2 - (Math.PI / 3)));
                     break;
                 case 10:
                     //(\)new rings diagonal like above but diagonal other way (lines go diagonal)
                     magnification = Amount6 / 2;
                     curvature = Amount7 * Math.PI * 10;
-                    sN2 = (Math.Tan(sRiPo1 * curvature));//addto...
+                    sN2 = (Math.Tan(normalisedRadius * curvature));//addto...
                     // Same cutoff as type 9 with a wider band of 0.9. The cleanup for type 10
                     // below uses matching thresholds of 0.89 and 0.9.
                     if (sN2 > .9 || sN2 < -.9) sN2 = W;//limit wave and stop stripping
-                    mdStamp = Math.Abs(Math.Cos((Math.Abs(sN1) * curvature) * 2 - (Math.PI / 3)));
+                    shadeWeight = Math.Abs(Math.Cos((Math.Abs(sN1) * curvature) * 2 - (Math.PI / 3)));
                     break;
                 case 11:
                     //(=)new rings thin diagonal (lines go diagonal)
 
                     magnification = Amount6;
                     curvature *= 100;
-                    sN1 = (Math.Pow((2.0 * Math.Pow((squirk / rPo1), Amount4)), (1.0 / Amount4)));
+                    sN1 = (Math.Pow((2.0 * Math.Pow((squirk / outerRadius), Amount4)), (1.0 / Amount4)));
 
                     // Divides by |X| and |Y|, so on the rotated axes themselves this reaches
                     // infinity or NaN. The sample coordinate then fails the bounds comparison and
                     // the pixel keeps its source colour.
                     sN2 = ((W / absX) * sN1 * curvature / H) + ((H / absY) * sN1 * curvature / W);//starburst
 
-                    mdStamp = Math.Pow(sRiPo1, Amount4);
+                    shadeWeight = Math.Pow(normalisedRadius, Amount4);
 
                     break;
                 case 12:
                     //(x)cross - usually used by edge lock false
-                    sN1 = (absX + absY) / rPo1;
+                    sN1 = (absX + absY) / outerRadius;
                     sN2 = sN1 * curvature;
-                    mdStamp = Math.Pow(sRiPo1, Amount4);
+                    shadeWeight = Math.Pow(normalisedRadius, Amount4);
                     break;
                 case 13:
                     //(+)plus - usually used by edge lock false
-                    sN1 = (1 - ((absX + absY) / rPo1));
+                    sN1 = (1 - ((absX + absY) / outerRadius));
                     sN2 = sN1 * curvature;
-                    mdStamp = Math.Pow(sRiPo1, Amount4);
+                    shadeWeight = Math.Pow(normalisedRadius, Amount4);
                     break;
                 case 14:
                     ///\pyramid
                     //diamond exponent like '33' results in an odd pyramid size (usually small) which works ok with this.
-                    sN1 = (Math.Pow((2.0 * Math.Pow((squirk / rPo1), Amount4)), (1.0 / Amount4)));
+                    sN1 = (Math.Pow((2.0 * Math.Pow((squirk / outerRadius), Amount4)), (1.0 / Amount4)));
                     // The pyramid terms grow linearly with distance in pixels, so curvature is cut by
                     // 100 to keep the push near the scale of the other types.
                     curvature = curvature / 100;
                     sN2 = ((absX) * sN1 * curvature) * W / H + ((absY) * sN1 * curvature) * H / W;//pyramid
 
-                    mdStamp = Math.Pow(sRiPo1, Amount4);
+                    shadeWeight = Math.Pow(normalisedRadius, Amount4);
                     break;
             }
 
             // When edge lock is on, strength fades linearly to 0 at the edge, so the warped region
             // meets the untouched background with no seam. With lock off the full Amount6, or its
             // half for the ripple types, applies right up to the edge.
-            if (Amount9) magnification = Amount6 * (1 - squirk / rPo1);//not centered
+            if (Amount9) magnification = Amount6 * (1 - squirk / outerRadius);//not centered
             // Rotates the displacement back by the angle's cos/sin pair, so (X, Y) in the rotated
             // frame becomes (rDif, mDif) in image space. mDif is subtracted from y because y grows
             // downward.
@@ -462,149 +462,149 @@ namespace squirklewarpEffect
             mDif = (sN2 * Y * -sinb + sN2 * X * (sina)) * magnification;
 
             // Measured from the selection's top-left corner, like W and H.
-            double tmpx = x + rDif - selection.Left;//push
-            double tmpy = y - mDif - selection.Top;
-            int stmp = 0;
-            // Distance from the outer thin edge. rPo1 here is the caller's radius plus 1, so this
+            double sampleX = x + rDif - selection.Left;//push
+            double sampleY = y - mDif - selection.Top;
+            int folds = 0;
+            // Distance from the outer thin edge. outerRadius here is the caller's radius plus 1, so this
             // runs from 0 to 1 over the last pixel and serves as a blend weight.
-            double stmp1 = rPo1 - squirk;
+            double edgeWeight = outerRadius - squirk;
 
-            // Pattern 0 keeps the mdStamp chosen by the curve type. Every other pattern replaces
-            // it, so mdStamp is always the shading weight, where 0 means no primary colour and 1
+            // Pattern 0 keeps the shadeWeight chosen by the curve type. Every other pattern replaces
+            // it, so shadeWeight is always the shading weight, where 0 means no primary colour and 1
             // means full shading.
             switch (Amount11)
             {
                 case 1:
                     //default
-                    mdStamp = Math.Pow(sRiPo1, Amount4);
+                    shadeWeight = Math.Pow(normalisedRadius, Amount4);
                     break;
                 case 2:
                     //squirkular sindish
-                    mdStamp = sRiPo1 * sRiPo1;
+                    shadeWeight = normalisedRadius * normalisedRadius;
                     break;
                 case 3:
-                    mdStamp = sN1 * sN1;//spiky
+                    shadeWeight = sN1 * sN1;//spiky
                     break;
                 case 4:
-                    mdStamp = 1 - Math.Abs((Math.Cos(sN1 * curvature)));//squirkular copy
+                    shadeWeight = 1 - Math.Abs((Math.Cos(sN1 * curvature)));//squirkular copy
                     break;
                 case 5:
-                    mdStamp = 1 - sN2; //source squirkly
+                    shadeWeight = 1 - sN2; //source squirkly
                     break;
                 case 6:
                     //source side
-                    mdStamp = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI / 2));
+                    shadeWeight = 1 - Math.Abs(Math.Sin(Math.Abs((sampleX - middleX) / (W / 2)) * Math.PI / 2));
                     break;
                 case 7:
                     //source tb
-                    mdStamp = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI / 2));
+                    shadeWeight = 1 - Math.Abs(Math.Sin(Math.Abs((sampleY - middleY) / (H / 2)) * Math.PI / 2));
                     break;
                 case 8:
                     //tri x/tri y to edge lock
-                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI * 2));
-                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI * 2));
-                    mdStamp = 1 - (tmpx2 * tmpy2);
+                    shadeX = 1 - Math.Abs(Math.Sin(Math.Abs((sampleX - middleX) / (W / 2)) * Math.PI * 2));
+                    shadeY = 1 - Math.Abs(Math.Sin(Math.Abs((sampleY - middleY) / (H / 2)) * Math.PI * 2));
+                    shadeWeight = 1 - (shadeX * shadeY);
                     // Picks the product where y dominates and its complement otherwise, which
                     // gives the alternating harlequin tiles.
-                    if (tmpy2 > tmpx2) mdStamp = tmpy2 * tmpx2;
+                    if (shadeY > shadeX) shadeWeight = shadeY * shadeX;
                     break;
                 case 9:
                     //max horz or vert
-                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI));
-                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI));
-                    mdStamp = (tmpx2);
-                    if ((tmpy2) >= (tmpx2)) { mdStamp = (tmpy2); }
+                    shadeX = 1 - Math.Abs(Math.Sin(Math.Abs((sampleX - middleX) / (W / 2)) * Math.PI));
+                    shadeY = 1 - Math.Abs(Math.Sin(Math.Abs((sampleY - middleY) / (H / 2)) * Math.PI));
+                    shadeWeight = (shadeX);
+                    if ((shadeY) >= (shadeX)) { shadeWeight = (shadeY); }
                     break;
                 case 10:
                     //max horz top/bot vert
-                    tmpx2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI / 2));
-                    tmpy2 = 1 - Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI / 2));
-                    mdStamp = (tmpx2);
-                    if ((tmpy2) >= (tmpx2)) { mdStamp = (tmpy2); }
+                    shadeX = 1 - Math.Abs(Math.Sin(Math.Abs((sampleX - middleX) / (W / 2)) * Math.PI / 2));
+                    shadeY = 1 - Math.Abs(Math.Sin(Math.Abs((sampleY - middleY) / (H / 2)) * Math.PI / 2));
+                    shadeWeight = (shadeX);
+                    if ((shadeY) >= (shadeX)) { shadeWeight = (shadeY); }
                     break;
                 case 11:
                     //harlequin
-                    tmpx2 =1 - Math.Abs(Math.Cos((Math.Abs((tmpx - tiltxx) / (W / 2)) * Math.PI) * 20));
-                    tmpy2 =1 - Math.Abs(Math.Cos((Math.Abs((tmpy - tiltyy) / (H / 2)) * Math.PI) * 20));
-                    mdStamp = tmpx2*tmpy2;
+                    shadeX =1 - Math.Abs(Math.Cos((Math.Abs((sampleX - middleX) / (W / 2)) * Math.PI) * 20));
+                    shadeY =1 - Math.Abs(Math.Cos((Math.Abs((sampleY - middleY) / (H / 2)) * Math.PI) * 20));
+                    shadeWeight = shadeX*shadeY;
                     break;
                 case 12:
                     //edge x
-                    tmpx2 = (Math.Abs(Math.Sin(Math.Abs((tmpx + tiltxx) / (W / 4)) * Math.PI * 5)));
-                    tmpy2 = (Math.Abs(Math.Sin(Math.Abs((tmpy - tiltyy) / (H / 4)) * Math.PI * 5)));
-                    mdStamp = 1 - ((tmpy2+tmpx2)/2);
+                    shadeX = (Math.Abs(Math.Sin(Math.Abs((sampleX + middleX) / (W / 4)) * Math.PI * 5)));
+                    shadeY = (Math.Abs(Math.Sin(Math.Abs((sampleY - middleY) / (H / 4)) * Math.PI * 5)));
+                    shadeWeight = 1 - ((shadeY+shadeX)/2);
                     break;
                 case 0:
                     //default
                     break;
             }
-            // Weight of the warped sample. It is paired with mdStamp, so the two weights sum to 1.
-            double mdSubStamp2 = 1-mdStamp;
+            // Weight of the warped sample. It is paired with shadeWeight, so the two weights sum to 1.
+            double sampleWeight = 1-shadeWeight;
 
             //sidefill:(1)self reflects (smooth)
             if (Amount13 == 1)//mirror
             {
                 // The reflect mode folds coordinates with period W - 1. For example, with W = 101
-                // and tmpx = 130, stmp = 1 is odd, so tmpx = 100 - 30 = 70.
-                if (tmpx < 0) tmpx = -tmpx;
-                if (tmpx >= W - 1)
+                // and sampleX = 130, folds = 1 is odd, so sampleX = 100 - 30 = 70.
+                if (sampleX < 0) sampleX = -sampleX;
+                if (sampleX >= W - 1)
                 {
                     // The parity of the fold count decides the direction: an even count keeps the
                     // remainder and an odd count mirrors it.
-                    stmp = (int)(tmpx / (W - 1));
-                    if (stmp % 2 >= 1)
-                    { tmpx = (W - 1) - tmpx % (W - 1); }
-                    else if (stmp % 2 < 1) { tmpx = tmpx % (W - 1); }
+                    folds = (int)(sampleX / (W - 1));
+                    if (folds % 2 >= 1)
+                    { sampleX = (W - 1) - sampleX % (W - 1); }
+                    else if (folds % 2 < 1) { sampleX = sampleX % (W - 1); }
                 }
-                if (tmpy < 0) tmpy = -tmpy;
-                if (tmpy >= H - 1)
+                if (sampleY < 0) sampleY = -sampleY;
+                if (sampleY >= H - 1)
                 {
-                    stmp = (int)(tmpy / (H - 1));
-                    if (stmp % 2 >= 1)
-                    { tmpy = (H - 1) - tmpy % (H - 1); }
-                    else if (stmp % 2 < 1) { tmpy = tmpy % (H - 1); }
+                    folds = (int)(sampleY / (H - 1));
+                    if (folds % 2 >= 1)
+                    { sampleY = (H - 1) - sampleY % (H - 1); }
+                    else if (folds % 2 < 1) { sampleY = sampleY % (H - 1); }
                 }
             }
             else if(Amount13==2)//repeat
             {
-                if (tmpx < 0)
+                if (sampleX < 0)
                 {
-                    // Wraps a negative coordinate to the far side. With W = 101 and tmpx = -10 the
+                    // Wraps a negative coordinate to the far side. With W = 101 and sampleX = -10 the
                     // result is 101 - 10 = 91. A value landing exactly at W - 1 or beyond still
                     // fails the bounds check below.
-                    tmpx = (W - (Math.Abs(tmpx % (W - 1))));//coordinate calc
+                    sampleX = (W - (Math.Abs(sampleX % (W - 1))));//coordinate calc
                 }
-                if (tmpx >= W - 1)
+                if (sampleX >= W - 1)
                 {
-                    tmpx = tmpx % (W - 1);
+                    sampleX = sampleX % (W - 1);
                 }
-                if (tmpy < 0)
+                if (sampleY < 0)
                 {
-                    tmpy = (H - (Math.Abs(tmpy % (H - 1))));
+                    sampleY = (H - (Math.Abs(sampleY % (H - 1))));
                 }
-                if (tmpy >= H - 1)
+                if (sampleY >= H - 1)
                 {
-                    tmpy = tmpy % (H - 1);
+                    sampleY = sampleY % (H - 1);
                 }
             }//end simple fill in 2/3
 
             //src[x,y]<-copy when out of boundry
-            if (squirk <= rPo1 && tmpx >= 0 && tmpx < W - 1 && tmpy >= 0 && tmpy < H - 1)
+            if (squirk <= outerRadius && sampleX >= 0 && sampleX < W - 1 && sampleY >= 0 && sampleY < H - 1)
             {
                 /*P1--P2 calc between/study bilinear
                  * |    | 
                  * P3--P4*/
 
                 //shares the area of the squirkle pixel and calculates the color and alpha
-                tmpx += selection.Left;//back to image coordinates
-                tmpy += selection.Top;
-                int P1x = (int)(tmpx);
-                int P1y = (int)(tmpy);
-                // Bilinear weights: P1xs1 weighs the left column and P1xs2 the right. For tmpx =
+                sampleX += selection.Left;//back to image coordinates
+                sampleY += selection.Top;
+                int P1x = (int)(sampleX);
+                int P1y = (int)(sampleY);
+                // Bilinear weights: P1xs1 weighs the left column and P1xs2 the right. For sampleX =
                 // 10.3 they are 0.7 and 0.3.
-                double P1xs1 = 1 - (tmpx - P1x);
+                double P1xs1 = 1 - (sampleX - P1x);
                 double P1xs2 = 1 - P1xs1;
-                double P1ys1 = 1 - (tmpy - P1y);
+                double P1ys1 = 1 - (sampleY - P1y);
                 double P1ys2 = 1 - P1ys1;
 
                 // These image coordinates lie inside the selection, as the test above checks.
@@ -628,31 +628,31 @@ namespace squirklewarpEffect
                 int SP4r = src[P1x + 1, P1y + 1].R;
                 int SP4a = src[P1x + 1, P1y + 1].A;
 
-                int pixbx = (int)((SP1b * P1xs1 + SP2b * P1xs2) * P1ys1 + (SP3b * P1xs1 + SP4b * P1xs2) * P1ys2);
-                int pixgx = (int)((SP1g * P1xs1 + SP2g * P1xs2) * P1ys1 + (SP3g * P1xs1 + SP4g * P1xs2) * P1ys2);
-                int pixrx = (int)((SP1r * P1xs1 + SP2r * P1xs2) * P1ys1 + (SP3r * P1xs1 + SP4r * P1xs2) * P1ys2);
-                int pixax = (int)((SP1a * P1xs1 + SP2a * P1xs2) * P1ys1 + (SP3a * P1xs1 + SP4a * P1xs2) * P1ys2);
+                int sampleB = (int)((SP1b * P1xs1 + SP2b * P1xs2) * P1ys1 + (SP3b * P1xs1 + SP4b * P1xs2) * P1ys2);
+                int sampleG = (int)((SP1g * P1xs1 + SP2g * P1xs2) * P1ys1 + (SP3g * P1xs1 + SP4g * P1xs2) * P1ys2);
+                int sampleR = (int)((SP1r * P1xs1 + SP2r * P1xs2) * P1ys1 + (SP3r * P1xs1 + SP4r * P1xs2) * P1ys2);
+                int sampleA = (int)((SP1a * P1xs1 + SP2a * P1xs2) * P1ys1 + (SP3a * P1xs1 + SP4a * P1xs2) * P1ys2);
 
 
                 // Shading mixes the primary colour with the unfiltered top-left neighbour, not
                 // with the interpolated sample, at a strength of addColor = Amount10/100.
-                b = (int)(pixbx * (mdSubStamp2) + mdStamp * ((PC.B * addColor) + (src[P1x, P1y].B * subColor)));
-                g = (int)(pixgx * (mdSubStamp2) + mdStamp * ((PC.G * addColor) + (src[P1x, P1y].G * subColor)));
-                r = (int)(pixrx * (mdSubStamp2) + mdStamp * ((PC.R * addColor) + (src[P1x, P1y].R * subColor)));
-                a = pixax;
-                // Over the outermost pixel ring, stmp1 falls from 1 to 0, which blends from the
+                b = (int)(sampleB * (sampleWeight) + shadeWeight * ((primaryColor.B * addColor) + (src[P1x, P1y].B * subColor)));
+                g = (int)(sampleG * (sampleWeight) + shadeWeight * ((primaryColor.G * addColor) + (src[P1x, P1y].G * subColor)));
+                r = (int)(sampleR * (sampleWeight) + shadeWeight * ((primaryColor.R * addColor) + (src[P1x, P1y].R * subColor)));
+                a = sampleA;
+                // Over the outermost pixel ring, edgeWeight falls from 1 to 0, which blends from the
                 // warped result back to the original pixel and anti-aliases the region boundary.
-                if (!Amount12 && squirk >= rPo1 - 1)
+                if (!Amount12 && squirk >= outerRadius - 1)
                 {
-                    stmp1 = rPo1 - squirk;//relace distress
-                    b = (int)(src[x, y].B * (1 - stmp1) + b * stmp1);
-                    g = (int)(src[x, y].G * (1 - stmp1) + g * stmp1);
-                    r = (int)(src[x, y].R * (1 - stmp1) + r * stmp1);
-                    a = (int)(src[x, y].A * (1 - stmp1) + a * stmp1);
+                    edgeWeight = outerRadius - squirk;//relace distress
+                    b = (int)(src[x, y].B * (1 - edgeWeight) + b * edgeWeight);
+                    g = (int)(src[x, y].G * (1 - edgeWeight) + g * edgeWeight);
+                    r = (int)(src[x, y].R * (1 - edgeWeight) + r * edgeWeight);
+                    a = (int)(src[x, y].A * (1 - edgeWeight) + a * edgeWeight);
                 }
                 // In transparent mode that same last ring fades alpha instead of blending colour.
-                // stmp1 was already set above to the matching rPo1 - squirk.
-                if (Amount12 && squirk >= rPo1 - 1) { a = (int)(stmp1 * a); }//checkbox option
+                // edgeWeight was already set above to the matching outerRadius - squirk.
+                if (Amount12 && squirk >= outerRadius - 1) { a = (int)(edgeWeight * a); }//checkbox option
             }//end with bounds
             else if(Amount12 && Amount13==0)//repeat option off transparency on
             {
@@ -667,11 +667,11 @@ namespace squirklewarpEffect
                 {//*  actually the path is cleaned up here
                     // The fractional part of the tangent gives the blend weight back toward the
                     // source in the band where the tangent was clipped.
-                    stmp1 = sN2-(int)sN2;//replace distress//calls rendering variable
-                    b = (int)(src[x, y].B * (1 - stmp1) + b * stmp1);
-                    g = (int)(src[x, y].G * (1 - stmp1) + g * stmp1);
-                    r = (int)(src[x, y].R * (1 - stmp1) + r * stmp1);
-                    if (Amount12) a = (int)(a* stmp1);
+                    edgeWeight = sN2-(int)sN2;//replace distress//calls rendering variable
+                    b = (int)(src[x, y].B * (1 - edgeWeight) + b * edgeWeight);
+                    g = (int)(src[x, y].G * (1 - edgeWeight) + g * edgeWeight);
+                    r = (int)(src[x, y].R * (1 - edgeWeight) + r * edgeWeight);
+                    if (Amount12) a = (int)(a* edgeWeight);
                 }
                 if (Amount12)
                 {
@@ -684,11 +684,11 @@ namespace squirklewarpEffect
                 {//*  actually the path is cleaned up here
                     // The blend weight is halved here, so the cleanup for type 10 restores at most
                     // half the warped colour.
-                    stmp1 = (sN2-(int)sN2)*.5;//replace distress//calls rendering variable
-                    b = (int)(src[x, y].B * (1 - stmp1) + b * stmp1);
-                    g = (int)(src[x, y].G * (1 - stmp1) + g * stmp1);
-                    r = (int)(src[x, y].R * (1 - stmp1) + r * stmp1);
-                    if(Amount12) a = (int)(a * stmp1);
+                    edgeWeight = (sN2-(int)sN2)*.5;//replace distress//calls rendering variable
+                    b = (int)(src[x, y].B * (1 - edgeWeight) + b * edgeWeight);
+                    g = (int)(src[x, y].G * (1 - edgeWeight) + g * edgeWeight);
+                    r = (int)(src[x, y].R * (1 - edgeWeight) + r * edgeWeight);
+                    if(Amount12) a = (int)(a * edgeWeight);
                 }
                 if (Amount12)
                 {
@@ -705,12 +705,12 @@ namespace squirklewarpEffect
         private void Render(Surface dst, Surface src, Rectangle rect)
         {
             Rectangle selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
-            ColorBgra PC = EnvironmentParameters.PrimaryColor;
+            ColorBgra primaryColor = EnvironmentParameters.PrimaryColor;
             double rotatedX, rotatedY;
-            int H = selection.Bottom - selection.Top; int W = selection.Right - selection.Left; int HorW1 = H;
+            int H = selection.Bottom - selection.Top; int W = selection.Right - selection.Left; int longerSide = H;
             // The radius is measured against the longer side of the selection, so a Size of 100
             // gives a radius equal to that side.
-            if (H < W) HorW1 = W;//Square shape tracks the longest side for <shape> size being 100%
+            if (H < W) longerSide = W;//Square shape tracks the longest side for <shape> size being 100%
             // Converts degrees to radians. For example, 45 degrees gives pi/4.
             double trueAngle = (Amount2 / 180) * Math.PI;
             double sina = Math.Sin(trueAngle);
@@ -729,11 +729,11 @@ namespace squirklewarpEffect
             int centery = (int)(selection.Top + amount1y);
             // Aspect weights with a sum of 2. Amount3 = 0.5 gives weights of 1.5 and 0.5, which
             // squeezes the shape along the first rotated axis.
-            double percenx = 1 + Amount3;
-            double percend = 1 - Amount3;
+            double weightX = 1 + Amount3;
+            double weightY = 1 - Amount3;
             double power = Amount4;
 
-            double rPo1 = Amount5 / 100 * HorW1;
+            double radius = Amount5 / 100 * longerSide;
             for (int y = rect.Top; y < rect.Bottom; y++)
             {
                 for (int x = rect.Left; x < rect.Right; x++)
@@ -744,21 +744,21 @@ namespace squirklewarpEffect
 
                     rotatedX = xdif * cosa + -ydif * cosb;
                     rotatedY = xdif * sina + ydif * sinb;
-                    double realshaded1 = Math.Abs(rotatedX);
-                    double realshadec1 = Math.Abs(rotatedY);
+                    double absX = Math.Abs(rotatedX);
+                    double absY = Math.Abs(rotatedY);
 
-                    double realshaded = Math.Pow(realshaded1, power);
-                    double realshadec = Math.Pow(realshadec1, power);
-                    double rPo = rPo1 + 1;//thin edge thickness
+                    double powX = Math.Pow(absX, power);
+                    double powY = Math.Pow(absY, power);
+                    double outerRadius = radius + 1;//thin edge thickness
                     // Generalised superellipse distance: (a|u|^p + b|v|^p)^(1/p). With p = 2 and
                     // equal weights it is the Euclidean distance, and p = 1 gives a diamond.
-                    double squirk = Math.Pow(percenx * realshaded + percend * realshadec, (1 / power));
+                    double squirk = Math.Pow(weightX * powX + weightY * powY, (1 / power));
                     //squirk <= coverarea
-                    if (squirk <= rPo)
+                    if (squirk <= outerRadius)
                     {
-                        dst[x, y] = squirkle(src, x, y, rotatedX, rotatedY, squirk, rPo, W, H, PC, cosa, cosb, sina, sinb);
+                        dst[x, y] = squirkle(src, x, y, rotatedX, rotatedY, squirk, outerRadius, W, H, primaryColor, cosa, cosb, sina, sinb);
                     }
-                    else if (squirk > rPo)
+                    else if (squirk > outerRadius)
                     {
                         if (Amount12) dst[x, y] = ColorBgra.Transparent;
                         else if (!Amount12) dst[x, y] = src[x, y];//not in squirkle, no distortion is made in this area
