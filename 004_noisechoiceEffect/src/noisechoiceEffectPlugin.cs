@@ -241,10 +241,10 @@ namespace noisechoiceEffect
                             case 2:
                                 {
 
-                                    int pxg = RandomNumber.Next(256);
-                                    blue = (int)(blue * amount3 + pxg * inverse3);
-                                    green = (int)(green * amount3 + pxg * inverse3);
-                                    red = (int)(red * amount3 + pxg * inverse3);
+                                    int grey = RandomNumber.Next(256);
+                                    blue = (int)(blue * amount3 + grey * inverse3);
+                                    green = (int)(green * amount3 + grey * inverse3);
+                                    red = (int)(red * amount3 + grey * inverse3);
                                     alpha = 255;
                                 }
                                 break;
@@ -274,8 +274,8 @@ namespace noisechoiceEffect
                                 {
                                     // Only alpha is changed; the colour channels remain those of
                                     // the source.
-                                    int pg = RandomNumber.Next(256);
-                                    alpha = (int)(alpha * amount3 + pg * inverse3);
+                                    int noiseAlpha = RandomNumber.Next(256);
+                                    alpha = (int)(alpha * amount3 + noiseAlpha * inverse3);
                                 }
                                 break;
                             default:
