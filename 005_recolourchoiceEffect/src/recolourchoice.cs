@@ -314,24 +314,24 @@ namespace recolourchoiceEffect
 
                         //check each channel B, G & R:
                         case 1:
-                            int xB = Math.Abs(pixelB - amount2B);
-                            int xG = Math.Abs(pixelG - amount2G);
-                            int xR = Math.Abs(pixelR - amount2R);
+                            int blueDiff = Math.Abs(pixelB - amount2B);
+                            int greenDiff = Math.Abs(pixelG - amount2G);
+                            int redDiff = Math.Abs(pixelR - amount2R);
 
                             //Blue tolerance
-                            if (xB < amount5tolA)
+                            if (blueDiff < amount5tolA)
                             {
                                 //Green tolerance
-                                if (xG < amount5tolA)
+                                if (greenDiff < amount5tolA)
                                 {
                                     //Red tolerance
-                                    if (xR < amount5tolA)
+                                    if (redDiff < amount5tolA)
                                     {
                                         // Same alpha gate as the HSV mode.
                                         if ((Amount3 == true && alphaDiff < amount5tolA) || Amount3 == false)
                                         {   
                                             //calculate scale of similarity with restrictions
-                                            foundSolidH = (amount8blend) * (xB + xG + xR) / amount5tolA;
+                                            foundSolidH = (amount8blend) * (blueDiff + greenDiff + redDiff) / amount5tolA;
                                         }
                                     }
                                 }
