@@ -393,17 +393,17 @@ namespace Object2colourEffect
                     }
 
                     // colour mix e.g. 1=all colour, 0.5=50% colour 50% unchanged, 0=unchanged
-                    double clr = 1 - colmix;
+                    double origMix = 1 - colmix;
 
                     // Linear blend of new and original values, truncated. With colmix 0.25, new
                     // 200 and old 100: 50 + 75 = 125. Alpha changes only for the primary and
                     // secondary choices, since the others leave pxa equal to origA.
                     if (origA > 0)
                     {
-                        outb = (int)(colmix * pxb + clr * origB);
-                        outg = (int)(colmix * pxg + clr * origG);
-                        outr = (int)(colmix * pxr + clr * origR);
-                        outa = (int)(colmix * pxa + clr * origA);
+                        outb = (int)(colmix * pxb + origMix * origB);
+                        outg = (int)(colmix * pxg + origMix * origG);
+                        outr = (int)(colmix * pxr + origMix * origR);
+                        outa = (int)(colmix * pxa + origMix * origA);
                     }
 
                     // Clear pixels skip the mix: their colour is replaced outright, and alpha
