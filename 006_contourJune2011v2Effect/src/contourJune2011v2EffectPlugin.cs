@@ -248,20 +248,20 @@ namespace contourJune2011v2Effect
 
     // Define  modified variables(with damping and necessary calibration)
 
-            int j = Amount2; // Number of contours.
-            int k = Amount4; // light threshold limit. Level transition from desaturation to colour contast enhancement
-            int l = Amount5; //  dark threshold limit. Level transition from colour contast enhancement to lightening
+            int contours = Amount2; // Number of contours.
+            int lightLimit = Amount4; // light threshold limit. Level transition from desaturation to colour contast enhancement
+            int darkLimit = Amount5; //  dark threshold limit. Level transition from colour contast enhancement to lightening
 
             // Zero or negative when the light threshold is at or below the dark one, since the two
             // sliders are independent.
-            int m = k - l; // width of the range between light and dark threshold limits
+            int levelRange = lightLimit - darkLimit; // width of the range between light and dark threshold limits
             // Integer division, so the remainder is dropped: with defaults (1020 - 255) / 10 = 76,
-            // and bands cover 760 of the 765 levels. If m is smaller than the contour count, n is
+            // and bands cover 760 of the 765 levels. If levelRange is smaller than the contour count, period is
             // 0.
-            int n = m / j; // wavelength of a contour period (light - dark threshold limit)/number of contours
-            // Truncated toward zero: with n = 76 and ratio 0.5, o = 38, so the first 38 levels of
+            int period = levelRange / contours; // wavelength of a contour period (light - dark threshold limit)/number of contours
+            // Truncated toward zero: with period = 76 and ratio 0.5, contourWidth = 38, so the first 38 levels of
             // each period are the dark band and the rest the light band.
-            int o = (int)(n * Amount3); // contour amsplitude that sets the Amount3 = ratio of contour to gap       
+            int contourWidth = (int)(period * Amount3); // contour amsplitude that sets the Amount3 = ratio of contour to gap       
 
             // Alter the image surface data pixel by pixel
             for (int r = rect.Top; r < rect.Bottom; r++)
@@ -289,21 +289,21 @@ namespace contourJune2011v2Effect
 
     // Define thresholds and values
 
-                    for (int i = 0; i < j +1; i++) 
+                    for (int i = 0; i < contours +1; i++) 
                     {
 
 
     // Define boarders of the light extreme and dark extreme and contour transitions top to bottom 
     // Blur affects the transitions smoothly creating natural looking contours
 
-                        int a = n * i + l; // place of highest value of dark contour i
-                        int b = a + o; // place of lowest value of contour i
-                        int e = a + n; // place of highest value of the light contour i
+                        int a = period * i + darkLimit; // place of highest value of dark contour i
+                        int b = a + contourWidth; // place of lowest value of contour i
+                        int e = a + period; // place of highest value of the light contour i
                         // Extreme darks and lights are represented by linear transitions
 
 
 
-                        double Y = (double)(F - l) / (k - l); // variation on a white shading scale between
+                        double Y = (double)(F - darkLimit) / (lightLimit - darkLimit); // variation on a white shading scale between
                         // Fixed scale for the source: an opaque black pixel (W = 255) gives 0 and
                         // opaque white (W = 1020) gives 1, whatever the threshold settings.
                         double U = (W - 255) / 765.0;  // equivalent shading equation for the source image
@@ -325,20 +325,20 @@ namespace contourJune2011v2Effect
 
 
                         // Every pixel darker than the dark threshold is treated as one dark band
-                        // from 0 to l, so it always falls into the gap branch below.
-                        if (F <= l) 
+                        // from 0 to darkLimit, so it always falls into the gap branch below.
+                        if (F <= darkLimit) 
                         { // within the pure darks 
 
                             a = 0;
-                            b = l;
+                            b = darkLimit;
                         } // define start and end of transition
                         
-                        // Pixels at or above the light threshold become one band from k to 1024; e
+                        // Pixels at or above the light threshold become one band from lightLimit to 1024; e
                         // is not reset, so the light branch only applies if F also lies below this
                         // pass's e.
-                        if (F >= k) 
+                        if (F >= lightLimit) 
                         { // within the pure lights
-                            a = k;
+                            a = lightLimit;
                             b = 1024;
                         } // define start and end of transition, 255*3=765.
 
@@ -501,7 +501,7 @@ namespace contourJune2011v2Effect
                                 // Measured from the dark threshold over one dark band width, so
                                 // the colour cycles once per band width across the whole range
                                 // rather than restarting in each band.
-                                double Y1 = (double)(F - l) / (b - a); // variation on a white shading scale between  
+                                double Y1 = (double)(F - darkLimit) / (b - a); // variation on a white shading scale between  
                                 // The quarter-turn offset makes the blue channel start at its
                                 // peak; the three channels are then shifted by 240 and 120
                                 // degrees.
@@ -705,7 +705,7 @@ namespace contourJune2011v2Effect
                                 {
                                 // Measured from the dark threshold but scaled by the light band
                                 // width, so the colour cycles e - b levels at a time.
-                                double Y1 = (double)(F - l) / (e - b); // nearly pure white
+                                double Y1 = (double)(F - darkLimit) / (e - b); // nearly pure white
                                 double phase = 2.0 * pi * Y1 + pi / 2; // gives phases of 0, 120 & 240 degrees
                                 double phase1 = phase;
                                 double phase2 = phase + 4 * pi / 3;
@@ -721,9 +721,9 @@ namespace contourJune2011v2Effect
                                 case 14:
                                 {
                                 // Hue depends only on the band index, so each contour is one flat
-                                // colour; n / m is about 1 / j, giving roughly two hue cycles over
+                                // colour; period / levelRange is about 1 / contours, giving roughly two hue cycles over
                                 // all bands.
-                                double phase = 4.0 * pi * (i * ((double)n / m) + 0.5);
+                                double phase = 4.0 * pi * (i * ((double)period / levelRange) + 0.5);
                                 double phase1 = phase;
                                 double phase2 = phase + 4 * pi / 3;
                                 double phase3 = phase + 2 * pi / 3;
